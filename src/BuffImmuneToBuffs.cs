@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class BuffImmuneToBuffs : BuffChangeState
+{
+	public BuffImmuneToBuffs() : base()
+	{
+		m_State = MonsterOnTheField.States.ImmuneToBuffs;
+	}
+}

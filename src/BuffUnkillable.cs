@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+public class BuffUnkillable : BuffChangeState
+{
+	public BuffUnkillable()
+	{
+		m_State = MonsterOnTheField.States.Unkillable;
+	}
+}

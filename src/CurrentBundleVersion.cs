@@ -1,0 +1,4 @@
+public static class CurrentBundleVersion
+{
+    public static readonly string version = "1.1.0";
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace FENNOVO
+{
+	public class GUIAccountInfo : MonoBehaviour 
+	{
+		public CommonText m_Header;
+		public CommonText m_Level;
+		public CommonText m_Gems;
+
+		public CommonText m_LastUpdateText;
+	}
+}

@@ -1,0 +1,6 @@
+namespace Game.Events
+{
+	public class EventsManager
+	{
+	}
+}

@@ -1,0 +1,10 @@
+using Game.Utils.Json.Converters;
+using Newtonsoft.Json;
+
+namespace Game.Events
+{
+    public class LevelUpEvent : PlayerEvent
+    {
+        public LevelUpEvent() { }
+    }
+}

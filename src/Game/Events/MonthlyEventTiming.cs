@@ -1,0 +1,50 @@
+using System;
+using System.ComponentModel;
+using Game.Utils;
+using Game.Utils.Json;
+using Game.Utils.Json.Converters;
+using Newtonsoft.Json;
+using UnityEngine;
+
+namespace Game.Events
+{
+	[Serializable]
+	public class MonthlyEventTiming : PeriodicEventTiming
+	{
+		public MonthlyEventTiming()
+		{
+		}
+		
+		[JsonProperty("monthDay")]
+		[DefaultValue(1)]
+		public int MonthDay { get; private set; }
+
+		public override bool IsGoingOn()
+		{
+			if (base.IsGoingOn() == false)
+			{
+				return false;
+			}
+			
+			var date = IxvotraTime.GetTimeNow();
+			return date.Day == MonthDay;
+		}
+
+		protected override DateTime GetDate(int hour, int minute)
+		{
+			var now = IxvotraTime.GetTimeNow();
+			var result = new DateTime(now.Year, now.Month, MonthDay, hour, minute, 0);
+			if (result < now)
+			{
+				result = result.AddMonths(1);
+			}
+
+			return result;
+		}
+
+		public override string ToString()
+		{
+			return base.ToString() + " " + string.Format(" on {0} each month", MonthDay);
+		}
+	}
+}

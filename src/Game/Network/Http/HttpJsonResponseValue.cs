@@ -1,0 +1,9 @@
+namespace Game.Network.Http
+{
+    public class HttpJsonResponseValue
+    {
+        public HttpJsonResponseValue()
+        {
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Game.Utils.Json.Converters
+{
+    public class JsonLoaded
+    {
+    }
+}

@@ -1,0 +1,76 @@
+namespace Game.Utils.Strings
+{
+    public class UIConstants
+    {
+        public const string Max="Max";
+        public const string Ok="Ok";
+        public const string Go="Go";
+        public const string Yes="Yes";
+        public const string No="No";
+        public const string Level="Level";
+        public const string LevelShort="Lvl";
+        public const string Experience="Experience";
+        public const string Exp="Exp";
+        public const string Type="Type";
+        public const string Scrolls="Scrolls";
+        public const string ActiveAbilities="Active Abilities";
+        public const string PassiveAbilities="Passive Abilities";
+        public const string Battle="Battle";
+        public const string Arena="Arena";
+        public const string Leaders="Leaders";
+        public const string Play="Play";
+        public const string Reward="Reward";
+        public const string NewLevel="NewLevel";
+        public const string MaxLevel="MaxLevel";
+        public const string Planet="Planet";
+        public const string Replay="Replay";
+        public const string Next="Next";
+        public const string Back="Back";
+        public const string QuestCompleted="QuestCompleted";
+        public const string Congratulations="Congratulations";
+        public const string NewLevelMsg="NewLevelMsg";
+        public const string Stage="Stage";
+        public const string BOSS="BOSS";
+        public const string Retry="Retry";
+        public const string Language="Language";
+        public const string Reset="Reset";
+        public const string Quit="Quit";
+        public const string GiveUp="GiveUp";
+        public const string SKIP="SKIP";
+        public const string Elements="Elements";
+        public const string Sell="Sell";
+        public const string Take="Take";
+        public const string TakeOff="TakeOff";
+        public const string Engrave="Engrave";
+        public const string PowerUp="PowerUp";
+        public const string Runes="Runes";
+        public const string Cancel="Cancel";
+        public const string Music="Music";
+        public const string Sounds="Sounds";
+        public const string Close="Close";
+        public const string Buy="Buy";
+        public const string Day="Day";
+        public const string Days="Days";
+        public const string Reveal_Desc="Reveal_Desc";
+        public const string KeeperOf="KeeperOf";
+        public const string Locked="Locked";
+        public const string TimeLeft="TimeLeft";
+        public const string Time="Time";
+        public const string CompletePrevStory="CompletePrevStory";
+        public const string CompletePrevLevel="CompletePrevLevel";
+        public const string On="On";
+        public const string Off="Off";
+        public const string AutoPlay="AutoPlay";
+        public const string EveryDay="EveryDay";
+        public const string RuneUpgrade="RuneUpgrade";
+        public const string MaxRuneLevel="MaxRuneLevel";
+        public const string Price="Price";
+        public const string UpgradeFailed="UpgradeFailed";
+        public const string UpgradeSuccess="UpgradeSuccess";
+        public const string Connect="Connect";
+        public const string Disconnect="Disconnect";
+        public const string Welcome="Welcome";
+        public const string MonSlotsExpand = "MonSlotsExpand";
+        public const string Promocode="promocode";
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class RectTransformBase : MonoBehaviour {
+
+    public RectTransform m_RectTransform;
+
+    protected virtual void Awake()
+    {
+            m_RectTransform = transform as RectTransform;
+    }
+}
