@@ -13,7 +13,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Game.Main;
-using DungeonsManager;
+using static DungeonsManager;
 
 public class BasicParams
 {

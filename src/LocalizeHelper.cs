@@ -4,8 +4,8 @@ using System.Collections.Generic;
 using Game.UI;
 using Game.Utils;
 using Game.Main;
-using Game.Network.Loader;
-using IxvotraNotifications;
+using static Game.Network.Loader;
+using static IxvotraNotifications;
 using FENNOVO;
 
 

@@ -1,7 +1,7 @@
 using UnityEngine.UI;
 using System.Collections.Generic;
 using UnityEngine;
-using MonstersManager;
+using static MonstersManager;
 using Game.Main;
 using UnityEngine.Events;
 using FENNOVO;

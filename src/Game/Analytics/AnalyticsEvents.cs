@@ -5,7 +5,7 @@ using Game.Main;
 using Game.Events;
 using UnityEngine;
 
-using BasicParams;
+using static BasicParams;
 using Game.Network.HeroMasters.HMFirebase;
 
 using Game.Utils;

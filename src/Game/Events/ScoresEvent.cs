@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using BasicParams;
+using static BasicParams;
 using Game.Utils.Json.Converters;
 using Newtonsoft.Json;
 

@@ -4,8 +4,8 @@ using System.Collections.Generic;
 
 using Game.Network;
 using Game.Network.Teldetor;
-using Game.Network.Loader;
-using Game.Network.Loader.Versions;
+using static Game.Network.Loader;
+using static Game.Network.Loader.Versions;
 using Game.Network.HeroMasters;
 
 

@@ -1,5 +1,5 @@
 using Game.Events;
-using QuestsManager;
+using static QuestsManager;
 using UnityEngine.Events;
 
 namespace Game.Main

@@ -1,5 +1,5 @@
 using System;
-using BasicParams;
+using static BasicParams;
 using Game.Utils.Json;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;

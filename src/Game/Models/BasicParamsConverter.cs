@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Game.Main.Custom;
 using Game.Main.Enums;
 using Game.Main.Farm;
-using Game.Main.Rune;
+using static Game.Main.Rune;
 using Game.Utils;
 using Game.Utils.Json;
 using Newtonsoft.Json;

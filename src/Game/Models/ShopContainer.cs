@@ -4,7 +4,7 @@ using System;
 using Newtonsoft.Json.Linq;
 using Game.Utils.Json;
 using Game.Utils;
-using DungeonsManager;
+using static DungeonsManager;
 using Game.Utils.Json.Converters;
 
 namespace Game.Models {

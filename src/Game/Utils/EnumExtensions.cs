@@ -1,10 +1,10 @@
-using Game.Main.Rune;
+using static Game.Main.Rune;
 using Game.Models;
 using Game.Network.Chat;
 using Game.Network.HeroMasters.InApp;
 using Game.Utils.Strings;
 using Game.Events;
-using Game.Network.Loader;
+using static Game.Network.Loader;
 using FENNOVO;
 
 namespace Game.Utils {

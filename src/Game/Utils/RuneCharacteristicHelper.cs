@@ -1,4 +1,4 @@
-using Game.Main.Rune;
+using static Game.Main.Rune;
 using System;
 
 namespace Game.Utils {

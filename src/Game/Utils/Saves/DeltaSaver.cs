@@ -5,7 +5,7 @@ using Game.Network;
 using Game.Utils.Json;
 using UnityEngine;
 using SimpleJSON;
-using SaveData.MonstersSaveData;
+using static Game.Utils.Saves.SaveData;
 using UnityEngine.Events;
 using Game.Utils.Text;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using BasicParams;
+using static BasicParams;
 using Game.Utils.Json;
 using Game.Utils.Json.Converters;
 using Game.Utils.Strings;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BasicParams;
+using static BasicParams;
 using Newtonsoft.Json;
 
 namespace Game.Utils.Json.Converters
