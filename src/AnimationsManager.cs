@@ -300,7 +300,7 @@ public class AnimationsManager : MonoBehaviour
 
         if (count < 1 && wave.m_Params.m_TalksAfter != null && wave.m_Params.m_TalksAfter.Count > 0)
         {
-            yield return StartCoroutine(manager.ShowMessagesAndPerformAction(wave.m_Params.m_TalksAfter));
+            yield return StartCoroutine(manager.ShowMessagesAndPerformAction(wave.m_Params.m_TalksAfter, null));
         }
     }
 

@@ -1031,7 +1031,8 @@ public class BasicParams
 		gpg,
 		gamecenter_ios,
 		steam,
-		count
+		count,
+		none
 	}
 	#endregion
 

@@ -387,7 +387,7 @@ public class BattleManager
 	private static string GetFlagString(int flag)
 	{
 		string flag_str = string.Empty;
-		for (int i=0;i<(int)ActionFlags.Max;i++)
+		for (int i=0;i<(int)ActionFlags.Count;i++)
 			if ((flag & BuffBase.GetFlag((ActionFlags)i))!=0)
 				flag_str+=(ActionFlags)i+",";
 		return flag_str;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Game.Main;
 using Game.Utils;
-using Game.Common;
 
 public class BuffBomb : BuffWithDamageCalculator
 {

@@ -384,7 +384,7 @@ public class CameraTracker : MonoBehaviour
         {
             return;
         }
-        m_Time += Time.deltaTime;
+        m_Time += UnityEngine.Time.deltaTime;
         switch (m_ShakeCameraAnimation)
         {
             case CameraAnimation.ShakeWorlds:

@@ -79,7 +79,7 @@ public class DamageCalculator
         return result;
     }
 
-    public string GetLocalization(MyMonster monster, AttackLogic.ActionBase attackLogic)
+    public string GetLocalization(MyMonster monster, AttackLogic.ActionBase attackLogic = null)
     {
         float coef = attackLogic == null ? 1f : attackLogic.m_AttackLogic.m_AttackType == AttackLogic.AttackType.SuperAttack ? 
             BasicParams.m_GameConstants.m_DMG_Super : BasicParams.m_GameConstants.m_DMG_Attack;

@@ -236,6 +236,7 @@ public class DungeonsManager
     public enum Difficulty
     {
         None,
+        easy = 0,
         Normal,
         Hard,
         Hell,

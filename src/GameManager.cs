@@ -961,7 +961,7 @@ public class GameManager : TransformBase
 
     public static void SetTimeScale(float scale)
     {
-        Time.timeScale = scale;
+        UnityEngine.Time.timeScale = scale;
     }
 
     protected virtual void MatchIsOverPrivate(int teamWon, bool countWaves = true, bool gaveUp = false)
@@ -1139,7 +1139,7 @@ public class GameManager : TransformBase
                                         {
                                             dungeonDifficulty = m_LaunchingLevel.m_DungeonDifficulty.m_Difficulty;
                                             if (m_LaunchingLevel.m_DungeonDifficulty.m_Difficulty + 1 <
-                                                DungeonsManager.Difficulty.DifficultyCount)
+                                                DungeonsManager.Difficulty.Count)
                                             {
                                                 nextLevel = 1;
                                                 dungeonDifficulty++;
@@ -1352,8 +1352,8 @@ public class GameManager : TransformBase
 
     private void Update()
     {
-        m_LastRealTime = Time.realtimeSinceStartup;
-        m_LastDeltaTime = Time.deltaTime;
+        m_LastRealTime = UnityEngine.Time.realtimeSinceStartup;
+        m_LastDeltaTime = UnityEngine.Time.deltaTime;
         
         Chat.GetInstance().FixedUpdate(m_LastDeltaTime); 
 

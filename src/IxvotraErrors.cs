@@ -69,5 +69,6 @@ public enum IxvotraErrors
 	NotEnoughArenaEnergy,
 	ServerAccHasHigherVersion,
 	CantGetToken,
-	CantLogin
+	CantLogin,
+	CantAffordBundlePurchase
 }

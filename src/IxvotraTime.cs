@@ -36,7 +36,7 @@ public class IxvotraTime
     static float m_TimeTillRecalculation =0;// первый раз всегда пересчет
     const int RecalculationPeriod = 10; 
     public static float m_TimeTillTheNextDay { get; private set; }
-    static void InitTime(Game.Main.GameManager manager)
+    static void InitTime(GameManager manager)
     {
         long machineTime = GetUTCTime();
         int finddayNum = (int)(machineTime / SecsInDay);
@@ -53,7 +53,7 @@ public class IxvotraTime
         m_TimeTillTheNextDay = SecsInDay - (machineTime % SecsInDay);
         m_TimeTillRecalculation = RecalculationPeriod;
     }
-    public static void UpdateTime(Game.Main.GameManager manager)
+    public static void UpdateTime(GameManager manager)
     {
         float delta = Time.unscaledDeltaTime;
         m_TimeTillRecalculation -= delta;

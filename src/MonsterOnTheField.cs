@@ -461,14 +461,14 @@ public class MonsterOnTheField : ActiveMonster
             AddEnergyInt(HelpMethods.Round(GetSpellCooldown() * (float) AttackChange / 100f));
         }
 
-        ShowText(AttackChange > 0 ? ActionFlags.Gained : ActionFlags.Lost);
+        ShowText(AttackChange > 0 ? ActionFlags.IncreaseAttackBar : ActionFlags.DecreaseAttackBar);
     }
 
     public void                 ChangeEnergyBar(int EnergyChange)
     {   
         CalculateEnergyBar();
 
-        ShowText(EnergyChange > 0 ? ActionFlags.Gained : ActionFlags.Lost);
+        ShowText(EnergyChange > 0 ? ActionFlags.IncreaseAttackBar : ActionFlags.DecreaseAttackBar);
     }
 
     public void                 ChangeAttackBar(int AttackChange)
@@ -483,7 +483,7 @@ public class MonsterOnTheField : ActiveMonster
         }
         CalculateAttackBar();
 
-        ShowText(AttackChange > 0 ? ActionFlags.Gained : ActionFlags.Lost);
+        ShowText(AttackChange > 0 ? ActionFlags.IncreaseAttackBar : ActionFlags.DecreaseAttackBar);
     }
 
     public void                 PrepareForReset(bool resetTimers = true)

@@ -1,4 +1,3 @@
-using EnumExtension;
 using Game.Models;
 using System.Collections.Generic;
 using UnityEngine;

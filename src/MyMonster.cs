@@ -264,7 +264,7 @@ public class MyMonster : ReusableClass
         return m_Monster != null;
     }
 
-    public static MyMonster CreateMonster(Monster monster, int grade, int level, GeneralQuality quality, int instanceId = 0, PlayerInfo info = null)
+    public static MyMonster CreateMonster(Monster monster, int grade, int level, GeneralQuality quality = GeneralQuality.Common, int instanceId = 0, PlayerInfo info = null)
     {
         MyMonster newMonster = PrefabManager.GetReusableClass<MyMonster>();
 

@@ -116,6 +116,7 @@ public class PlayerInfo : ISaveDate
         USD = 26,
         EventPoint = 27
     }
+    public enum ShopType { Resources, Special, Arena, Event, Count }
 
     static public bool IsScroll(ResourceType type) {
         return type >= ResourceType.CommonScroll && type <= ResourceType.DarkScroll;

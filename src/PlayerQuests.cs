@@ -91,7 +91,7 @@ public class PlayerQuests
         
         for (int i = 0; i < m_AllQuests.Length; i++)
         {
-            if ((QuestsManager.QuestListType)i != QuestsManager.QuestListType.Limited)
+            if ((QuestsManager.QuestListType)i != QuestsManager.QuestListType.EventsQuests)
             {
                 QuestsManager.TryToGiveNewQuests(m_AllQuests[i], this);
             }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using System.Threading.Collections;
+using System.Collections.Concurrent;
 using System.Xml.Linq;
 using Game.Main;
 using Game.Utils;

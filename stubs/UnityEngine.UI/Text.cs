@@ -1,0 +1,60 @@
+// Stand-in for UnityEngine.UI.Text (Unity UI): keeps the string, font and size set on it; nothing is rendered.
+namespace UnityEngine.UI
+{
+    public class Text : MaskableGraphic
+    {
+        [SerializeField] protected string m_Text = string.Empty;
+        [SerializeField] private Font m_Font;
+        [SerializeField] private int m_FontSize = 14;
+
+        public virtual string text
+        {
+            get { return m_Text; }
+            set
+            {
+                if (string.IsNullOrEmpty(value))
+                {
+                    if (string.IsNullOrEmpty(m_Text))
+                    {
+                        return;
+                    }
+                    m_Text = string.Empty;
+                    SetVerticesDirty();
+                }
+                else if (m_Text != value)
+                {
+                    m_Text = value;
+                    SetVerticesDirty();
+                }
+            }
+        }
+
+        public Font font
+        {
+            get { return m_Font; }
+            set
+            {
+                if (m_Font == value)
+                {
+                    return;
+                }
+                m_Font = value;
+                SetAllDirty();
+            }
+        }
+
+        public int fontSize
+        {
+            get { return m_FontSize; }
+            set
+            {
+                if (m_FontSize == value)
+                {
+                    return;
+                }
+                m_FontSize = value;
+                SetVerticesDirty();
+            }
+        }
+    }
+}
