@@ -2,6 +2,16 @@ using UnityEngine;
 
 public class CameraTrackerUI : MonoBehaviour {
 
+    public enum CameraPage
+    {
+        Store,
+        Monsters,
+        Game,
+        Quests,
+        Social,
+        Info
+    }
+
     public static CameraTrackerUI m_Instance;
 
     public Camera MainCamera;

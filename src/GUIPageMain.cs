@@ -10,7 +10,7 @@ public class GUIPageMain : FENNOVO.GUIPageWindow
 	public FENNOVO.TextButton m_BtnSettings;
 	public FENNOVO.TextButton m_BtnSpeed;
 	public FENNOVO.TextToggle m_TglPlay;
-	public FENNOVO.CommonText m_TimeLeft;
+	public TeldeTor.CommonText m_TimeLeft;
 	public FENNOVO.GUIButtonWithPrice m_BtnMeetEvee;
 	public FENNOVO.GUIEventsNotifications m_Notifications;
 	public UnityEngine.RectTransform m_BottomTrm;
@@ -184,7 +184,7 @@ public class GUIPageMain : FENNOVO.GUIPageWindow
 	private void MeetEveeClicked(FENNOVO.GUIButtonBase button)
 	{
 		IxvotraErrors launchRes = m_Parent.GetGameManager().TryToLaunchStoryBattle();
-		if (launchRes != IxvotraErrors.None)
+		if (launchRes != IxvotraErrors.NoError)
 		{
 			m_Parent.m_MyManager.ShowError(launchRes);
 		}

@@ -17,7 +17,7 @@ public class PrefabInfoInitializer : TransformBase
     {
         PrefabIsAboutToBeReturned(owner);
     }
-    void ReturnPrefab()
+    protected void ReturnPrefab()
     {
         ReturnPrefab(m_InfoOwner);
     }

@@ -731,7 +731,7 @@ public class ShopParameters
             HttpResponse response = request.Response;
             ValidationResponse validationResponse =
                 ValidationResponse.Parse(response.AsJson());
-            if (validationResponse.Status == Status.OK)
+            if (validationResponse.Status == HttpJsonResponse.ResponseStatus.ok)
             {
                 RemovePurchase(validationResponse.GetValue().Guid);
                 m_EventManager.PurhaseValidated(p, GameManager.GetGameManager().GetPlayerInfo());

@@ -423,7 +423,7 @@ namespace FENNOVO
 			if (m_SelectedScroll != null)
 			{
 				m_SummonWindow.PrepareForSummon();
-				IxvotraErrors ixvotraErrors = m_PlayerInfo.SummonHero(m_SelectedScroll.m_Summon);
+				IxvotraErrors ixvotraErrors = m_PlayerInfo.SummonHero(m_SelectedScroll.m_Summon, 1);
 				if (ixvotraErrors != 0)
 				{
 					m_Parent.m_Parent.m_MyManager.ShowError(ixvotraErrors);

@@ -216,7 +216,6 @@ namespace FENNOVO
         {
             base.ClearForBuffer();
             ClearAllBuffs();
-            m_Shaking = false;
         }
 
         #endregion

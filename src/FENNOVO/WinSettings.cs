@@ -154,7 +154,7 @@ namespace FENNOVO
 
         void DiscrodClicked(GUIButtonBase btn)
         {
-            Application.OpenURL(Game.Utils.BasicParams.m_GameConstants.m_DiscordLink);
+            Application.OpenURL(BasicParams.m_GameConstants.m_DiscordLink);
         }
 
         void SaveClicked(GUIButtonBase btn)

@@ -15,15 +15,15 @@ namespace TeldeTor
     public class WindowsManager : WinBase
     {
         public FENNOVO.TextButton m_InviteBtn;
-        public TeldeTor.WinBase[] m_AllWindows;
+        public WinBase[] m_AllWindows;
         public bool m_VisibleAtStart = true;
-        private TeldeTor.WinBase m_ActiveWindow;
+        private WinBase m_ActiveWindow;
         private static WindowsManager m_WindowsManager;
         /// <summary>
         /// History cap: the list never holds more than 5 types, and a sixth push drops the oldest.
         /// </summary>
         private const int MaxWindowsCount = 5;
-        private List<TeldeTor.WinBase.WinType> m_PreviousWindows = new List<TeldeTor.WinBase.WinType>();
+        private List<WinBase.WinType> m_PreviousWindows = new List<WinBase.WinType>();
         
         /* static */
         public static bool IsManagerVisible()
@@ -53,7 +53,7 @@ namespace TeldeTor
             {
                 // Types come from array positions, so m_AllWindows must follow the WinType order;
                 // for example, index 1 becomes Main.
-                m_AllWindows[i].Init((TeldeTor.WinBase.WinType)i);
+                m_AllWindows[i].Init((WinBase.WinType)i);
             }
             TeldeTorExternalEvents.SetSetVisibleListener(this.SetVisible);
         }
@@ -81,13 +81,13 @@ namespace TeldeTor
                 m_ActiveWindow = null;
             }
 
-            TeldeTor.WinBase.WinType prevWType = m_PreviousWindows[m_PreviousWindows.Count - 1];
+            WinBase.WinType prevWType = m_PreviousWindows[m_PreviousWindows.Count - 1];
             m_PreviousWindows.RemoveAt(m_PreviousWindows.Count - 1);
             m_ActiveWindow = m_AllWindows[(int)prevWType];
             m_ActiveWindow.SetVisible(true);
         }
 
-        public void OpenWindow(TeldeTor.WinBase.WinType winType)
+        public void OpenWindow(WinBase.WinType winType)
         {
             if(m_ActiveWindow != null)
             {
@@ -109,7 +109,7 @@ namespace TeldeTor
             m_ActiveWindow.SetVisible(true);
         }
 
-        private TeldeTor.WinBase GetWinByType(TeldeTor.WinBase.WinType winType)
+        private WinBase GetWinByType(WinBase.WinType winType)
         {
             return m_AllWindows[(int)winType];
         }
@@ -117,13 +117,13 @@ namespace TeldeTor
         public void SetLoaderVisible(bool visible)
         {
             // The loader is shown outside active-window tracking, so it never enters the history.
-            GetWinByType(TeldeTor.WinBase.WinType.Loader).SetVisible(visible);
+            GetWinByType(WinBase.WinType.Loader).SetVisible(visible);
         }
 
-        public TeldeTor.ChatWindow GetGlobalChatWindow()
+        public ChatWindow GetGlobalChatWindow()
         {
             // The Main entry must be a MainWindow, or the as-cast gives null.
-            return (GetWinByType(TeldeTor.WinBase.WinType.Main) as TeldeTor.MainWindow).m_GlobalChat;
+            return (GetWinByType(WinBase.WinType.Main) as MainWindow).m_GlobalChat;
         }
 
         /// <summary>

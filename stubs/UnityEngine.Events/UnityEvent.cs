@@ -4,9 +4,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
+    [Serializable]
     public abstract class UnityEventBase
     {
-        private readonly List<Delegate> m_Calls = new List<Delegate>();
+        [NonSerialized]
+        private List<Delegate> m_Calls = new List<Delegate>();
 
         protected void AddCall(Delegate call)
         {
@@ -31,11 +33,6 @@ namespace UnityEngine.Events
         protected Delegate[] GetCalls()
         {
             return m_Calls.ToArray();
-        }
-
-        public int GetListenerCount()
-        {
-            return m_Calls.Count;
         }
     }
 

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -113,12 +112,6 @@ namespace UnityEngine.Networking
             m_RequestHeaders[name] = value;
         }
 
-        public string GetRequestHeader(string name)
-        {
-            string value;
-            return m_RequestHeaders.TryGetValue(name, out value) ? value : null;
-        }
-
         #region Results (valid once isDone is true)
 
         public bool isDone
@@ -159,11 +152,6 @@ namespace UnityEngine.Networking
                 return value;
             }
             return null;
-        }
-
-        public Dictionary<string, string> GetResponseHeaders()
-        {
-            return m_Done && m_ResponseHeaders != null ? new Dictionary<string, string>(m_ResponseHeaders, StringComparer.OrdinalIgnoreCase) : null;
         }
 
         #endregion

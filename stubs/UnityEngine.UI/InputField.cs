@@ -15,7 +15,6 @@ namespace UnityEngine.UI
 
         [SerializeField] protected Text m_TextComponent;
         [SerializeField] protected Graphic m_Placeholder;
-        [SerializeField] private int m_CharacterLimit;
         [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [SerializeField] protected string m_Text = string.Empty;
@@ -33,12 +32,6 @@ namespace UnityEngine.UI
         {
             get { return m_Placeholder; }
             set { m_Placeholder = value; UpdateLabel(); }
-        }
-
-        public int characterLimit
-        {
-            get { return m_CharacterLimit; }
-            set { m_CharacterLimit = Mathf.Max(0, value); }
         }
 
         public SubmitEvent onEndEdit
@@ -64,10 +57,6 @@ namespace UnityEngine.UI
             set
             {
                 value = value ?? string.Empty;
-                if (m_CharacterLimit > 0 && value.Length > m_CharacterLimit)
-                {
-                    value = value.Substring(0, m_CharacterLimit);
-                }
                 if (m_Text == value)
                 {
                     return;

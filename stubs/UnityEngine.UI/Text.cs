@@ -1,10 +1,9 @@
-// Stand-in for UnityEngine.UI.Text (Unity UI): keeps the string, font and size set on it; nothing is rendered.
+// Stand-in for UnityEngine.UI.Text (Unity UI): keeps the string and font size set on it; nothing is rendered.
 namespace UnityEngine.UI
 {
     public class Text : MaskableGraphic
     {
         [SerializeField] protected string m_Text = string.Empty;
-        [SerializeField] private Font m_Font;
         [SerializeField] private int m_FontSize = 14;
 
         public virtual string text
@@ -26,20 +25,6 @@ namespace UnityEngine.UI
                     m_Text = value;
                     SetVerticesDirty();
                 }
-            }
-        }
-
-        public Font font
-        {
-            get { return m_Font; }
-            set
-            {
-                if (m_Font == value)
-                {
-                    return;
-                }
-                m_Font = value;
-                SetAllDirty();
             }
         }
 

@@ -70,7 +70,7 @@ namespace UnityEngine
             Time.Reset();
             Resources.ResetCache();
             PlayerPrefs.ResetCache();
-            Camera.ResetCameras();
+            InputQueue.Clear();
             QuitRequested = false;
             IsPaused = false;
             lock (s_LogLock)
@@ -83,6 +83,7 @@ namespace UnityEngine
 
         public static void Tick(float dt)
         {
+            InputQueue.NextFrame();
             s_MainThreadId = Thread.CurrentThread.ManagedThreadId;
             if (RealTime)
             {

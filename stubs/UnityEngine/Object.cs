@@ -22,7 +22,7 @@ namespace UnityEngine
     {
         private static int s_NextInstanceId;
 
-        private readonly int m_InstanceId = Interlocked.Increment(ref s_NextInstanceId);
+        private int m_InstanceId = Interlocked.Increment(ref s_NextInstanceId);
         private string m_ObjectName = "";
         internal bool m_IsDestroyed;
 
@@ -52,6 +52,14 @@ namespace UnityEngine
         }
 
         public int GetInstanceID() => m_InstanceId;
+
+        internal Object CloneShallow()
+        {
+            Object copy = (Object)MemberwiseClone();
+            copy.m_InstanceId = Interlocked.Increment(ref s_NextInstanceId);
+            copy.m_ObjectName = m_ObjectName + "(Clone)";
+            return copy;
+        }
 
         public override int GetHashCode() => m_InstanceId;
 

@@ -4,10 +4,8 @@
  */
 using Game.Main;
 using Game.Utils;
-using TeldeTorWrapper;
 using UnityEngine;
 using Newtonsoft.Json.Linq;
-using TeldeTorWrapper.Response;
 
 namespace Game.Network.Chat
 {

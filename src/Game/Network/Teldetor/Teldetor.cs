@@ -121,7 +121,7 @@ namespace Game.Network.Teldetor
         {
             var rr = (Api.RegistrationResponse) response;
 
-            if (rr.Status == HttpJsonResponse.ResponseStatus.Ok)
+            if (rr.Status == HttpJsonResponse.ResponseStatus.ok)
             {
                 Api.RegistrationResponse.RegistrationValue r =
                     rr.GetValue<Api.RegistrationResponse.RegistrationValue>();
@@ -163,7 +163,7 @@ namespace Game.Network.Teldetor
             int counter = 0;
             while (counter < ATTEMPTS)
             {
-                yield return request.Send();
+                yield return request.SendAndWait();
                 Debug.LogWarning($"SendRequestAsync: ok = {request.IsOk}");
 
                 if (!request.IsOk)
@@ -196,7 +196,7 @@ namespace Game.Network.Teldetor
                 return;
             }
 
-            if (rr.Status == HttpJsonResponse.ResponseStatus.Ok)
+            if (rr.Status == HttpJsonResponse.ResponseStatus.ok)
             {
                 cb(rr);
             }
@@ -264,7 +264,7 @@ namespace Game.Network.Teldetor
 
         private void OnGetChatPassword(Api.GetChatPasswordResponse response, UnityAction<GetChatPasswordServiceResponse> cb = null)
         {
-            if (response.Status == HttpJsonResponse.ResponseStatus.Ok)
+            if (response.Status == HttpJsonResponse.ResponseStatus.ok)
             {
                 var r = response.GetValue<Api.GetChatPasswordResponse.GetChatPasswordValue>();
 
@@ -286,7 +286,7 @@ namespace Game.Network.Teldetor
         {
             Game.Network.Teldetor.Auth.AuthResponse rr = (Game.Network.Teldetor.Auth.AuthResponse) response;
 
-            if (rr.Status == HttpJsonResponse.ResponseStatus.Ok)
+            if (rr.Status == HttpJsonResponse.ResponseStatus.ok)
             {
                 Debug.LogWarning("OnAuth");
                 

@@ -56,7 +56,7 @@ namespace Game.Scripts.Main
 
         private void OnReferralsInfo(ReferralsInfoServiceResponse response)
         {
-            if (response.Error == ServiceResponseError.NO_ERROR)
+            if (response.Error == IxvotraErrors.NoError)
             {
                 m_ReferralsInfo = response.Info;
             }
@@ -64,7 +64,7 @@ namespace Game.Scripts.Main
 
         private void OnRedeemReferralReward(RedeemReferralRewardServiceResponse response)
         {
-            if (response.Error != ServiceResponseError.NO_ERROR) return;
+            if (response.Error != IxvotraErrors.NoError) return;
 
             if (m_ReferralsInfo == null)
             {

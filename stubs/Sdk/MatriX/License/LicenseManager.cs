@@ -17,8 +17,6 @@ namespace Matrix.License
             Debug.LogWarning("MatriX LicenseManager.SetLicense: " + m_Error);
         }
 
-        public static bool IsValid => false;
-
         internal static LicenseException GetRefusal()
         {
             return new LicenseException("MatriX: " + m_Error + "; the client does not connect");

@@ -4,7 +4,6 @@
  */
 using Game.Main;
 using Game.Models;
-using Game.Formulas;
 using CI.QuickSave;
 using Newtonsoft.Json.Linq;
 

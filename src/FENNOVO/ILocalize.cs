@@ -1,0 +1,7 @@
+namespace FENNOVO
+{
+    public interface ILocalize
+    {
+        void Localize();
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace FENNOVO
+{
+    public interface ISwitchElement
+    {
+        RectTransform GetRectTransform();
+    }
+}

@@ -1,0 +1,7 @@
+namespace FENNOVO
+{
+    public interface ITextable
+    {
+        void SetText(string text);
+    }
+}
