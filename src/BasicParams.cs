@@ -8,7 +8,6 @@ using Game.Utils.Json.Converters;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using FENNOVO;
-using FENNOVO.Definitions;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -8,6 +8,7 @@
  * PlayerPrefs, and it moves forward on each answer to the question dialog.
  */
 using FENNOVO;
+using TeldeTor;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.Events;

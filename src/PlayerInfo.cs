@@ -7,8 +7,6 @@ using Game.Main;
 using Game.Utils;
 using Game.Utils.Saves;
 using Game.Network;
-using Game.Network.MSG.Request;
-using Game.Network.MSG.Response;
 using Messager;
 using UnityEngine;
 using UnityEngine.Events;

@@ -231,9 +231,11 @@ public class PrefabManager : MonoBehaviour
                 if (go != null)
                 {
                     Transform trm = go.transform;
+                    Transform prefabTrm = (m_Prefab as GameObject).transform;
                     trm.SetParent(parent, false);
-                    MakePosAndRotIdentity(trm);
-                    trm.localScale = (m_Prefab as GameObject).transform.localScale;
+                    trm.localPosition = prefabTrm.localPosition;
+                    trm.localRotation = prefabTrm.localRotation;
+                    trm.localScale = prefabTrm.localScale;
                     go.SetActive(true);
                     PrefabInfoInitializer initializer = go.GetComponent<PrefabInfoInitializer>();
                     if (initializer != null)
@@ -387,6 +389,11 @@ public class PrefabManager : MonoBehaviour
     protected virtual void Awake()
     {
         m_Instance = this;
+        // a new start of the game begins with empty buffers
+        m_Bundle = new PrefabsInBundle();
+        m_AllInstantiatedPrefabs.Clear();
+        m_Classes.Clear();
+        m_LoadingCount = 0;
         GameObject buffer = new GameObject("PrefabBuffer");
         m_PrefabBufferTransform = buffer.transform;
         m_PrefabBufferTransform.SetParent(transform, false);

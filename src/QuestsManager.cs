@@ -6,7 +6,6 @@ using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using System.ComponentModel;
-using Game.Managers;
 using Game.Network.HeroMasters;
 using Game.Utils;
 using Game.Utils.Json;

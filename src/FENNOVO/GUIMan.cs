@@ -460,7 +460,7 @@ namespace FENNOVO
             float t = 0f;
             while (t < BlackScreenFadeTime)
             {
-                t += Time.unscaledDeltaTime;
+                t += UnityEngine.Time.unscaledDeltaTime;
                 float alpha = Mathf.Clamp01(t / BlackScreenFadeTime);
                 m_BlackScreen.color = new Color(0f, 0f, 0f, fadeIn ? alpha : 1f - alpha);
                 yield return null;

@@ -13,7 +13,6 @@ using Game.Utils;
 using System.Globalization;
 using Newtonsoft.Json;
 using UnityEngine.Analytics;
-using Game.Monetisation;
 
 namespace Game.Analytics
 {

@@ -8,7 +8,6 @@ using Game.Utils.Saves;
 using Newtonsoft.Json.Linq;
 using Game.Main;
 using Game.Network.HeroMasters.InApp;
-using HeroMasters.PromotionalProgram;
 
 namespace Game.Events
 {

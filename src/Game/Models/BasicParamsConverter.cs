@@ -2,9 +2,6 @@
 
 using System;
 using System.Collections.Generic;
-using Game.Main.Custom;
-using Game.Main.Enums;
-using Game.Main.Farm;
 using static Game.Main.Rune;
 using Game.Utils;
 using Game.Utils.Json;

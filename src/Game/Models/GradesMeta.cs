@@ -2,7 +2,6 @@
 using System;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Game.Main.Custom;
 using Game.Utils;
 using Game.Utils.Json;
 using Game.Utils.Json.Converters;

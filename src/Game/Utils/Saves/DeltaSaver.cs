@@ -7,7 +7,6 @@ using UnityEngine;
 using SimpleJSON;
 using static Game.Utils.Saves.SaveData;
 using UnityEngine.Events;
-using Game.Utils.Text;
 
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;

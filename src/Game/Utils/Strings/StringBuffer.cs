@@ -331,11 +331,11 @@ namespace Game.Utils.Strings {
             return m_Relations[(int)type];
         }
 
-        public static string GetStringFromEnum (MonstersManager.MobType type) {
+        public static string GetStringFromEnum (this MonstersManager.MobType type) {
             return m_MobTypes[(int)type];
         }
 
-        public static string GetStringFromEnum (MonstersManager.Characteristic type) {
+        public static string GetStringFromEnum (this MonstersManager.Characteristic type) {
             return m_Characteristics[(int)type];
         }
 

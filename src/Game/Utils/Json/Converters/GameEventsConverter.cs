@@ -86,7 +86,7 @@ namespace Game.Utils.Json.Converters
                         rewaeds.Add(r.Value.Get<JObject>("params").ToObject<BasicParams.Price.OneResource>());
                     }
 
-                    return new OnLoginResourcesEventInfo(pms, new BasicParams.Price(rewaeds));
+                    return new OnLoginResourcesEventInfo(pms, new BasicParams.Price(rewaeds), null);
                 case GameEventType.OnLoginItems:
                     var itemsEvent = node.Get("childs").Get("items").Get<JObject>("childs");
                     var items = new List<BasicParams.Item>();
@@ -95,25 +95,25 @@ namespace Game.Utils.Json.Converters
                         items.Add(ItemsRewardConverter.ParseItem(r.Value.Get<JObject>("params")));
                     }
 
-                    return new OnLoginItemsEventInfo(pms, items);
+                    return new OnLoginItemsEventInfo(pms, items, null);
                 case GameEventType.FreeDungeonEnter:
                     var dungeonsStr = pms.Get<string>("dungeons");
                     var dungeons = string.IsNullOrEmpty(dungeonsStr) ? new List<string>() : dungeonsStr.Split(',').ToList();
-                    return new FreeDungeonEnterEventInfo(pms, dungeons);
+                    return new FreeDungeonEnterEventInfo(pms, dungeons, null);
                 case GameEventType.SpecialOffer:
                     var productsStr = pms.Get<string>("products");
                     var products = string.IsNullOrEmpty(productsStr) ? new List<string>() : productsStr.Split(',').ToList();
-                    return new SpecialOfferEventInfo(pms, products);
+                    return new SpecialOfferEventInfo(pms, products, null);
                 case GameEventType.PointsDependedQuestEvent:
                     var pointsDependedQuestId = pms.Get<int>("questId");
-                    return new PointsDependedQuestEventInfo(pms, pointsDependedQuestId);
+                    return new PointsDependedQuestEventInfo(pms, pointsDependedQuestId, null);
                 case GameEventType.PointsRewardedQuestEvent:
                     var pointsRewardedQuestId = pms.Get<int>("questId");
-                    return new PointsRewardedQuestEventInfo(pms, pointsRewardedQuestId);
+                    return new PointsRewardedQuestEventInfo(pms, pointsRewardedQuestId, null);
                 case GameEventType.OpenedDungeon:
                     var dungeonsOpenedStr = pms.Get<string>("dungeons");
                     var dungeonsOpened = string.IsNullOrEmpty(dungeonsOpenedStr) ? new List<string>() : dungeonsOpenedStr.Split(',').ToList();
-                    return new OpenedDungeonEventInfo(pms, dungeonsOpened);
+                    return new OpenedDungeonEventInfo(pms, dungeonsOpened, null);
                 case GameEventType.Multiplier:
                     var rewards = node.Get("childs").Get("resources").Get<JObject>("childs");
                     var multipliedResources = new Dictionary<int, float>(rewards.Count);
@@ -126,7 +126,7 @@ namespace Game.Utils.Json.Converters
                         multipliedResources.Add((int) type2, multiplier);
                     }
 
-                    return new MultiplierEventInfo(pms, multipliedResources);
+                    return new MultiplierEventInfo(pms, multipliedResources, null);
                 default:
                     throw new ArgumentOutOfRangeException();
             }

@@ -1,0 +1,25 @@
+using UnityEngine;
+
+namespace DorsaLor.Utilities
+{
+    public class ScriptableObjectSingleton<T> : ScriptableObject where T : ScriptableObject
+    {
+        private static T m_Instance;
+
+        public static T Instance
+        {
+            get
+            {
+                if (m_Instance == null)
+                {
+                    m_Instance = Resources.Load<T>(typeof(T).Name);
+                    if (m_Instance == null)
+                    {
+                        m_Instance = CreateInstance<T>();
+                    }
+                }
+                return m_Instance;
+            }
+        }
+    }
+}

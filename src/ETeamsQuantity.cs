@@ -1,0 +1,6 @@
+public enum ETeamsQuantity
+{
+    My = 0,
+    Enemy = 1,
+    Max = 2
+}

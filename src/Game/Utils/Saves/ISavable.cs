@@ -1,0 +1,12 @@
+namespace Game.Utils.Saves
+{
+    public interface ISavable
+    {
+    }
+
+    public interface ISaveDate
+    {
+        ISavable GetSaveData();
+        void SetData(ISavable data);
+    }
+}

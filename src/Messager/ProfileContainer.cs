@@ -1,0 +1,11 @@
+namespace Messager
+{
+    public class ProfileContainer
+    {
+        public enum AchievementType
+        {
+            FinishTutorial,
+            CompleteStoryDungeon
+        }
+    }
+}

@@ -1,0 +1,9 @@
+public enum RuneSlot
+{
+    First = 1,
+    Second,
+    Third,
+    Fourth,
+    Fifth,
+    Sixth
+}

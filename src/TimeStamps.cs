@@ -1,0 +1,9 @@
+public class TimeStamps
+{
+    public enum Result
+    {
+        Victory,
+        Defeat,
+        GaveUp
+    }
+}
