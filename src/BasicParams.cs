@@ -1197,7 +1197,7 @@ public class BasicParams
 	{
 		if (m_TutorialData.m_PlayerExperienceForTheFirstLevels.Length >= curLevel)
 		{
-			return m_TutorialData.m_PlayerExperienceForTheFirstLevels[curLevel - 1];
+			return m_TutorialData.m_PlayerExperienceForTheFirstLevels[Mathf.Max(curLevel - 1, 0)];
 		}
 
 		int maxlevel = 40;

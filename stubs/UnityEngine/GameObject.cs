@@ -208,14 +208,15 @@ namespace UnityEngine
 
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
-            if (!includeInactive && !m_ActiveSelf)
-            {
-                return null;
-            }
+            // As Unity does, the object itself is looked at even when inactive; its children only when active.
             Component c = GetComponent(type);
             if (c != null)
             {
                 return c;
+            }
+            if (!includeInactive && !m_ActiveSelf)
+            {
+                return null;
             }
             foreach (Transform child in m_Transform.m_Children.ToArray())
             {

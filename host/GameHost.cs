@@ -1,0 +1,187 @@
+// The host: plays Unity's part for the game in src/. It sets the application paths, builds the objects
+// of the first scene, registers the builder of the "GUI" scene and runs the frame loop.
+using System;
+using System.IO;
+using FENNOVO;
+using UnityEngine;
+
+public static class GameHost
+{
+    public const float FrameTime = 1f / 30f;
+
+    // Builds the first scene (the game starts from GameManager.Awake/Start on the next frames).
+    public static GameManager Boot(string persistentDataPath = null)
+    {
+        Engine.Reset();
+        string dataPath = FindDataPath();
+        Engine.SetPaths(dataPath, persistentDataPath ?? Path.Combine(Path.GetTempPath(), "game-persistent-data"));
+        Engine.RegisterScene("GUI", BuildGuiScene);
+
+        GameObject prefabs = NewObject("PrefabManagerUI");
+        prefabs.AddComponent<PrefabManagerUI>();
+        Activate(prefabs);
+
+        GameObject animations = NewObject("AnimationsManager");
+        animations.AddComponent<AnimationsManager>();
+        Activate(animations);
+
+        GameObject input = NewObject("InputController");
+        input.AddComponent<InputController>();
+        Activate(input);
+
+        GameObject camera = NewObject("CameraTracker");
+        camera.AddComponent<Camera>();
+        camera.AddComponent<Animator>();
+        camera.AddComponent<CameraTracker>();
+        Activate(camera);
+
+        GameObject root = NewObject("GameManager");
+        GameManager manager = root.AddComponent<GameManager>();
+        manager.m_Cameras = new Transform[12];
+        for (int i = 0; i < manager.m_Cameras.Length; i++)
+        {
+            manager.m_Cameras[i] = NewChild(root, "Camera" + i).transform;
+            manager.m_Cameras[i].localPosition = new Vector3(0f, 5f + i, -20f);
+        }
+        manager.m_PlanetLocation = NewChild(root, "PlanetLocation").transform;
+        manager.m_MyTeamRespawns = new[] { NewRespawn(root, "MyTeam", -6f) };
+        manager.m_EnemyTeamRespawns = new[] { NewRespawn(root, "EnemyTeam", 6f) };
+        Activate(root);
+        return manager;
+    }
+
+    // Runs frames until the game quits, the condition holds or the time has passed.
+    public static bool Run(float seconds, Func<bool> until = null)
+    {
+        return Engine.RunUntil(() => Engine.QuitRequested || (until != null && until()), seconds, FrameTime);
+    }
+
+    public static int Main(string[] args)
+    {
+        float seconds = args.Length > 0 ? float.Parse(args[0], System.Globalization.CultureInfo.InvariantCulture) : 60f;
+        Engine.RealTime = Environment.GetEnvironmentVariable("GAME_SERVER_URL") != null;
+        Boot();
+        Run(seconds);
+        return 0;
+    }
+
+    private static void BuildGuiScene()
+    {
+        GameObject root = NewObject("GUI");
+        root.AddComponent<RectTransform>();
+        root.AddComponent<Canvas>();
+        GUIMan gui = root.AddComponent<GUIMan>();
+        CameraTrackerUI cameraUI = root.AddComponent<CameraTrackerUI>();
+        FillAll(root);
+
+        cameraUI.m_PageCameras = new Camera[6];
+        for (int i = 0; i < cameraUI.m_PageCameras.Length; i++)
+        {
+            cameraUI.m_PageCameras[i] = NewChild(root, "PageCamera" + i).AddComponent<Camera>();
+        }
+        cameraUI.m_ActiveMonster.gameObject.AddComponent<Animator>();
+
+        // The few values of the scene that the code depends on.
+        GUIPageMonsters monsters = gui.m_WinMain.m_PageMonsters;
+        monsters.m_ToggleSwitcher.m_Toggles = NewToggles(monsters.m_ToggleSwitcher.gameObject, 3);
+        monsters.m_Scroll.content = NewChild(monsters.m_Scroll.gameObject, "Content").AddComponent<RectTransform>();
+        PagedSwitcher switcher = NewFilled<PagedSwitcher>(gui.m_WinMain.gameObject, "BottomBar");
+        switcher.m_ToggleSwitcher.m_Toggles = NewToggles(switcher.m_ToggleSwitcher.gameObject, 5);
+        gui.m_WinMain.m_VertContainers = new[] { new WinMain.VertContainer { m_Container = NewChild(gui.m_WinMain.gameObject, "Container").AddComponent<RectTransform>(), m_Switcher = switcher } };
+        foreach (EvolutionPage page in root.GetComponentsInChildren<EvolutionPage>(true))
+        {
+            page.gameObject.AddComponent<Canvas>();
+        }
+        foreach (GUIMonsterStats stats in root.GetComponentsInChildren<GUIMonsterStats>(true))
+        {
+            stats.gameObject.AddComponent<Canvas>();
+        }
+        gui.m_StageName.gameObject.AddComponent<Animator>();
+        gui.m_WinRuneUpgrade.m_SuccessAnim.AddComponent<Animator>();
+        gui.m_WinRunes.m_RuneInfo = new[] { NewFilled<GUIRuneInfo>(gui.m_WinRunes.gameObject, "RuneInfo"), null };
+        gui.m_WinSettings.m_SocialBtns = new[] { NewFilled<TextButton>(gui.m_WinSettings.gameObject, "Forum"), NewFilled<TextButton>(gui.m_WinSettings.gameObject, "Privacy"), NewFilled<TextButton>(gui.m_WinSettings.gameObject, "Support") };
+        Activate(root);
+    }
+
+    private static ComplexToggle_New[] NewToggles(GameObject parent, int count)
+    {
+        ComplexToggle_New[] toggles = new ComplexToggle_New[count];
+        for (int i = 0; i < count; i++)
+        {
+            toggles[i] = NewFilled<ComplexToggle_New>(parent, "Toggle" + i);
+            toggles[i].Index = i;
+        }
+        return toggles;
+    }
+
+    private static T NewFilled<T>(GameObject parent, string name) where T : Component
+    {
+        GameObject obj = NewChild(parent, name);
+        obj.AddComponent<RectTransform>();
+        T component = obj.AddComponent<T>();
+        FillAll(obj);
+        return component;
+    }
+
+    // Gives every script in the tree the values Unity would deserialize, until nothing new is made.
+    private static void FillAll(GameObject root)
+    {
+        for (int pass = 0; pass < 8; pass++)
+        {
+            int before = root.GetComponentsInChildren<Component>(true).Length;
+            foreach (MonoBehaviour script in root.GetComponentsInChildren<MonoBehaviour>(true))
+            {
+                SerializedFields.Fill(script);
+            }
+            if (root.GetComponentsInChildren<Component>(true).Length == before)
+            {
+                return;
+            }
+        }
+    }
+
+    private static TeamRespawnLocation NewRespawn(GameObject parent, string name, float z)
+    {
+        GameObject obj = NewChild(parent, name);
+        obj.transform.localPosition = new Vector3(0f, 0f, z);
+        TeamRespawnLocation respawn = obj.AddComponent<TeamRespawnLocation>();
+        respawn.m_MobsRespawn = new Transform[5];
+        for (int i = 0; i < respawn.m_MobsRespawn.Length; i++)
+        {
+            respawn.m_MobsRespawn[i] = NewChild(obj, "Slot" + i).transform;
+            respawn.m_MobsRespawn[i].localPosition = new Vector3((i - 2) * 1.5f, 0f, i < 3 ? 0f : Math.Sign(z) * 1.5f);
+        }
+        respawn.m_HeroesInLine = new[] { 3, 2 };
+        return respawn;
+    }
+
+    private static GameObject NewObject(string name)
+    {
+        GameObject obj = new GameObject(name);
+        obj.SetActive(false);
+        return obj;
+    }
+
+    private static GameObject NewChild(GameObject parent, string name)
+    {
+        GameObject obj = new GameObject(name);
+        obj.transform.SetParent(parent.transform, false);
+        return obj;
+    }
+
+    private static void Activate(GameObject obj)
+    {
+        FillAll(obj);
+        obj.SetActive(true);
+    }
+
+    private static string FindDataPath()
+    {
+        string dir = AppContext.BaseDirectory;
+        while (dir != null && !Directory.Exists(Path.Combine(dir, "src", "Resources")))
+        {
+            dir = Path.GetDirectoryName(dir);
+        }
+        return dir == null ? Application.dataPath : Path.Combine(dir, "src");
+    }
+}
