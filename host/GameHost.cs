@@ -62,6 +62,8 @@ public static class GameHost
         Engine.RealTime = Environment.GetEnvironmentVariable("GAME_SERVER_URL") != null;
         Boot();
         Run(seconds);
+        Engine.Pause(true);
+        Application.Quit();
         return 0;
     }
 

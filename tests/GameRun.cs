@@ -1,0 +1,37 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Starts the game the way the host does, each time with its own data folder.
+public static class GameRun
+{
+    public static string NewDataDir()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        return dir;
+    }
+
+    // Boots the game and runs it until the splash is gone and the player's team stands on the planet.
+    public static GameManager StartToMainScreen(string dataDir = null)
+    {
+        GameManager game = GameHost.Boot(dataDir ?? NewDataDir());
+        bool reached = GameHost.Run(120f, () => OnMainScreen(game));
+        Assert.True(reached, "the game did not reach its main screen: player " + (game.GetPlayerInfo() != null) + " gui " + (game.GetGUIMan() != null) + " splash " + game.m_Splash.gameObject.activeSelf + " team " + (game.GetPlayerInfo() != null && TeamSize(game.GetPlayerInfo()) > 0) + "\n" + string.Join("\n", Engine.Log.GetRange(Math.Max(0, Engine.Log.Count - 30), Math.Min(30, Engine.Log.Count))));
+        return game;
+    }
+
+    public static int TeamSize(PlayerInfo player)
+    {
+        return System.Array.FindAll(player.m_ActivatedMonsters, monster => monster != null).Length;
+    }
+
+    public static bool OnMainScreen(GameManager game)
+    {
+        return game != null && game.GetPlayerInfo() != null && game.GetGUIMan() != null
+            && !game.m_Splash.gameObject.activeSelf && TeamSize(game.GetPlayerInfo()) > 0;
+    }
+}
