@@ -1,9 +1,13 @@
 // The host: plays Unity's part for the game in src/. It sets the application paths, builds the objects
 // of the first scene, registers the builder of the "GUI" scene and runs the frame loop.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Runtime.CompilerServices;
 using FENNOVO;
+using TeldeTor;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class GameHost
 {
@@ -102,7 +106,45 @@ public static class GameHost
         gui.m_WinRuneUpgrade.m_SuccessAnim.AddComponent<Animator>();
         gui.m_WinRunes.m_RuneInfo = new[] { NewFilled<GUIRuneInfo>(gui.m_WinRunes.gameObject, "RuneInfo"), null };
         gui.m_WinSettings.m_SocialBtns = new[] { NewFilled<TextButton>(gui.m_WinSettings.gameObject, "Forum"), NewFilled<TextButton>(gui.m_WinSettings.gameObject, "Privacy"), NewFilled<TextButton>(gui.m_WinSettings.gameObject, "Support") };
+        BuildChatScreens(root);
         Activate(root);
+    }
+
+    // The chat screens (src/TeldeTor) of the GUI scene: TeldeTorMain reads the game's event manager in
+    // Start, so it lives in a scene loaded after the lists. Its window manager holds one window per
+    // WinBase.WinType in that order; the icon buffer holds the profile icons.
+    private static void BuildChatScreens(GameObject parent)
+    {
+        GameObject chat = NewChild(parent, "TeldeTor");
+        chat.AddComponent<RectTransform>();
+        TeldeTorMain main = chat.AddComponent<TeldeTorMain>();
+        main.m_PrefabBuffer = NewChild(chat, "PrefabsBuffer").AddComponent<RectTransform>();
+        PrefabsBuffer buffer = main.m_PrefabBuffer.gameObject.AddComponent<PrefabsBuffer>();
+        buffer.m_Icons = main.m_PrefabBuffer.gameObject.AddComponent<IconsList>();
+        buffer.m_Icons.m_AllIcons = new List<Sprite>();
+        for (int i = 0; i < 4; i++)
+        {
+            buffer.m_Icons.m_AllIcons.Add(new Sprite { name = "Icon" + i });
+        }
+        main.m_WinManager = NewWindow<WindowsManager>(chat, "WindowsManager");
+        GameObject windows = main.m_WinManager.gameObject;
+        MainMenu menu = NewWindow<MainMenu>(windows, "MainMenu");
+        menu.m_Buttons = new[] { NewFilled<ButtonTextIcon>(menu.gameObject, "Profile"), NewFilled<ButtonTextIcon>(menu.gameObject, "Global") };
+        main.m_WinManager.m_AllWindows = new[]
+        {
+            NewWindow<WelcomeWindow>(windows, "Welcome"), NewWindow<MainWindow>(windows, "Main"), NewWindow<WinBase>(windows, "Loader"),
+            NewWindow<ProfileWindow>(windows, "Profile"), menu, NewWindow<WinBase>(windows, "IconSelection")
+        };
+        FillAll(chat);
+    }
+
+    private static T NewWindow<T>(GameObject parent, string name) where T : WinBase
+    {
+        GameObject obj = NewChild(parent, name);
+        obj.AddComponent<RectTransform>();
+        obj.AddComponent<Canvas>();
+        obj.AddComponent<GraphicRaycaster>();
+        return obj.AddComponent<T>();
     }
 
     private static ComplexToggle_New[] NewToggles(GameObject parent, int count)
@@ -177,13 +219,19 @@ public static class GameHost
         obj.SetActive(true);
     }
 
-    private static string FindDataPath()
+    // The checkout's src/ above the program, else above this source file (a build output kept elsewhere).
+    private static string FindDataPath([CallerFilePath] string sourceFile = "")
     {
-        string dir = AppContext.BaseDirectory;
-        while (dir != null && !Directory.Exists(Path.Combine(dir, "src", "Resources")))
+        foreach (string start in new[] { AppContext.BaseDirectory, Path.GetDirectoryName(sourceFile) })
         {
-            dir = Path.GetDirectoryName(dir);
+            for (string dir = start; !string.IsNullOrEmpty(dir); dir = Path.GetDirectoryName(dir))
+            {
+                if (Directory.Exists(Path.Combine(dir, "src", "Resources")))
+                {
+                    return Path.Combine(dir, "src");
+                }
+            }
         }
-        return dir == null ? Application.dataPath : Path.Combine(dir, "src");
+        return Application.dataPath;
     }
 }

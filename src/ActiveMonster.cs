@@ -52,11 +52,12 @@ public class ActiveMonster : ReusableClass
             return;
 
         PrefabManager.PrefabsInBundle.InstantiatedPrefabs prefabs;
-        if (!m_Models.TryGetValue(path, out prefabs))
+        // a prefab kept from an earlier start of the game is gone with that start: load it again
+        if (!m_Models.TryGetValue(path, out prefabs) || (prefabs != null && prefabs.m_Prefab == null))
         {
             Object prefab = Resources.Load<Object>(path);
             prefabs = prefab == null ? null : new PrefabManager.PrefabsInBundle.InstantiatedPrefabs(prefab);
-            m_Models.Add(path, prefabs);
+            m_Models[path] = prefabs;
             if (prefab == null)
                 Debug.LogWarning("No model for the monster " + path);
         }

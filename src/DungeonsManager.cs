@@ -830,7 +830,7 @@ public class DungeonsManager
     {
         List<DungeonLevel> lvls = m_AllDungeons[(int) DungeonType.Evee][0]
             .GetDungeonByDifficulty(Difficulty.Normal).m_Levels;
-        return lvls[Mathf.Min(playerLevel, lvls.Count) - 1];
+        return lvls[Mathf.Clamp(playerLevel, 1, lvls.Count) - 1];
     }
 
     public static List<Dungeon> GetAllDungeonsByType(DungeonType type)
@@ -897,12 +897,12 @@ public class DungeonsManager
         m_PricePerDifficulty[(int) Difficulty.Hell - 1] =
             new BasicParams.Price(PlayerInfo.ResourceType.Energy, 20);
 
-        List<Dungeon> story = m_AllDungeons[(int) DungeonType.Story];
-        for (int i = 0; i < story.Count; i++)
+        for (int k = 0; k < m_AllDungeons.Length; k++)
         {
-            story[i].PrepareDungeon();
+            for (int i = 0; m_AllDungeons[k] != null && i < m_AllDungeons[k].Count; i++)
+            {
+                m_AllDungeons[k][i].PrepareDungeon();
+            }
         }
-
-        m_Tutorial.PrepareDungeon();
     }
 }

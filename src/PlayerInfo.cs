@@ -853,10 +853,6 @@ public class PlayerInfo : ISaveDate
             GetEventManager().MonstersWereRemoved(materialMonsters);
         }
         SortAllMonsters();
-        m_LastTakenInstanceId = 0;
-        for (int t = 0; t < m_SortedListOfMonsters.Count; t++) {
-            m_LastTakenInstanceId = Math.Max(m_LastTakenInstanceId, m_SortedListOfMonsters[t].m_InstanceId);
-        }
     }
     #endregion
     #region RUNES
@@ -897,6 +893,9 @@ public class PlayerInfo : ISaveDate
         if (price == null) {
             return IxvotraErrors.NoTakeOffRunePrice;
         }
+        if (m_Runes.Count >= MAX_RUNES) {
+            return IxvotraErrors.RunesStorageIsFull;
+        }
         IxvotraErrors err = TryToTakeResources(price);
         if (err != IxvotraErrors.NoError) {
             return err;
@@ -919,6 +918,9 @@ public class PlayerInfo : ISaveDate
     }
     public IxvotraErrors UpgradeRune(MyMonster monster, Rune rune) {
         BasicParams.RunesInfo.LevelUpsInfo.LevelUpInfo info = BasicParams.GetRunesInfo().GetLevelUpsInfo().GetLevelUpInfo(rune.Level);
+        if (info == null) {
+            return IxvotraErrors.MaxRuneLevel;
+        }
         BasicParams.Price price = info.GetPrice(rune.Grade);
         float chance = info.Chance;
         IxvotraErrors err = TryToTakeResources(price);

@@ -625,12 +625,12 @@ namespace FENNOVO
         {
             yield return new WaitForSeconds(delay);
             StartTutorialOnMonstersPage(summoned, null, GUIPageMonsters.PageMode.Page_Summon);
-            m_GameManager.GetEventManager().AddNewMonsterWasSummonedListener(TutorialMonsterWasSummoned);
+            m_GameManager.GetEventManager().AddNewScrollMonsterWasSummonedListener(TutorialMonsterWasSummoned);
         }
 
-        private void TutorialMonsterWasSummoned(List<MyMonster> monsters)
+        private void TutorialMonsterWasSummoned(List<MyMonster> monsters, BasicParams.SummonClass.Summon summon)
         {
-            m_GameManager.GetEventManager().RemoveNewMonsterWasSummonedListener(TutorialMonsterWasSummoned);
+            m_GameManager.GetEventManager().RemoveNewScrollMonsterWasSummonedListener(TutorialMonsterWasSummoned);
             TutorialStepIsDone();
         }
 

@@ -26,17 +26,17 @@ namespace FENNOVO
         public void PrepareForSummon()
         {
             m_SummonedMonsters.Clear();
-            GetEventManager().AddNewMonsterWasSummonedListener(MonstersWereSummoned);
+            GetEventManager().AddNewScrollMonsterWasSummonedListener(MonstersWereSummoned);
         }
 
-        private void MonstersWereSummoned(List<MyMonster> monsters)
+        private void MonstersWereSummoned(List<MyMonster> monsters, BasicParams.SummonClass.Summon summon)
         {
             m_SummonedMonsters.AddRange(monsters);
         }
 
         public void SummonWasMade()
         {
-            GetEventManager().RemoveNewMonsterWasSummonedListener(MonstersWereSummoned);
+            GetEventManager().RemoveNewScrollMonsterWasSummonedListener(MonstersWereSummoned);
             if (m_SummonedMonsters.Count == 0)
             {
                 return;

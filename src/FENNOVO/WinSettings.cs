@@ -159,6 +159,7 @@ namespace FENNOVO
 
         void SaveClicked(GUIButtonBase btn)
         {
+            GetGameManager().SaveProgress();
             m_MyManager.ShowLocalizedMessage("save_complete");
         }
 

@@ -167,6 +167,8 @@ namespace TeldeTor
             m_PasswordInput.m_OnDoneClbck += M_PasswordInput_M_OnDoneClbck;
 
             m_PasswordPrevButton.onClick.AddListener(PasswordPrevBtnClicked);
+            m_LoginNextButton.onClick.AddListener(() => M_LoginInput_M_OnDoneClbck(m_LoginInput));
+            m_PasswordNextButton.onClick.AddListener(() => M_PasswordInput_M_OnDoneClbck(m_PasswordInput));
         }
 
         /// <summary>

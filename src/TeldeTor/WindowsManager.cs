@@ -56,6 +56,7 @@ namespace TeldeTor
                 m_AllWindows[i].Init((WinBase.WinType)i);
             }
             TeldeTorExternalEvents.SetSetVisibleListener(this.SetVisible);
+            m_InviteBtn.m_OnBtnClickClbck += M_InviteBtn_M_OnBtnClickClbck;
         }
 
         private void M_InviteBtn_M_OnBtnClickClbck(GUIButtonBase arg0)

@@ -15,7 +15,7 @@ namespace Game.Events
 		{
 		}
 		
-		[JsonProperty("monthDay")]
+		[JsonProperty("monthDay", DefaultValueHandling = DefaultValueHandling.Populate)]
 		[DefaultValue(1)]
 		public int MonthDay { get; private set; }
 

@@ -18,7 +18,10 @@ namespace Game.Events
         public override void SetInfo(GameEventInfo info, PlayerInfo playerInfo)
         {
             base.SetInfo(info, playerInfo);
-            playerInfo.GetEventManager().AddEventDailyPointsChangeListener(OnEventDailyPointsChanged);
+            if (!_subscribed)
+            {
+                playerInfo.GetEventManager().AddEventDailyPointsChangeListener(OnEventDailyPointsChanged);
+            }
             _subscribed = true;
         }
 

@@ -21,7 +21,10 @@ namespace Game.Events
         public override void SetInfo(GameEventInfo info, PlayerInfo playerInfo)
         {
             base.SetInfo(info, playerInfo);
-            playerInfo.GetEventManager().AddQuestCompletedListener(OnQuestCompleted);
+            if (!_subscribed)
+            {
+                playerInfo.GetEventManager().AddQuestCompletedListener(OnQuestCompleted);
+            }
             _subscribed = true;
         }
         

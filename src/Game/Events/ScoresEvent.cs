@@ -147,7 +147,7 @@ namespace Game.Events
                     return;
                 }
 
-                if (TotalPoints < info.MaxPoints)
+                if (!info.HasMaxLimit() || TotalPoints < info.MaxPoints)
                 {
                     Price price = quest.m_Reward;
                     if (price != null && price.m_Resourses.Count > 0)
@@ -159,11 +159,11 @@ namespace Game.Events
                                 int min = price.m_Resourses[i].m_Amount;
                                 int prevDaily = TodayPoints;
                                 
-                                if (TodayPoints < info.DailyPointsMax)
+                                if (!info.HasDailyLimit() || TodayPoints < info.DailyPointsMax)
                                 {
-                                    TodayPoints = UnityEngine.Mathf.Min(TodayPoints + min, info.DailyPointsMax);
+                                    TodayPoints = info.HasDailyLimit() ? UnityEngine.Mathf.Min(TodayPoints + min, info.DailyPointsMax) : TodayPoints + min;
                                 }
-                                TotalPoints = UnityEngine.Mathf.Min(TotalPoints + (TodayPoints - prevDaily), info.MaxPoints);
+                                TotalPoints = info.HasMaxLimit() ? UnityEngine.Mathf.Min(TotalPoints + (TodayPoints - prevDaily), info.MaxPoints) : TotalPoints + (TodayPoints - prevDaily);
                             }
                         }
                     }

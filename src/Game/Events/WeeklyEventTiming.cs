@@ -15,7 +15,7 @@ namespace Game.Events
 		{
 		}
 		
-		[JsonProperty("weekDay")]
+		[JsonProperty("weekDay", DefaultValueHandling = DefaultValueHandling.Populate)]
 		[DefaultValue(1)]
 		public int WeekDay { get; private set; }
 

@@ -627,7 +627,7 @@ namespace Game.Network
                                 SwitchToPreRelease();
                                 SetVersionInfo(version, Versions.VersionState.Compatible);
                                 m_EventManager.OnVersionChecked(Versions.VersionState.Compatible);
-                                yield break;
+                                break;
                             case -1:
                                 var minimal = ver.GetPlatformMinVersion();
 

@@ -278,8 +278,8 @@ namespace Game.Network.Chat
                         }
 
 
-                        var chat = _chats[jid];
-                        if (chat == null)
+                        ChatRoom chat;
+                        if (!_chats.TryGetValue(jid, out chat))
                         {
                             Debug.LogError("OnMessage: no chat " + jid + ", WTF?!");
                             return;

@@ -1,0 +1,434 @@
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using FENNOVO;
+using UnityEngine;
+using Xunit;
+
+// Jobs 11-15: summon, power up, evolve, awaken/team/slots/rename, runes.
+public class MonsterTests
+{
+    // The bottom bar's Monsters toggle, then the page's General/Summon/Evolution toggle.
+    private static GUIPageMonsters OpenMonsters(GameManager game, GUIPageMonsters.PageMode mode)
+    {
+        WinMain main = game.GetGUIMan().m_WinMain;
+        // A screen wide enough for ten cells in a row.
+        main.m_PageMonsters.m_Scroll.m_RectTransform.sizeDelta = new Vector2(1100f, 100f);
+        main.m_VertContainers[0].m_Switcher.m_ToggleSwitcher.m_Toggles[(int)WinMain.PageType.Monsters].isOn = true;
+        main.m_PageMonsters.m_ToggleSwitcher.m_Toggles[(int)mode].isOn = true;
+        GameHost.Run(0.2f);
+        return main.m_PageMonsters;
+    }
+
+    private static void Click(GUIButtonBase button)
+    {
+        button.m_Button.onClick.Invoke();
+        GameHost.Run(0.1f);
+    }
+
+    private static void AnswerYes(GameManager game)
+    {
+        Assert.True(game.GetGUIMan().m_WinQuestion.IsShown());
+        Click(game.GetGUIMan().m_WinQuestion.m_BtnYes);
+    }
+
+    private static string Shown(GameManager game)
+    {
+        WinQuestion question = game.GetGUIMan().m_WinQuestion;
+        return question.IsShown() ? question.m_Text.text : null;
+    }
+
+    private static T Cell<T>(GUIPageMonsters page, Func<T, bool> match) where T : GUIMonsterButton
+    {
+        return page.m_Scroll.content.GetComponentsInChildren<T>(false).First(match);
+    }
+
+    private static GUIScrollInfo Scroll(GUIPageMonsters page, string name)
+    {
+        return Cell<GUIScrollInfo>(page, s => s.m_Summon != null && s.m_Summon.m_Name == name);
+    }
+
+    private static void NoExceptions()
+    {
+        Assert.DoesNotContain(Engine.Log, line => line.StartsWith("[Exception]"));
+    }
+
+    #region Job 11: summon
+
+    [Fact]
+    public void SummonWithCommonScrollOnceThenTenTimes()
+    {
+        GameManager game = GameRun.StartToMainScreen();
+        PlayerInfo player = game.GetPlayerInfo();
+        GUIPageMonsters page = OpenMonsters(game, GUIPageMonsters.PageMode.Page_Summon);
+        EvolutionPage evolution = page.m_EvolutionPage;
+        int before = player.GetAllMonsters().Count;
+
+        Click(Scroll(page, "CommonScroll"));
+        Click(evolution.m_BtnSummon);
+
+        Assert.Equal(before + 1, player.GetAllMonsters().Count);
+        Assert.Equal(2, player.GetResources(PlayerInfo.ResourceType.CommonScroll));
+        Assert.True(game.GetGUIMan().m_WinSummon.IsShown());
+        Click(game.GetGUIMan().m_WinSummon.m_BtnOk);
+
+        // Ten more scrolls as a reward gives them, and five more slots for 50 gems.
+        player.GiveResources(new BasicParams.Price(PlayerInfo.ResourceType.CommonScroll, 8));
+        game.GetGUIMan().OfferHeroSlotsPurchase();
+        AnswerYes(game);
+        Assert.Equal(15, player.m_AvailableSlots);
+        Assert.True(evolution.m_BtnSummon10x.gameObject.activeSelf);
+        Click(evolution.m_BtnSummon10x);
+
+        Assert.Equal(before + 11, player.GetAllMonsters().Count);
+        Assert.Equal(0, player.GetResources(PlayerInfo.ResourceType.CommonScroll));
+        Assert.Equal(before + 11, player.GetAllMonsters().Keys.Distinct().Count());
+        Assert.Null(Shown(game));
+        NoExceptions();
+    }
+
+    [Fact]
+    public void SummonTenTimesIsRefusedWithoutScrollsOrSlotsAndTakesNothing()
+    {
+        GameManager game = GameRun.StartToMainScreen();
+        PlayerInfo player = game.GetPlayerInfo();
+        GUIPageMonsters page = OpenMonsters(game, GUIPageMonsters.PageMode.Page_Summon);
+        int before = player.GetAllMonsters().Count;
+
+        Click(Scroll(page, "CommonScroll"));
+        Click(page.m_EvolutionPage.m_BtnSummon10x);
+        Assert.Equal(LocalizeHelper.LocalizeError(IxvotraErrors.NotEnoughScrolls), Shown(game));
+        Click(game.GetGUIMan().m_WinQuestion.m_BtnYes);
+
+        player.GiveResources(new BasicParams.Price(PlayerInfo.ResourceType.CommonScroll, 7));
+        Click(page.m_EvolutionPage.m_BtnSummon10x);
+        Assert.Equal(LocalizeHelper.LocalizeError(IxvotraErrors.NotEnoughSlotsForHeroes), Shown(game));
+        Assert.Equal(10, player.GetResources(PlayerInfo.ResourceType.CommonScroll));
+        Assert.Equal(before, player.GetAllMonsters().Count);
+        Assert.False(game.GetGUIMan().m_WinSummon.IsShown());
+        NoExceptions();
+    }
+
+    #endregion
+
+    #region Job 12: power up
+
+    private static GUIMonsterButton MonsterCell(GUIPageMonsters page, MyMonster monster)
+    {
+        return Cell<GUIMonsterButton>(page, b => !(b is GUIScrollInfo) && b.m_MyMonster == monster);
+    }
+
+    private static MyMonster SummonOne(GameManager game)
+    {
+        GUIPageMonsters page = OpenMonsters(game, GUIPageMonsters.PageMode.Page_Summon);
+        int[] before = game.GetPlayerInfo().GetAllMonsters().Keys.ToArray();
+        Click(Scroll(page, "CommonScroll"));
+        Click(page.m_EvolutionPage.m_BtnSummon);
+        Click(game.GetGUIMan().m_WinSummon.m_BtnOk);
+        return game.GetPlayerInfo().GetAllMonsters().Values.Single(m => !before.Contains(m.m_InstanceId));
+    }
+
+    [Fact]
+    public void PowerUpATeamMonsterWithASummonedOne()
+    {
+        GameManager game = GameRun.StartToMainScreen();
+        PlayerInfo player = game.GetPlayerInfo();
+        MyMonster material = SummonOne(game);
+        MyMonster target = player.m_ActivatedMonsters.First(m => m != null);
+        int exp = MonstersManager.GetExpForMonsterAsMaterial(material);
+        int price = MonstersManager.GetPowerUpPrice(target.m_Grade, material.m_Grade).m_Resourses[0].m_Amount;
+        int magic = player.GetResources(PlayerInfo.ResourceType.Magic);
+        int materialId = material.m_InstanceId;
+        game.GetDeltaSaver().GetDelta();
+
+        GUIPageMonsters page = OpenMonsters(game, GUIPageMonsters.PageMode.Page_Evolution);
+        Click(MonsterCell(page, target));
+        Click(MonsterCell(page, material));
+        Assert.True(page.m_EvolutionPage.m_BtnPower.gameObject.activeSelf);
+        Click(page.m_EvolutionPage.m_BtnPower);
+        AnswerYes(game);
+
+        Assert.False(player.GetAllMonsters().ContainsKey(materialId));
+        Assert.True(target.m_Level > 1 || target.GetExperience() == exp);
+        Assert.Equal(magic - price, player.GetResources(PlayerInfo.ResourceType.Magic));
+        Assert.Null(Shown(game));
+
+        // The sync deletes the material's id, and the next monster gets an id of its own.
+        Assert.Contains(materialId, game.GetDeltaSaver().GetDelta()["data"]["monsters"]["data"]["delete"].Values<int>());
+        MyMonster next = SummonOne(game);
+        Assert.NotEqual(materialId, next.m_InstanceId);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void PowerUpRefusesATeamMonsterAsMaterialAndTakesNothing()
+    {
+        GameManager game = GameRun.StartToMainScreen();
+        PlayerInfo player = game.GetPlayerInfo();
+        MyMonster[] team = player.m_ActivatedMonsters.Where(m => m != null).ToArray();
+        int magic = player.GetResources(PlayerInfo.ResourceType.Magic);
+        int count = player.GetAllMonsters().Count;
+
+        GUIPageMonsters page = OpenMonsters(game, GUIPageMonsters.PageMode.Page_Evolution);
+        Click(MonsterCell(page, team[0]));
+        Click(MonsterCell(page, team[1]));
+        Click(page.m_EvolutionPage.m_BtnPower);
+        AnswerYes(game);
+
+        Assert.Equal(LocalizeHelper.LocalizeError(IxvotraErrors.CantUseActviveMonster), Shown(game));
+        Assert.Equal(count, player.GetAllMonsters().Count);
+        Assert.Equal(magic, player.GetResources(PlayerInfo.ResourceType.Magic));
+        Assert.Equal(1, team[0].m_Level);
+        NoExceptions();
+    }
+
+    #endregion
+
+    #region Job 13: evolve
+
+    [Fact]
+    public void EvolveAMaxLevelMonsterWithOneOfItsGrade()
+    {
+        GameManager game = GameRun.StartToMainScreen();
+        PlayerInfo player = game.GetPlayerInfo();
+        // A reward monster at its grade's top level, and one more of grade 1 (as rewards give them).
+        MyMonster target;
+        MyMonster material;
+        player.SummonHero("Goblin_Fire", 1, MonstersManager.GetMaxLevelForGrade(1), GeneralQuality.Common, out target);
+        player.SummonHero("Slime_Fire", 1, 1, GeneralQuality.Common, out material);
+        int magic = player.GetResources(PlayerInfo.ResourceType.Magic);
+        int price = MonstersManager.GetEvolvePrice(1).m_Resourses[0].m_Amount;
+
+        GUIPageMonsters page = OpenMonsters(game, GUIPageMonsters.PageMode.Page_Evolution);
+        Click(MonsterCell(page, target));
+        Assert.True(page.m_EvolutionPage.m_BtnEvolve.gameObject.activeSelf);
+        Click(MonsterCell(page, material));
+        Click(page.m_EvolutionPage.m_BtnEvolve);
+        AnswerYes(game);
+
+        Assert.Null(Shown(game));
+        Assert.Equal(2, target.m_Grade);
+        Assert.Equal(1, target.m_Level);
+        Assert.False(player.GetAllMonsters().ContainsValue(material));
+        Assert.Equal(magic - price, player.GetResources(PlayerInfo.ResourceType.Magic));
+        NoExceptions();
+    }
+
+    [Fact]
+    public void EvolveRefusesAMaterialOfAnotherGrade()
+    {
+        GameManager game = GameRun.StartToMainScreen();
+        PlayerInfo player = game.GetPlayerInfo();
+        MyMonster target;
+        MyMonster material;
+        player.SummonHero("Goblin_Fire", 1, MonstersManager.GetMaxLevelForGrade(1), GeneralQuality.Common, out target);
+        player.SummonHero("Golem_Fire", 2, 1, GeneralQuality.Common, out material);
+        int magic = player.GetResources(PlayerInfo.ResourceType.Magic);
+
+        GUIPageMonsters page = OpenMonsters(game, GUIPageMonsters.PageMode.Page_Evolution);
+        Click(MonsterCell(page, target));
+        Click(MonsterCell(page, material));
+        Click(page.m_EvolutionPage.m_BtnEvolve);
+        AnswerYes(game);
+
+        Assert.Equal(string.Format(LocalizeHelper.LocalizeString("WrongGrade"), 1), Shown(game));
+        Assert.Equal(1, target.m_Grade);
+        Assert.True(player.GetAllMonsters().ContainsValue(material));
+        Assert.Equal(magic, player.GetResources(PlayerInfo.ResourceType.Magic));
+        NoExceptions();
+    }
+
+    #endregion
+
+    #region Job 14: awaken, team, slots, rename
+
+    [Fact]
+    public void TeamSlotsFromTheHeroBarThenAwakenAndRename()
+    {
+        GameManager game = GameRun.StartToMainScreen();
+        PlayerInfo player = game.GetPlayerInfo();
+        MyMonster monster = SummonOne(game);
+        int team = GameRun.TeamSize(player);
+
+        GUIPageMonsters page = OpenMonsters(game, GUIPageMonsters.PageMode.Page_General);
+        Click(MonsterCell(page, monster));
+        Assert.Equal(monster, page.m_HeroBar.GetMyMonsterSelected());
+        Click(page.m_HeroBar.m_BtnActivate);
+        Assert.True(player.IsMonsterActive(monster));
+        Assert.Equal(team + 1, GameRun.TeamSize(player));
+        Click(page.m_HeroBar.m_BtnActivate);
+        Assert.False(player.IsMonsterActive(monster));
+        Assert.Equal(team, GameRun.TeamSize(player));
+
+        // Awakening with the elements a reward gives.
+        BasicParams.Price awake = MonstersManager.GetAwakePrice(monster.m_Monster);
+        int[] resources = player.GetRealResources();
+        player.GiveResources(awake);
+        Assert.Equal(IxvotraErrors.NoError, player.AwakeHero(monster));
+        Assert.True(monster.IsAwakened());
+        Assert.Equal(resources, player.GetRealResources());
+
+        int gems = player.GetResources(PlayerInfo.ResourceType.Gems);
+        // The first new name is free, the next costs gems.
+        Assert.Equal(IxvotraErrors.NoError, player.ChangeName("First"));
+        Assert.Equal(gems, player.GetResources(PlayerInfo.ResourceType.Gems));
+        Assert.Equal(IxvotraErrors.NoError, player.ChangeName("Second"));
+        Assert.Equal("Second", player.PlayerName);
+        Assert.Equal(gems - BasicParams.m_GameConstants.m_ChangeNamePrice, player.GetResources(PlayerInfo.ResourceType.Gems));
+        NoExceptions();
+    }
+
+    [Fact]
+    public void AwakenSlotsAndRenameRefusedWithoutResourcesTakeNothing()
+    {
+        GameManager game = GameRun.StartToMainScreen();
+        PlayerInfo player = game.GetPlayerInfo();
+        MyMonster monster = player.m_ActivatedMonsters.First(m => m != null);
+        int gems = player.GetResources(PlayerInfo.ResourceType.Gems);
+
+        Assert.NotEqual(IxvotraErrors.NoError, player.AwakeHero(monster));
+        Assert.False(monster.IsAwakened());
+        Assert.Equal(IxvotraErrors.NameLength, player.ChangeName("Al"));
+        Assert.Equal(IxvotraErrors.NoError, player.ChangeName("First"));
+        Assert.Equal(IxvotraErrors.TheSameName, player.ChangeName("First"));
+
+        player.TakeResources(PlayerInfo.ResourceType.Gems, gems - 10);
+        Assert.Equal(IxvotraErrors.NotEnoughGems, player.ChangeName("Second"));
+        Assert.Equal(IxvotraErrors.NotEnoughGems, player.PurchaseSlotExpansion(BasicParams.GetPriceForExtention(0).m_OriginalPrice));
+        Assert.Equal(10, player.GetResources(PlayerInfo.ResourceType.Gems));
+        Assert.Equal("First", player.PlayerName);
+        Assert.Equal(10, player.m_AvailableSlots);
+        NoExceptions();
+    }
+
+    #endregion
+
+    #region Job 15: runes
+
+    // A rune as a won level drops it, shown in the drop window.
+    private static Game.Main.Rune DropRune(GameManager game)
+    {
+        DungeonsManager.DungeonLevel.LevelDrop drop = DungeonsManager.DungeonLevel.m_LevelDrop;
+        drop.ClearDrop();
+        drop.m_Rune = Game.Main.Rune.GenerateRune(GeneralQuality.Magic, 1, 1, RuneType.Endurance);
+        game.GetPlayerInfo().AddDropFromLevel(drop);
+        Assert.False(drop.m_CancelledDrop);
+        return drop.m_Rune;
+    }
+
+    private static MyMonster SelectTeamMonster(GameManager game)
+    {
+        GUIPageMonsters page = OpenMonsters(game, GUIPageMonsters.PageMode.Page_General);
+        MyMonster monster = game.GetPlayerInfo().m_ActivatedMonsters.First(m => m != null);
+        Click(MonsterCell(page, monster));
+        return monster;
+    }
+
+    private static int Magic(PlayerInfo player)
+    {
+        return player.GetResources(PlayerInfo.ResourceType.Magic);
+    }
+
+    [Fact]
+    public void RuneDropEngraveUpgradeTakeOffAndSell()
+    {
+        GameManager game = GameRun.StartToMainScreen();
+        PlayerInfo player = game.GetPlayerInfo();
+        FENNOVO.GUIMan gui = game.GetGUIMan();
+        WinRunes runes = gui.m_WinRunes;
+        Game.Main.Rune rune = DropRune(game);
+        Assert.Contains(rune, player.GetRunesByType(RuneType.Endurance));
+
+        bool closed = false;
+        gui.ShowRuneDrop(rune, () => closed = true, true);
+        Assert.True(runes.m_RuneInfo[0].m_Drop.activeSelf);
+        Click(runes.m_RuneInfo[0].m_BtnDropTake);
+        Assert.True(closed);
+
+        // Engrave it on the monster the hero bar shows.
+        MyMonster monster = SelectTeamMonster(game);
+        runes.ShowRuneInfo(rune, null);
+        Click(runes.m_RuneInfo[0].m_BtnEngrave);
+        AnswerYes(game);
+        Assert.Equal(rune, monster.GetRune(rune.Slot));
+        Assert.DoesNotContain(rune, player.GetRunesByType(RuneType.Endurance));
+
+        // Upgrade once, then x10 (tries until one succeeds).
+        runes.ShowEngravedRuneInfo(rune, null);
+        Click(runes.m_RuneInfo[1].m_BtnPowerUp);
+        WinRuneUpgrade upgrade = gui.m_WinRuneUpgrade;
+        Assert.True(upgrade.IsShown());
+        int magic = Magic(player);
+        Click(upgrade.m_PowerUpBtn);
+        GameHost.Run(3f);
+        Assert.Equal(1, rune.Level);
+        Assert.Equal(magic - 100, Magic(player));
+        Click(upgrade.m_PowerUpBtn10x);
+        Assert.True(GameHost.Run(25f, () => rune.Level == 2));
+        GameHost.Run(3f);
+        Assert.Equal(0, (magic - 100 - Magic(player)) % 200);
+        upgrade.CloseWindow();
+
+        // Take it off for its price, then sell it from the storage.
+        magic = Magic(player);
+        Click(runes.m_RuneInfo[1].m_TakeOff);
+        AnswerYes(game);
+        Assert.Null(monster.GetRune(rune.Slot));
+        Assert.Contains(rune, player.GetRunesByType(RuneType.Endurance));
+        Assert.Equal(magic - BasicParams.GetRunesInfo().GetTakeOffPrice(1).m_Resourses[0].m_Amount, Magic(player));
+
+        magic = Magic(player);
+        runes.ShowRuneInfo(rune, null);
+        Click(runes.m_RuneInfo[0].m_BtnSell);
+        AnswerYes(game);
+        Assert.DoesNotContain(rune, player.GetRunesByType(RuneType.Endurance));
+        Assert.Equal(magic + rune.GetSellingPrice(), Magic(player));
+        Assert.Null(Shown(game));
+        NoExceptions();
+    }
+
+    [Fact]
+    public void RuneUpgradeAtMaxLevelAndTakeOffIntoAFullStorageOrWithoutMagicAreRefused()
+    {
+        GameManager game = GameRun.StartToMainScreen();
+        PlayerInfo player = game.GetPlayerInfo();
+        FENNOVO.GUIMan gui = game.GetGUIMan();
+        Game.Main.Rune rune = DropRune(game);
+        MyMonster monster = SelectTeamMonster(game);
+        Assert.Equal(IxvotraErrors.NoError, player.PutOnRune(rune, monster));
+        while (rune.Level < BasicParams.GetRunesInfo().GetLevelUpsInfo().GetMaxLevel())
+        {
+            rune.LevelUpRuneConfirmed();
+        }
+
+        int magic = Magic(player);
+        gui.m_WinRunes.ShowEngravedRuneInfo(rune, null);
+        Click(gui.m_WinRunes.m_RuneInfo[1].m_BtnPowerUp);
+        Click(gui.m_WinRuneUpgrade.m_PowerUpBtn);
+        Assert.Equal(LocalizeHelper.LocalizeError(IxvotraErrors.MaxRuneLevel), Shown(game));
+        Assert.Equal(magic, Magic(player));
+        Click(gui.m_WinQuestion.m_BtnYes);
+        gui.m_WinRuneUpgrade.CloseWindow();
+
+        // A full storage refuses the rune before its price is taken.
+        while (player.HasSpaceInRuneStorage())
+        {
+            player.AddRuneFromOutside(Game.Main.Rune.GenerateRune(GeneralQuality.Common, 1, 2, RuneType.Power));
+        }
+        Click(gui.m_WinRunes.m_RuneInfo[1].m_TakeOff);
+        AnswerYes(game);
+        Assert.Equal(LocalizeHelper.LocalizeError(IxvotraErrors.RunesStorageIsFull), Shown(game));
+        Assert.Equal(magic, Magic(player));
+        Click(gui.m_WinQuestion.m_BtnYes);
+        player.SellRune(player.GetRunesByType(RuneType.Power)[0]);
+
+        player.TakeResources(PlayerInfo.ResourceType.Magic, Magic(player));
+        Click(gui.m_WinRunes.m_RuneInfo[1].m_TakeOff);
+        AnswerYes(game);
+        Assert.Equal(LocalizeHelper.LocalizeError(IxvotraErrors.NotEnoughMagic), Shown(game));
+        Assert.Equal(rune, monster.GetRune(rune.Slot));
+        NoExceptions();
+    }
+
+    #endregion
+}

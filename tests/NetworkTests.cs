@@ -1,0 +1,252 @@
+using System;
+using System.IO;
+using System.Linq;
+using Game.Network;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+// The jobs that talk to the game's servers (lists, account, shop, e-mail account, links), each
+// against the stand-in server started in-process.
+public class NetworkTests : IDisposable
+{
+    private StandInServer m_Server;
+
+    // Starts the stand-in server on a copy of the shipped lists and points the game at it.
+    private StandInServer StartServer(Action<string> editLists = null)
+    {
+        string lists = Path.Combine(GameRun.NewDataDir(), "Lists");
+        Directory.CreateDirectory(lists);
+        foreach (string file in Directory.GetFiles(Path.Combine(FindResources(), "Lists")))
+        {
+            File.Copy(file, Path.Combine(lists, Path.GetFileName(file)));
+        }
+        editLists?.Invoke(lists);
+        ForgetEarlierGames();
+        m_Server = new StandInServer(lists, 0);
+        m_Server.Start();
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", m_Server.Url);
+        Engine.RealTime = true;
+        return m_Server;
+    }
+
+    // The localisation and the shop keep the event manager and store of the first game started in
+    // this process (one game a process on a device); the games of other tests are forgotten.
+    private static void ForgetEarlierGames()
+    {
+        System.Reflection.BindingFlags statics = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
+        typeof(LocalizeHelper).GetField("m_EventManager", statics).SetValue(null, null);
+        typeof(ShopParameters).GetField("m_Store", statics).SetValue(null, null);
+        typeof(Game.Network.HeroMasters.InApp.StoreBase).GetField("m_Instance", statics).SetValue(null, null);
+    }
+
+    public void Dispose()
+    {
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+        Engine.RealTime = false;
+        m_Server?.Stop();
+    }
+
+    private static string FindResources([System.Runtime.CompilerServices.CallerFilePath] string self = "")
+    {
+        return Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(self)), "src", "Resources");
+    }
+
+    private static void Edit(string folder, string file, string from, string to)
+    {
+        string path = Path.Combine(folder, file);
+        string text = File.ReadAllText(path);
+        Assert.Contains(from, text);
+        File.WriteAllText(path, text.Replace(from, to));
+    }
+
+    #region job 2: game data lists
+
+    [Fact]
+    public void ListsAreCheckedOnLine()
+    {
+        StartServer();
+        GameManager game = GameRun.StartToMainScreen();
+        Assert.True(GameHost.Run(5f, () => ServicesManager.IsOnLine()));
+        Assert.Equal(Loader.Versions.VersionState.Actual, Loader.State);
+    }
+
+    // A newer English localisation on the server, its "Language" text changed.
+    private static void NewerEnglish(string lists)
+    {
+        Edit(lists, "VersionsList.txt", "\"EN\": 1", "\"EN\": 2");
+        Edit(lists, "Localization_EN.txt", "\"Language\": \"Language\"", "\"Language\": \"New Language\"");
+    }
+
+    [Fact]
+    public void NewerListsAreDownloadedCachedAndUsed()
+    {
+        StartServer(NewerEnglish);
+        string dir = GameRun.NewDataDir();
+        GameRun.StartToMainScreen(dir);
+        Assert.True(GameHost.Run(5f, () => LocalizeHelper.LocalizeString("Language") == "New Language"), "the newer list was not used");
+        Assert.Contains("New Language", File.ReadAllText(Path.Combine(dir, "Localization_EN")));
+    }
+
+    [Fact]
+    public void NewerListsAreDownloadedWhenTheServerNamesAnOlderApp()
+    {
+        StartServer(lists =>
+        {
+            NewerEnglish(lists);
+            Edit(lists, "VersionsList.txt", "\"Android\": \"1.1.0\"", "\"Android\": \"1.0.0\"");
+        });
+        GameRun.StartToMainScreen();
+        Assert.True(GameHost.Run(5f, () => LocalizeHelper.LocalizeString("Language") == "New Language"), "the newer list was not used");
+        Assert.True(ServicesManager.IsOnLine());
+    }
+
+    [Fact]
+    public void LanguageChangeReloadsTheLocalisation()
+    {
+        StartServer(lists =>
+        {
+            Edit(lists, "VersionsList.txt", "\"EN\": 1", "\"EN\": 1, \"RU\": 1");
+            File.WriteAllText(Path.Combine(lists, "Localization_RU.txt"), File.ReadAllText(Path.Combine(lists, "Localization_EN.txt")).Replace("\"Language\": \"Language\"", "\"Language\": \"Язык\""));
+        });
+        GameManager game = StartOnLine();
+        game.GetEventManager().OnLanguageChanged(game, SystemLanguage.Russian);
+        Assert.True(GameHost.Run(5f, () => LocalizeHelper.LocalizeString("Language") == "Язык"), "the localisation was not reloaded");
+    }
+
+    #endregion
+
+    #region job 4: account on the game server
+
+    // Boots on-line and waits for the version check that puts the services on-line.
+    private static GameManager StartOnLine(string dir = null)
+    {
+        GameManager game = GameRun.StartToMainScreen(dir);
+        Assert.True(GameHost.Run(5f, () => ServicesManager.IsOnLine()), "services stayed off-line");
+        return game;
+    }
+
+    // Ends the tutorial and waits until the account is registered and its profile kept on the server.
+    private AccountService.Account Register(GameManager game)
+    {
+        game.GetPlayerInfo().CompleteTutorial();
+        AccountService.Account account = null;
+        Assert.True(GameHost.Run(5f, () => (account = m_Server.Accounts.Find(Game.Utils.PlayerPrefsHelper.GetLogin())) != null && account.Profile != null), "no account synced");
+        return account;
+    }
+
+    [Fact]
+    public void AccountIsRegisteredSyncedAndRedeemsACode()
+    {
+        StartServer();
+        GameManager game = StartOnLine();
+        AccountService.Account account = Register(game);
+        Assert.Equal(account.Id, game.GetPlayerInfo().GetLogin());
+
+        m_Server.Accounts.AddCode("GIFT", new System.Text.Json.Nodes.JsonArray(new System.Text.Json.Nodes.JsonObject { ["resourceType"] = "Gems", ["resourceAmount"] = 50 }));
+        PlayerInfo player = game.GetPlayerInfo();
+        int gems = player.GetResources(PlayerInfo.ResourceType.Gems);
+        game.GetServicesManager().GetHM().RedeemCode("GIFT");
+        Assert.True(GameHost.Run(5f, () => player.GetResources(PlayerInfo.ResourceType.Gems) == gems + 50), "code gave nothing");
+
+        game.GetServicesManager().GetHM().SyncAccDelta(player.GetLogin(), game.GetDeltaSaver().GetDelta(), false);
+        Assert.True(GameHost.Run(5f, () => (int)account.Profile["playerInfoData"]["general"]["resourcesCount"][(int)PlayerInfo.ResourceType.Gems] == gems + 50), "delta not applied");
+    }
+
+    [Fact]
+    public void OffLineAccountCallsAnswerConnectionError()
+    {
+        GameManager game = GameRun.StartToMainScreen();
+        game.GetPlayerInfo().CompleteTutorial();
+        Game.Network.ServiceResponse answer = null;
+        game.GetServicesManager().GetHM().RedeemCode("GIFT", response => answer = response);
+        GameHost.Run(2f, () => answer != null);
+        Assert.Equal(IxvotraErrors.ConnectionError, answer.Error);
+        Assert.False(Game.Utils.PlayerPrefsHelper.HasLogin());
+    }
+
+    #endregion
+
+    #region job 18: shop
+
+    private static ShopParameters.Bundle Bundle(string id)
+    {
+        return ShopParameters.m_Purchases.SelectMany(list => list).First(bundle => bundle.m_ProductBundleId == id);
+    }
+
+    [Fact]
+    public void ShopSellsBundlesAndValidatesPaidInApps()
+    {
+        StartServer();
+        GameManager game = StartOnLine();
+        PlayerInfo player = game.GetPlayerInfo();
+        int gems = player.GetResources(PlayerInfo.ResourceType.Gems);
+        int magic = player.GetResources(PlayerInfo.ResourceType.Magic);
+        Assert.Equal(IxvotraErrors.NoError, Bundle("magic_pack").TryToBuy(player));
+        Assert.Equal(gems - 10, player.GetResources(PlayerInfo.ResourceType.Gems));
+        Assert.Equal(magic + 1000, player.GetResources(PlayerInfo.ResourceType.Magic));
+        Assert.Equal("$0.01", Bundle("gems_small").GetPriceString());
+
+        gems = player.GetResources(PlayerInfo.ResourceType.Gems);
+        Bundle("gems_small").TryToBuy(player);
+        GameHost.Run(1f);
+        Assert.Equal(gems, player.GetResources(PlayerInfo.ResourceType.Gems));
+
+        UnityEngine.Purchasing.FakeStore.PaidForTests = true;
+        try
+        {
+            Bundle("gems_small").TryToBuy(player);
+            Assert.True(GameHost.Run(5f, () => m_Server.Validation.Validated.Count == 1 && PlayerPrefs.GetInt("all_inapps", 0) == 0), "the purchase was not validated");
+            Assert.Equal(gems + 100, player.GetResources(PlayerInfo.ResourceType.Gems));
+        }
+        finally
+        {
+            UnityEngine.Purchasing.FakeStore.PaidForTests = false;
+        }
+    }
+
+    #endregion
+
+    #region job 19: e-mail account
+
+    [Fact]
+    public void EmailAccountRegistersLogsInAndGetsTheChatPassword()
+    {
+        StartServer();
+        GameManager game = StartOnLine();
+        AccountService.Account account = Register(game);
+        game.GetPlayerInfo().ConnectEmail("Player@Mail.example");
+        Assert.True(GameHost.Run(5f, () => account.Networks.ContainsKey("email")), "the e-mail account was not bound");
+        TeldetorService.EmailAccount email = m_Server.Teldetor.Find("player@mail.example");
+        Assert.Equal(email.Id, Game.Utils.PlayerPrefsHelper.GetTeldetorLogin());
+        Assert.Equal(email.ChatPassword, Game.Utils.PlayerPrefsHelper.GetChatPassword());
+
+        Game.Utils.PlayerPrefsHelper.SetChatPassword("");
+        game.GetServicesManager().GetTeldetor().Auth("player@mail.example", email.Password);
+        Assert.True(GameHost.Run(5f, () => Game.Utils.PlayerPrefsHelper.GetChatPassword() == email.ChatPassword), "log-in gave no chat password");
+
+        Game.Utils.PlayerPrefsHelper.SetChatPassword("");
+        game.GetServicesManager().GetTeldetor().GetChatPassword(email.Id, email.Token);
+        Assert.True(GameHost.Run(5f, () => Game.Utils.PlayerPrefsHelper.GetChatPassword() == email.ChatPassword), "no chat password");
+    }
+
+    #endregion
+
+    #region job 27: invitation and referral links
+
+    [Fact]
+    public void InvitationLinkMakesTheInviterOfTheNewAccount()
+    {
+        StartServer();
+        string inviter = (string)m_Server.Accounts.Handle(new CommandRequest("{\"command\":\"registration\",\"data\":{}}", null)).Value["id"];
+        GameManager game = StartOnLine();
+        game.GetEventManager().OnDynamicLinkReceived("https://invite.example/test?dlinktype=invitation&sender=" + inviter);
+        AccountService.Account account = Register(game);
+        Assert.Equal(inviter, account.Inviter);
+
+        game.GetSocialManager().ShareReferralLink();
+        Assert.True(GameHost.Run(2f, () => Engine.Log.Any(line => line.Contains("ShareReferralLink: http"))), "no referral link");
+    }
+
+    #endregion
+}

@@ -1,0 +1,207 @@
+using System;
+using System.Linq;
+using FENNOVO;
+using UnityEngine;
+using Xunit;
+
+public class WorldTests
+{
+    private static HexGridEditable Planet(GameManager game)
+    {
+        return game.m_PlanetLocation.GetComponentInChildren<HexGridEditable>();
+    }
+
+    // The key of the planet's cell under a world position.
+    private static int CellUnder(HexGridEditable planet, Vector3 position)
+    {
+        Vector3 local = planet.transform.InverseTransformPoint(position).normalized;
+        return planet.GetSortedKeys().OrderBy(key => (planet.GetHexForKey(key).m_CenterPoint.normalized - local).sqrMagnitude).First();
+    }
+
+    // The test battle scene: the host's first scene with GameManagerForTests in place of GameManager.
+    private static GameManager BootTestScene()
+    {
+        Engine.Reset();
+        string dataPath = Application.dataPath;
+        Engine.SetPaths(dataPath, GameRun.NewDataDir());
+        foreach (Type type in new[] { typeof(PrefabManagerUI), typeof(AnimationsManager), typeof(InputController) })
+        {
+            Activate(new GameObject(type.Name), type);
+        }
+        GameObject camera = new GameObject("CameraTracker");
+        camera.SetActive(false);
+        camera.AddComponent<Camera>();
+        camera.AddComponent<Animator>();
+        Activate(camera, typeof(CameraTracker));
+        GameObject root = new GameObject("GameManagerForTests");
+        root.SetActive(false);
+        GameManagerForTests manager = root.AddComponent<GameManagerForTests>();
+        manager.m_Cameras = Enumerable.Range(0, 12).Select(i => Child(root, "Camera" + i).transform).ToArray();
+        manager.m_PlanetLocation = new GameObject("PlanetLocation").transform;
+        manager.m_MyTeamRespawns = new[] { Respawn(root, -6f) };
+        manager.m_EnemyTeamRespawns = new[] { Respawn(root, 6f) };
+        Activate(root, null);
+        return manager;
+    }
+
+    private static void Activate(GameObject obj, Type script)
+    {
+        obj.SetActive(false);
+        if (script != null) obj.AddComponent(script);
+        foreach (MonoBehaviour behaviour in obj.GetComponentsInChildren<MonoBehaviour>(true)) SerializedFields.Fill(behaviour);
+        obj.SetActive(true);
+    }
+
+    private static GameObject Child(GameObject parent, string name)
+    {
+        GameObject obj = new GameObject(name);
+        obj.transform.SetParent(parent.transform, false);
+        return obj;
+    }
+
+    private static TeamRespawnLocation Respawn(GameObject root, float z)
+    {
+        GameObject obj = Child(root, "Team" + z);
+        obj.transform.localPosition = new Vector3(0f, 0f, z);
+        TeamRespawnLocation respawn = obj.AddComponent<TeamRespawnLocation>();
+        respawn.m_MobsRespawn = Enumerable.Range(0, 5).Select(i => Child(obj, "Slot" + i).transform).ToArray();
+        respawn.m_HeroesInLine = new[] { 3, 2 };
+        return respawn;
+    }
+
+    // Job 28: the team walks the planet's roads to the story battle, then travels to the next planet.
+    [Fact]
+    public void TeamWalksTheRoadsToTheBattleAndTravelsToTheNextPlanet()
+    {
+        GameManager game = GameRun.StartToMainScreen();
+        HexGridEditable planet = Planet(game);
+        int start = CellUnder(planet, game.m_Transform.position);
+        Assert.True(planet.IsRoad(start));
+
+        Assert.Equal(IxvotraErrors.NoError, game.TryToLaunchStoryBattle());
+        int log = Engine.Log.Count;
+        Assert.True(GameHost.Run(5f, () => game.IsRunning(GameManager.MyTeamNumber)));
+        var cells = new System.Collections.Generic.List<int>();
+        Assert.True(GameHost.Run(20f, () =>
+        {
+            int cell = CellUnder(planet, game.m_Transform.position);
+            if (cells.Count == 0 || cells[cells.Count - 1] != cell) cells.Add(cell);
+            return !game.IsRunning(GameManager.MyTeamNumber);
+        }));
+        Assert.All(cells, cell => Assert.True(planet.IsRoad(cell)));
+        Assert.NotEqual(start, cells[cells.Count - 1]);
+        Assert.True(GameHost.Run(5f, () => game.m_GameMode == GameManager.GameMode.BossFight));
+
+        game.GetPlayerInfo().SetPlayerPlanet(2, 0);
+        game.TravelToNewPlanet();
+        Assert.True(GameHost.Run(10f, () => !game.m_Splash.gameObject.activeSelf));
+        Assert.Contains("PlanetMaterial2", planet.GetComponent<MeshRenderer>().sharedMaterial.name);
+        Assert.True(planet.IsRoad(CellUnder(planet, game.m_Transform.position)));
+        LODObject[] trees = planet.GetComponentsInChildren<LODObject>();
+        Assert.Equal(planet.m_CellsWithTrees.Count, trees.Length);
+        Assert.All(trees, tree => Assert.True(tree.m_HighQuality.activeSelf));
+    }
+
+    // Job 29: a story battle plays the dungeon music, shakes the camera on hits and settles it again.
+    [Fact]
+    public void StoryBattlePlaysDungeonMusicAndShakesTheCamera()
+    {
+        GameManager game = GameRun.StartToMainScreen();
+        AudioSource music = PrefabManager.GetSoundManager().GetComponents<AudioSource>().First(source => source.loop);
+        Assert.Equal(IxvotraErrors.NoError, game.TryToLaunchStoryBattle());
+        int log = Engine.Log.Count;
+        Assert.True(GameHost.Run(10f, () => game.m_GameMode == GameManager.GameMode.BossFight));
+        Assert.Contains("DungeonMusic", music.clip.name);
+        Assert.True(music.isPlaying);
+
+        float shake = 0f;
+        string modes = "";
+        GameHost.Run(30f, () =>
+        {
+            shake = Mathf.Max(shake, CameraTracker.m_RealCameraTrm.localPosition.magnitude);
+            if (!modes.EndsWith(game.m_GameMode.ToString())) modes += " " + game.m_GameMode;
+            return game.m_GameMode != GameManager.GameMode.BossFight;
+        });
+        Assert.True(shake > 0f);
+        Assert.False(music.isPlaying);
+        GameHost.Run(3f);
+        Assert.Equal(Vector3.zero, CameraTracker.m_RealCameraTrm.localPosition);
+    }
+
+    // Job 30: the HP bars over the monsters follow the damage and the battle labels pop up over them.
+    [Fact]
+    public void StoryBattleShowsHPBarsAndBattleLabels()
+    {
+        GameManager game = GameRun.StartToMainScreen();
+        Assert.Equal(IxvotraErrors.NoError, game.TryToLaunchStoryBattle());
+        int log = Engine.Log.Count;
+        Assert.True(GameHost.Run(10f, () => game.m_GameMode == GameManager.GameMode.BossFight));
+
+        float lowestHP = 1f;
+        int labels = 0;
+        GameHost.Run(30f, () =>
+        {
+            foreach (HPBar bar in UnityEngine.Object.FindObjectsOfType<HPBar>())
+            {
+                lowestHP = Mathf.Min(lowestHP, bar.m_ImageHP.fillAmount);
+                labels = Math.Max(labels, bar.m_LabelsParent.childCount);
+            }
+            return game.m_GameMode != GameManager.GameMode.BossFight;
+        });
+        Assert.NotEqual(GameManager.GameMode.BossFight, game.m_GameMode);
+        Assert.True(lowestHP < 1f);
+        Assert.True(labels > 0);
+    }
+
+    // Job 31: landscape edits on the running game's planet pay energy, refuse what they can't do, undo and revert.
+    [Fact]
+    public void PlanetEditsPayEnergyAndUndoAndRevert()
+    {
+        GameManager game = GameRun.StartToMainScreen();
+        HexGridEditable planet = Planet(game);
+        var cells = planet.GetSortedKeys().Select(key => planet.GetHexForKey(key) as HexGridSphereWithSkirts.PointInfoSkirt)
+            .Where(hex => hex.m_PointsCount == 6 && !planet.IsRoad(hex.m_MyKey) && !planet.m_CellsWithTrees.Contains(hex.m_MyKey) && hex.m_HexHeight == 0).Take(2).ToList();
+        Assert.Same(cells[0], planet.GetClosestPoint(cells[0].m_CenterPoint, false));
+        planet.SetEnergy(3);
+
+        Assert.Equal(HexGridEditable.Errors.None, planet.Edit_ChangeHeight(cells[0], 1));
+        Assert.Equal(1, cells[0].m_HexHeight);
+        Assert.Equal(HexGridEditable.Errors.CantAddRoadOnMountain, planet.Edit_ChangeRoad(cells[0]));
+        Assert.Equal(HexGridEditable.Errors.None, planet.Edit_ChangeRoad(cells[1]));
+        Assert.True(planet.IsRoad(cells[1].m_MyKey));
+        Assert.Equal(0, planet.EnergyCount);
+        Assert.Equal(HexGridEditable.Errors.NoEnoughEnergy, planet.Edit_ChangeHeight(cells[0], 1));
+
+        planet.UndoOperation();
+        Assert.False(planet.IsRoad(cells[1].m_MyKey));
+        Assert.Equal(1, planet.EnergyCount);
+        planet.RevertEverything();
+        GameHost.Run(2f);
+        Assert.Equal(0, cells[0].m_HexHeight);
+        Assert.False(planet.AreThereAnyChanges());
+    }
+
+    // Job 33: the test battle scene builds its test army once the prefabs are ready and fights on its own.
+    [Fact]
+    public void TestBattleSceneBuildsItsArmyAndFights()
+    {
+        GameManager game = BootTestScene();
+        // the scene's army comes from the debug keys "<team * 10 + slot>"
+        for (int slot = 0; slot < 5; slot++)
+        {
+            PlayerPrefs.SetString(slot.ToString(), "Goblin_Fire");
+            PlayerPrefs.SetString((10 + slot).ToString(), "Slime_Fire");
+        }
+        Assert.True(GameHost.Run(20f, () => UnityEngine.Object.FindObjectsOfType<HPBar>().Length == 10));
+        Assert.Equal(GameManager.GameMode.TestMode, game.m_GameMode);
+        game.SetAutoBattle(true);
+        float lowestHP = 1f;
+        GameHost.Run(20f, () =>
+        {
+            foreach (HPBar bar in UnityEngine.Object.FindObjectsOfType<HPBar>()) lowestHP = Mathf.Min(lowestHP, bar.m_ImageHP.fillAmount);
+            return lowestHP < 0.5f;
+        });
+        Assert.True(lowestHP < 0.5f);
+        Assert.DoesNotContain(Engine.Log, line => line.StartsWith("[Exception]"));
+    }
+}
