@@ -16,6 +16,12 @@ public static class GameHost
     // Builds the first scene (the game starts from GameManager.Awake/Start on the next frames).
     public static GameManager Boot(string persistentDataPath = null)
     {
+        return Boot<GameManager>(persistentDataPath);
+    }
+
+    // The same scene with another game manager, as the test battle scene has (GameManagerForTests).
+    public static T Boot<T>(string persistentDataPath) where T : GameManager
+    {
         Engine.Reset();
         string dataPath = FindDataPath();
         Engine.SetPaths(dataPath, persistentDataPath ?? Path.Combine(Path.GetTempPath(), "game-persistent-data"));
@@ -40,14 +46,14 @@ public static class GameHost
         Activate(camera);
 
         GameObject root = NewObject("GameManager");
-        GameManager manager = root.AddComponent<GameManager>();
+        T manager = root.AddComponent<T>();
         manager.m_Cameras = new Transform[12];
         for (int i = 0; i < manager.m_Cameras.Length; i++)
         {
             manager.m_Cameras[i] = NewChild(root, "Camera" + i).transform;
             manager.m_Cameras[i].localPosition = new Vector3(0f, 5f + i, -20f);
         }
-        manager.m_PlanetLocation = NewChild(root, "PlanetLocation").transform;
+        manager.m_PlanetLocation = new GameObject("PlanetLocation").transform;
         manager.m_MyTeamRespawns = new[] { NewRespawn(root, "MyTeam", -6f) };
         manager.m_EnemyTeamRespawns = new[] { NewRespawn(root, "EnemyTeam", 6f) };
         Activate(root);
@@ -91,12 +97,14 @@ public static class GameHost
         GUIPageMonsters monsters = gui.m_WinMain.m_PageMonsters;
         monsters.m_ToggleSwitcher.m_Toggles = NewToggles(monsters.m_ToggleSwitcher.gameObject, 3);
         monsters.m_Scroll.content = NewChild(monsters.m_Scroll.gameObject, "Content").AddComponent<RectTransform>();
+        ((RectTransform)monsters.m_Scroll.transform).sizeDelta = new Vector2(1100f, 300f);
         PagedSwitcher switcher = NewFilled<PagedSwitcher>(gui.m_WinMain.gameObject, "BottomBar");
         switcher.m_ToggleSwitcher.m_Toggles = NewToggles(switcher.m_ToggleSwitcher.gameObject, 5);
         gui.m_WinMain.m_VertContainers = new[] { new WinMain.VertContainer { m_Container = NewChild(gui.m_WinMain.gameObject, "Container").AddComponent<RectTransform>(), m_Switcher = switcher } };
         foreach (EvolutionPage page in root.GetComponentsInChildren<EvolutionPage>(true))
         {
             page.gameObject.AddComponent<Canvas>();
+            page.m_RTrsEvolveGroup = NewChild(page.gameObject, "EvolveGroup").AddComponent<RectTransform>();
         }
         foreach (GUIMonsterStats stats in root.GetComponentsInChildren<GUIMonsterStats>(true))
         {

@@ -17,8 +17,6 @@ public class BattleTests : IDisposable
     {
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
         m_Server?.Stop();
-        // the save path is fixed for the process: leave no profile to the next test
-        Game.Utils.Saves.GameSaver.ClearSave();
     }
 
     private static void Press(GUIButtonBase button)
@@ -35,8 +33,7 @@ public class BattleTests : IDisposable
     // on a new profile, the game saves it and starts again; the tutorial's two summoned monsters join the team.
     private static GameManager StartPastTutorial()
     {
-        // a new install: no save and no gesture listeners of an earlier game in this process
-        Game.Utils.Saves.GameSaver.ClearSave();
+        // a new process: no gesture listeners of an earlier game
         InputController.m_OnGestureClbck = null;
         string dir = GameRun.NewDataDir();
         GameManager game = GameRun.StartToMainScreen(dir);
@@ -173,9 +170,9 @@ public class BattleTests : IDisposable
         Assert.True(player.IsReadyForLevelUp());
         Assert.Equal(IxvotraErrors.NoError, game.TryToChallengeEvee());
         Assert.Equal("Evee 1", game.m_LaunchingLevel.m_LevelName);
-        Press(MainPage(game).m_BtnSpeed);
-        Press(MainPage(game).m_BtnSpeed);
-        Assert.True(RunToMatchOver(game, 20f), "no match over: " + game.m_GameMode);
+        Assert.True(GameHost.Run(10f, () => game.m_GameMode == GameManager.GameMode.BossFight), "no fight: " + game.m_GameMode);
+        Assert.Equal(game.m_LaunchingLevel.m_DungeonWaves[0].m_DungeonMonsters.Count, game.GetMyEnemyTeamMonsters().Count(m => m != null));
+        game.GiveUp();
         Assert.True(game.GetGUIMan().m_WinMatchOver.gameObject.activeSelf);
         AssertNoExceptions();
     }

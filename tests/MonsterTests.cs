@@ -12,8 +12,6 @@ public class MonsterTests
     private static GUIPageMonsters OpenMonsters(GameManager game, GUIPageMonsters.PageMode mode)
     {
         WinMain main = game.GetGUIMan().m_WinMain;
-        // A screen wide enough for ten cells in a row.
-        main.m_PageMonsters.m_Scroll.m_RectTransform.sizeDelta = new Vector2(1100f, 100f);
         main.m_VertContainers[0].m_Switcher.m_ToggleSwitcher.m_Toggles[(int)WinMain.PageType.Monsters].isOn = true;
         main.m_PageMonsters.m_ToggleSwitcher.m_Toggles[(int)mode].isOn = true;
         GameHost.Run(0.2f);

@@ -38,6 +38,7 @@ public class NetworkTests : IDisposable
         typeof(LocalizeHelper).GetField("m_EventManager", statics).SetValue(null, null);
         typeof(ShopParameters).GetField("m_Store", statics).SetValue(null, null);
         typeof(Game.Network.HeroMasters.InApp.StoreBase).GetField("m_Instance", statics).SetValue(null, null);
+        typeof(Game.Network.HeroMasters.InApp.UnityStore).GetField("m_StoreController", statics).SetValue(null, null);
     }
 
     public void Dispose()
@@ -62,15 +63,6 @@ public class NetworkTests : IDisposable
 
     #region job 2: game data lists
 
-    [Fact]
-    public void ListsAreCheckedOnLine()
-    {
-        StartServer();
-        GameManager game = GameRun.StartToMainScreen();
-        Assert.True(GameHost.Run(5f, () => ServicesManager.IsOnLine()));
-        Assert.Equal(Loader.Versions.VersionState.Actual, Loader.State);
-    }
-
     // A newer English localisation on the server, its "Language" text changed.
     private static void NewerEnglish(string lists)
     {
@@ -86,6 +78,8 @@ public class NetworkTests : IDisposable
         GameRun.StartToMainScreen(dir);
         Assert.True(GameHost.Run(5f, () => LocalizeHelper.LocalizeString("Language") == "New Language"), "the newer list was not used");
         Assert.Contains("New Language", File.ReadAllText(Path.Combine(dir, "Localization_EN")));
+        Assert.Equal(Loader.Versions.VersionState.Actual, Loader.State);
+        Assert.True(ServicesManager.IsOnLine());
     }
 
     [Fact]

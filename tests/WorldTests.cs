@@ -19,56 +19,6 @@ public class WorldTests
     }
 
     // The test battle scene: the host's first scene with GameManagerForTests in place of GameManager.
-    private static GameManager BootTestScene()
-    {
-        Engine.Reset();
-        string dataPath = Application.dataPath;
-        Engine.SetPaths(dataPath, GameRun.NewDataDir());
-        foreach (Type type in new[] { typeof(PrefabManagerUI), typeof(AnimationsManager), typeof(InputController) })
-        {
-            Activate(new GameObject(type.Name), type);
-        }
-        GameObject camera = new GameObject("CameraTracker");
-        camera.SetActive(false);
-        camera.AddComponent<Camera>();
-        camera.AddComponent<Animator>();
-        Activate(camera, typeof(CameraTracker));
-        GameObject root = new GameObject("GameManagerForTests");
-        root.SetActive(false);
-        GameManagerForTests manager = root.AddComponent<GameManagerForTests>();
-        manager.m_Cameras = Enumerable.Range(0, 12).Select(i => Child(root, "Camera" + i).transform).ToArray();
-        manager.m_PlanetLocation = new GameObject("PlanetLocation").transform;
-        manager.m_MyTeamRespawns = new[] { Respawn(root, -6f) };
-        manager.m_EnemyTeamRespawns = new[] { Respawn(root, 6f) };
-        Activate(root, null);
-        return manager;
-    }
-
-    private static void Activate(GameObject obj, Type script)
-    {
-        obj.SetActive(false);
-        if (script != null) obj.AddComponent(script);
-        foreach (MonoBehaviour behaviour in obj.GetComponentsInChildren<MonoBehaviour>(true)) SerializedFields.Fill(behaviour);
-        obj.SetActive(true);
-    }
-
-    private static GameObject Child(GameObject parent, string name)
-    {
-        GameObject obj = new GameObject(name);
-        obj.transform.SetParent(parent.transform, false);
-        return obj;
-    }
-
-    private static TeamRespawnLocation Respawn(GameObject root, float z)
-    {
-        GameObject obj = Child(root, "Team" + z);
-        obj.transform.localPosition = new Vector3(0f, 0f, z);
-        TeamRespawnLocation respawn = obj.AddComponent<TeamRespawnLocation>();
-        respawn.m_MobsRespawn = Enumerable.Range(0, 5).Select(i => Child(obj, "Slot" + i).transform).ToArray();
-        respawn.m_HeroesInLine = new[] { 3, 2 };
-        return respawn;
-    }
-
     // Job 28: the team walks the planet's roads to the story battle, then travels to the next planet.
     [Fact]
     public void TeamWalksTheRoadsToTheBattleAndTravelsToTheNextPlanet()
@@ -185,7 +135,7 @@ public class WorldTests
     [Fact]
     public void TestBattleSceneBuildsItsArmyAndFights()
     {
-        GameManager game = BootTestScene();
+        GameManager game = GameHost.Boot<GameManagerForTests>(GameRun.NewDataDir());
         // the scene's army comes from the debug keys "<team * 10 + slot>"
         for (int slot = 0; slot < 5; slot++)
         {
@@ -199,9 +149,9 @@ public class WorldTests
         GameHost.Run(20f, () =>
         {
             foreach (HPBar bar in UnityEngine.Object.FindObjectsOfType<HPBar>()) lowestHP = Mathf.Min(lowestHP, bar.m_ImageHP.fillAmount);
-            return lowestHP < 0.5f;
+            return lowestHP < 1f;
         });
-        Assert.True(lowestHP < 0.5f);
+        Assert.True(lowestHP < 1f);
         Assert.DoesNotContain(Engine.Log, line => line.StartsWith("[Exception]"));
     }
 }

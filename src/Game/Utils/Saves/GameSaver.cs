@@ -9,8 +9,8 @@ namespace Game.Utils.Saves
     {
         private const string SAVE_PREFIX = "";
         private const string SAVE_FILE_NAME = "save.sv";
-        private static readonly string GENERAL_SAVE_PATH = Application.persistentDataPath;
-        private static readonly string GENERAL_SAVE_FILE = Path.Combine(GENERAL_SAVE_PATH, SAVE_FILE_NAME);
+        private static string GENERAL_SAVE_PATH { get { return Application.persistentDataPath; } }
+        private static string GENERAL_SAVE_FILE { get { return Path.Combine(GENERAL_SAVE_PATH, SAVE_FILE_NAME); } }
             
         public GameSaver()
         {

@@ -1,0 +1,88 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Job 16: quests handed out, tracked, claimed, and the daily reset.
+public class QuestTests
+{
+    private const QuestsManager.QuestListType Quests = QuestsManager.QuestListType.Quests;
+    private const QuestsManager.QuestListType Daily = QuestsManager.QuestListType.DailyQuests;
+
+    // A new start, as a new process would be: the quest list kept in QuestsManager's static holds its
+    // tasks subscribed to the event bus of the game that loaded it (GameHost.Boot keeps game statics).
+    private static GameManager Start(string dir)
+    {
+        InputController.m_OnGestureClbck = null;
+        typeof(QuestsManager).GetField("m_QuestsHolder", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        return GameRun.StartToMainScreen(dir);
+    }
+
+    // A profile past the tutorial (as BattleTests does): the tutorial's own end, a save and a new start.
+    private static GameManager StartPastTutorial()
+    {
+        string dir = GameRun.NewDataDir();
+        GameManager game = Start(dir);
+        PlayerInfo player = game.GetPlayerInfo();
+        player.m_LastTutorialPhase = (int)TutorialNew.TutorialPhase.TutorialEnded;
+        player.CompleteTutorial();
+        player.SetPlayerPlanet(1, 1);
+        game.SaveProgress();
+        return Start(dir);
+    }
+
+    private static void SummonWithCommonScroll(PlayerInfo player)
+    {
+        BasicParams.SummonClass.Summon summon = BasicParams.m_SummonClass.m_Summons.First(s => s.m_Name == "CommonScroll");
+        player.GiveResources(summon.m_Price);
+        Assert.Equal(IxvotraErrors.NoError, player.SummonHero(summon, 1));
+    }
+
+    [Fact]
+    public void TutorialQuestIsClaimedAndItsFollowerIsTrackedAndClaimed()
+    {
+        GameManager game = StartPastTutorial();
+        PlayerInfo player = game.GetPlayerInfo();
+        PlayerQuests quests = player.m_PlayerQuests;
+
+        // the tutorial's quest is done; its followers are handed out
+        Assert.True(quests.HasQuestCompleted(Quests, 1));
+        Assert.True(quests.HasQuest(Quests, 2));
+        Assert.False(quests.HasQuestCompleted(Quests, 2));
+        quests.ClaimQuest(QuestsManager.GetQuest(Quests, 2));
+        Assert.False(quests.HasQuestClaimed(Quests, 2));
+        int gems = player.GetResources(PlayerInfo.ResourceType.Gems);
+        quests.ClaimQuest(QuestsManager.GetQuest(Quests, 1));
+        Assert.True(quests.HasQuestClaimed(Quests, 1));
+        Assert.Equal(gems + 50, player.GetResources(PlayerInfo.ResourceType.Gems));
+
+        // a scroll summon completes quest 2 (and the daily summon quest); its claim pays a common scroll
+        SummonWithCommonScroll(player);
+        Assert.True(quests.HasQuestCompleted(Quests, 2));
+        Assert.True(quests.HasQuestCompleted(Daily, 3));
+        int scrolls = player.GetResources(PlayerInfo.ResourceType.CommonScroll);
+        quests.ClaimQuest(QuestsManager.GetQuest(Quests, 2));
+        Assert.Equal(scrolls + 1, player.GetResources(PlayerInfo.ResourceType.CommonScroll));
+        Assert.DoesNotContain(Engine.Log, line => line.StartsWith("[Exception]"));
+    }
+
+    [Fact]
+    public void NewDayResetsAClaimedDailyQuestSoItCanBeDoneAgain()
+    {
+        GameManager game = StartPastTutorial();
+        PlayerInfo player = game.GetPlayerInfo();
+        PlayerQuests quests = player.m_PlayerQuests;
+        SummonWithCommonScroll(player);
+        quests.ClaimQuest(QuestsManager.GetQuest(Daily, 3));
+        Assert.True(quests.HasQuestClaimed(Daily, 3));
+
+        game.GetEventManager().OnDayChanged(IxvotraTime.GetCurrentDay() + 1);
+        Assert.False(quests.HasQuestClaimed(Daily, 3));
+        Assert.False(quests.HasQuestCompleted(Daily, 3));
+        int magic = player.GetResources(PlayerInfo.ResourceType.Magic);
+        SummonWithCommonScroll(player);
+        quests.ClaimQuest(QuestsManager.GetQuest(Daily, 3));
+        Assert.Equal(magic + 300, player.GetResources(PlayerInfo.ResourceType.Magic));
+        Assert.DoesNotContain(Engine.Log, line => line.StartsWith("[Exception]"));
+    }
+}
