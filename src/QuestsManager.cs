@@ -718,6 +718,7 @@ public class QuestsManager
 
         public override void Update(TaskBase task)
         {
+            base.Update(task);
             m_ElementType = ((TaskKillMonsters)task).m_ElementType;
             m_Idle = ((TaskKillMonsters)task).m_Idle;
         }
@@ -848,6 +849,7 @@ public class QuestsManager
 
         public override void Update(TaskBase task)
         {
+            base.Update(task);
             m_Grade = ((TaskSummonMonsters) task).m_Grade;
         }
 
@@ -1219,6 +1221,7 @@ public class QuestsManager
 
         public override void Update(TaskBase task)
         {
+            base.Update(task);
             m_Grade = ((TaskEvolveMonsters) task).m_Grade;
         }
 
@@ -1471,6 +1474,7 @@ public class QuestsManager
 
         public override void Update(TaskBase task)
         {
+            base.Update(task);
             m_Name = ((TaskCompleteDungeon) task).m_Name;
             m_Level = ((TaskCompleteDungeon)task).m_Level;
             m_Difficulty = ((TaskCompleteDungeon) task).m_Difficulty;
@@ -1643,6 +1647,7 @@ public class QuestsManager
 
         public override void Update(TaskBase task)
         {
+            base.Update(task);
             m_ResourceType = ((TaskResourceSpend) task).m_ResourceType;
         }
 
@@ -1692,6 +1697,7 @@ public class QuestsManager
 
         public override void Update(TaskBase task)
         {
+            base.Update(task);
             m_ResourceType = ((TaskResourceEarn) task).m_ResourceType;
         }
 

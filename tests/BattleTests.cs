@@ -33,8 +33,6 @@ public class BattleTests : IDisposable
     // on a new profile, the game saves it and starts again; the tutorial's two summoned monsters join the team.
     private static GameManager StartPastTutorial()
     {
-        // a new process: no gesture listeners of an earlier game
-        InputController.m_OnGestureClbck = null;
         string dir = GameRun.NewDataDir();
         GameManager game = GameRun.StartToMainScreen(dir);
         PlayerInfo player = game.GetPlayerInfo();
@@ -42,7 +40,6 @@ public class BattleTests : IDisposable
         player.CompleteTutorial();
         player.SetPlayerPlanet(1, 1);
         game.SaveProgress();
-        InputController.m_OnGestureClbck = null;
         game = GameRun.StartToMainScreen(dir);
         player = game.GetPlayerInfo();
         foreach (string name in new[] { BasicParams.m_TutorialData.m_SummonedMonster, BasicParams.m_TutorialData.m_SummonedMonster2 })

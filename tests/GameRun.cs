@@ -18,10 +18,24 @@ public static class GameRun
     // Boots the game and runs it until the splash is gone and the player's team stands on the planet.
     public static GameManager StartToMainScreen(string dataDir = null)
     {
+        ForgetEarlierGames();
         GameManager game = GameHost.Boot(dataDir ?? NewDataDir());
         bool reached = GameHost.Run(120f, () => OnMainScreen(game));
         Assert.True(reached, "the game did not reach its main screen: player " + (game.GetPlayerInfo() != null) + " gui " + (game.GetGUIMan() != null) + " splash " + game.m_Splash.gameObject.activeSelf + " team " + (game.GetPlayerInfo() != null && TeamSize(game.GetPlayerInfo()) > 0) + "\n" + string.Join("\n", Engine.Log.GetRange(Math.Max(0, Engine.Log.Count - 30), Math.Min(30, Engine.Log.Count))));
         return game;
+    }
+
+    // A device runs one game a process; these statics would keep the listeners, store and quests of
+    // the games that earlier tests started in this one.
+    public static void ForgetEarlierGames()
+    {
+        System.Reflection.BindingFlags statics = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
+        InputController.m_OnGestureClbck = null;
+        typeof(QuestsManager).GetField("m_QuestsHolder", statics).SetValue(null, null);
+        typeof(LocalizeHelper).GetField("m_EventManager", statics).SetValue(null, null);
+        typeof(ShopParameters).GetField("m_Store", statics).SetValue(null, null);
+        typeof(Game.Network.HeroMasters.InApp.StoreBase).GetField("m_Instance", statics).SetValue(null, null);
+        typeof(Game.Network.HeroMasters.InApp.UnityStore).GetField("m_StoreController", statics).SetValue(null, null);
     }
 
     public static int TeamSize(PlayerInfo player)

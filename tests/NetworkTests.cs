@@ -22,23 +22,11 @@ public class NetworkTests : IDisposable
             File.Copy(file, Path.Combine(lists, Path.GetFileName(file)));
         }
         editLists?.Invoke(lists);
-        ForgetEarlierGames();
         m_Server = new StandInServer(lists, 0);
         m_Server.Start();
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", m_Server.Url);
         Engine.RealTime = true;
         return m_Server;
-    }
-
-    // The localisation and the shop keep the event manager and store of the first game started in
-    // this process (one game a process on a device); the games of other tests are forgotten.
-    private static void ForgetEarlierGames()
-    {
-        System.Reflection.BindingFlags statics = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
-        typeof(LocalizeHelper).GetField("m_EventManager", statics).SetValue(null, null);
-        typeof(ShopParameters).GetField("m_Store", statics).SetValue(null, null);
-        typeof(Game.Network.HeroMasters.InApp.StoreBase).GetField("m_Instance", statics).SetValue(null, null);
-        typeof(Game.Network.HeroMasters.InApp.UnityStore).GetField("m_StoreController", statics).SetValue(null, null);
     }
 
     public void Dispose()

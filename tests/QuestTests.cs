@@ -1,5 +1,7 @@
-using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -9,26 +11,17 @@ public class QuestTests
     private const QuestsManager.QuestListType Quests = QuestsManager.QuestListType.Quests;
     private const QuestsManager.QuestListType Daily = QuestsManager.QuestListType.DailyQuests;
 
-    // A new start, as a new process would be: the quest list kept in QuestsManager's static holds its
-    // tasks subscribed to the event bus of the game that loaded it (GameHost.Boot keeps game statics).
-    private static GameManager Start(string dir)
-    {
-        InputController.m_OnGestureClbck = null;
-        typeof(QuestsManager).GetField("m_QuestsHolder", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-        return GameRun.StartToMainScreen(dir);
-    }
-
     // A profile past the tutorial (as BattleTests does): the tutorial's own end, a save and a new start.
     private static GameManager StartPastTutorial()
     {
         string dir = GameRun.NewDataDir();
-        GameManager game = Start(dir);
+        GameManager game = GameRun.StartToMainScreen(dir);
         PlayerInfo player = game.GetPlayerInfo();
         player.m_LastTutorialPhase = (int)TutorialNew.TutorialPhase.TutorialEnded;
         player.CompleteTutorial();
         player.SetPlayerPlanet(1, 1);
         game.SaveProgress();
-        return Start(dir);
+        return GameRun.StartToMainScreen(dir);
     }
 
     private static void SummonWithCommonScroll(PlayerInfo player)
@@ -84,5 +77,21 @@ public class QuestTests
         quests.ClaimQuest(QuestsManager.GetQuest(Daily, 3));
         Assert.Equal(magic + 300, player.GetResources(PlayerInfo.ResourceType.Magic));
         Assert.DoesNotContain(Engine.Log, line => line.StartsWith("[Exception]"));
+    }
+
+    // A newer quests list, as the loader hands it over while the game runs, changes a running task's count.
+    [Fact]
+    public void NewerListRaisesTheCountOfARunningDailyQuest()
+    {
+        GameManager game = StartPastTutorial();
+        PlayerInfo player = game.GetPlayerInfo();
+        JObject list = JObject.Parse(File.ReadAllText(Path.Combine(Application.dataPath, "Resources", "Lists", "QuestsList.txt")));
+        list["DailyQuests"]["3"]["tasks"][0]["count"] = 2;
+        QuestsManager.PrepareQuests(game.GetEventManager(), list.ToObject<Dictionary<string, Dictionary<int, QuestsManager.QuestBase>>>());
+
+        SummonWithCommonScroll(player);
+        Assert.False(player.m_PlayerQuests.HasQuestCompleted(Daily, 3));
+        SummonWithCommonScroll(player);
+        Assert.True(player.m_PlayerQuests.HasQuestCompleted(Daily, 3));
     }
 }
