@@ -16,19 +16,8 @@ namespace Game.Network.HeroMasters.Api
         public class ResolveResponseValue : HttpJsonResponseValue
         {
             [Serializable]
-            public class AccTeldetorInfo
+            public class AccTeldetorInfo : LoadAccResponse.LoadAccResponseValue.AccTeldetorInfo
             {
-                [JsonProperty("token")]
-                public string Token { get; private set; }
-
-                [JsonProperty("teldetorId")]
-                public string TeldetorId { get; private set; }
-
-                [JsonProperty("email")]
-                public string Email { get; private set; }
-
-                [JsonProperty("chatPassword")]
-                public string ChatPassword { get; private set; }
             }
 
             [JsonProperty("teldetorInfo")]
