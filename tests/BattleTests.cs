@@ -29,19 +29,11 @@ public class BattleTests : IDisposable
         return game.GetGUIMan().m_WinMain.GetPageByType<GUIPageMain>();
     }
 
-    // A profile past the tutorial: the tutorial's own end (PlayerInfo.CompleteTutorial, SetPlayerPlanet) runs
-    // on a new profile, the game saves it and starts again; the tutorial's two summoned monsters join the team.
+    // A profile past the tutorial whose two summoned monsters have joined the team.
     private static GameManager StartPastTutorial()
     {
-        string dir = GameRun.NewDataDir();
-        GameManager game = GameRun.StartToMainScreen(dir);
+        GameManager game = GameRun.StartPastTutorial();
         PlayerInfo player = game.GetPlayerInfo();
-        player.m_LastTutorialPhase = (int)TutorialNew.TutorialPhase.TutorialEnded;
-        player.CompleteTutorial();
-        player.SetPlayerPlanet(1, 1);
-        game.SaveProgress();
-        game = GameRun.StartToMainScreen(dir);
-        player = game.GetPlayerInfo();
         foreach (string name in new[] { BasicParams.m_TutorialData.m_SummonedMonster, BasicParams.m_TutorialData.m_SummonedMonster2 })
         {
             MyMonster summoned;

@@ -25,6 +25,20 @@ public static class GameRun
         return game;
     }
 
+    // A profile past the tutorial: the tutorial's own end (PlayerInfo.CompleteTutorial, SetPlayerPlanet) runs
+    // on a new profile, the game saves it and starts again from the same folder.
+    public static GameManager StartPastTutorial()
+    {
+        string dir = NewDataDir();
+        GameManager game = StartToMainScreen(dir);
+        PlayerInfo player = game.GetPlayerInfo();
+        player.m_LastTutorialPhase = (int)TutorialNew.TutorialPhase.TutorialEnded;
+        player.CompleteTutorial();
+        player.SetPlayerPlanet(1, 1);
+        game.SaveProgress();
+        return StartToMainScreen(dir);
+    }
+
     // A device runs one game a process; these statics would keep the listeners, store and quests of
     // the games that earlier tests started in this one.
     public static void ForgetEarlierGames()

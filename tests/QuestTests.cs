@@ -11,19 +11,6 @@ public class QuestTests
     private const QuestsManager.QuestListType Quests = QuestsManager.QuestListType.Quests;
     private const QuestsManager.QuestListType Daily = QuestsManager.QuestListType.DailyQuests;
 
-    // A profile past the tutorial (as BattleTests does): the tutorial's own end, a save and a new start.
-    private static GameManager StartPastTutorial()
-    {
-        string dir = GameRun.NewDataDir();
-        GameManager game = GameRun.StartToMainScreen(dir);
-        PlayerInfo player = game.GetPlayerInfo();
-        player.m_LastTutorialPhase = (int)TutorialNew.TutorialPhase.TutorialEnded;
-        player.CompleteTutorial();
-        player.SetPlayerPlanet(1, 1);
-        game.SaveProgress();
-        return GameRun.StartToMainScreen(dir);
-    }
-
     private static void SummonWithCommonScroll(PlayerInfo player)
     {
         BasicParams.SummonClass.Summon summon = BasicParams.m_SummonClass.m_Summons.First(s => s.m_Name == "CommonScroll");
@@ -34,7 +21,7 @@ public class QuestTests
     [Fact]
     public void TutorialQuestIsClaimedAndItsFollowerIsTrackedAndClaimed()
     {
-        GameManager game = StartPastTutorial();
+        GameManager game = GameRun.StartPastTutorial();
         PlayerInfo player = game.GetPlayerInfo();
         PlayerQuests quests = player.m_PlayerQuests;
 
@@ -62,7 +49,7 @@ public class QuestTests
     [Fact]
     public void NewDayResetsAClaimedDailyQuestSoItCanBeDoneAgain()
     {
-        GameManager game = StartPastTutorial();
+        GameManager game = GameRun.StartPastTutorial();
         PlayerInfo player = game.GetPlayerInfo();
         PlayerQuests quests = player.m_PlayerQuests;
         SummonWithCommonScroll(player);
@@ -83,7 +70,7 @@ public class QuestTests
     [Fact]
     public void NewerListRaisesTheCountOfARunningDailyQuest()
     {
-        GameManager game = StartPastTutorial();
+        GameManager game = GameRun.StartPastTutorial();
         PlayerInfo player = game.GetPlayerInfo();
         JObject list = JObject.Parse(File.ReadAllText(Path.Combine(Application.dataPath, "Resources", "Lists", "QuestsList.txt")));
         list["DailyQuests"]["3"]["tasks"][0]["count"] = 2;
