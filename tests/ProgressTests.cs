@@ -163,6 +163,23 @@ public class ProgressTests
         Assert.Equal(0, game.GetPlayerInfo().m_PlayerLevel);
     }
 
+    // Every monster's key ends in "_Fire" (MonstersManager.GetMonsterByName); one of another element
+    // keeps its element and stats through a save and the next start.
+    [Fact]
+    public void MonsterOfAnotherElementKeepsItThroughASave()
+    {
+        GameManager game = GameRun.StartPastTutorial();
+        string dir = Application.persistentDataPath;
+        MyMonster summoned;
+        game.GetPlayerInfo().SummonHero(MonstersManager.GetMonsterByName("GoblinWater_Fire"), GeneralQuality.Common, out summoned);
+        game.SaveProgress();
+
+        game = GameRun.StartToMainScreen(dir);
+        MyMonster loaded = game.GetPlayerInfo().GetAllMonsters()[summoned.m_InstanceId];
+        Assert.Equal(ElementType.Water, loaded.GetElementType());
+        Assert.Equal("GoblinWater_Fire", loaded.GetName());
+    }
+
     #endregion
 
     #region Job 25: pause and resume
