@@ -33,8 +33,7 @@ public class ChatTests
         // Resuming the game runs InitChat: configure and connect.
         Engine.Pause(true);
         Engine.Pause(false);
-        Assert.True(WaitReal(() => Count("m_XmppClient_OnClose") == 1));
-        Assert.Equal(Chat.State.Closed, chat.GetState());
+        Assert.True(WaitReal(() => Count("m_XmppClient_OnClose") == 1 && chat.GetState() == Chat.State.Closed));
         Assert.True(Count("licence key refused") > 0);
 
         Assert.True(GameHost.Run(1f, () => Count("Chat Reconnect: Closed") == 1));

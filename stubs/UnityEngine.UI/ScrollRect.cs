@@ -11,9 +11,6 @@ namespace UnityEngine.UI
         }
 
         [SerializeField] private RectTransform m_Content;
-        [SerializeField] private RectTransform m_Viewport;
-        [SerializeField] private bool m_Horizontal = true;
-        [SerializeField] private bool m_Vertical = true;
         [SerializeField] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
         private Vector2 m_Velocity;
@@ -24,34 +21,13 @@ namespace UnityEngine.UI
             set { m_Content = value; }
         }
 
-        public RectTransform viewport
-        {
-            get { return m_Viewport; }
-            set { m_Viewport = value; }
-        }
+        public bool horizontal { get; set; } = true;
 
-        public bool horizontal
-        {
-            get { return m_Horizontal; }
-            set { m_Horizontal = value; }
-        }
-
-        public bool vertical
-        {
-            get { return m_Vertical; }
-            set { m_Vertical = value; }
-        }
+        public bool vertical { get; set; } = true;
 
         public ScrollRectEvent onValueChanged
         {
             get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
-        }
-
-        public Vector2 velocity
-        {
-            get { return m_Velocity; }
-            set { m_Velocity = value; }
         }
 
         public void StopMovement()
@@ -83,7 +59,7 @@ namespace UnityEngine.UI
 
         private RectTransform ViewRect
         {
-            get { return m_Viewport != null ? m_Viewport : transform as RectTransform; }
+            get { return transform as RectTransform; }
         }
 
         // The content's extent along the axis in the view's space (content taken as a child of the view, unrotated and unscaled).

@@ -5,19 +5,6 @@ using System.Threading;
 
 namespace UnityEngine
 {
-    public enum HideFlags
-    {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
-        HideAndDontSave = 61
-    }
-
     public class Object
     {
         private static int s_NextInstanceId;
@@ -25,8 +12,6 @@ namespace UnityEngine
         private int m_InstanceId = Interlocked.Increment(ref s_NextInstanceId);
         private string m_ObjectName = "";
         internal bool m_IsDestroyed;
-
-        public HideFlags hideFlags { get; set; }
 
         public string name
         {

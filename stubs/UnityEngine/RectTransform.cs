@@ -5,10 +5,6 @@ namespace UnityEngine
 {
     public sealed class RectTransform : Transform
     {
-        public enum Edge { Left, Right, Top, Bottom }
-
-        public enum Axis { Horizontal, Vertical }
-
         private Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
         private Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
         private Vector2 m_AnchoredPosition = Vector2.zero;
@@ -127,15 +123,6 @@ namespace UnityEngine
                     m_AnchoredPosition += Vector2.Scale(offset, m_Pivot);
                 });
             }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            int i = (int)axis;
-            Vector2 parentSize = ParentRect().size;
-            Vector2 sd = m_SizeDelta;
-            sd[i] = size - parentSize[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
-            sizeDelta = sd;
         }
 
         public void GetLocalCorners(Vector3[] fourCornersArray)
