@@ -78,11 +78,6 @@ namespace FENNOVO
             m_Locked = locked;
         }
 
-        public bool IsLocked()
-        {
-            return m_Locked;
-        }
-
         public void AddCloseCallback(UnityAction callback)
         {
             m_OnCloseClbck += callback;

@@ -103,11 +103,6 @@ namespace FENNOVO
             }
         }
 
-        public PageType GetCurrentPage()
-        {
-            return m_CurrPage;
-        }
-
         public T GetPageByType<T>() where T : GUIPageWindow
         {
             for (int i = 0; i < m_Pages.Length; i++)

@@ -137,11 +137,6 @@ namespace Game.Main
             m_MyMonsterDeactivated += cb;
         }
 
-        public void RemoveMyMonsterDeactivatedListener(UnityAction<MyMonster> cb)
-        {
-            m_MyMonsterDeactivated -= cb;
-        }
-
         public void MyMonsterQualityChanged(MyMonster monster)
         {
             if (m_MyMonsterQualityChanged != null)
@@ -167,11 +162,6 @@ namespace Game.Main
         public void AddMyMonsterStatsChangedListener(UnityAction<MyMonster> cb)
         {
             m_MyMonsterStatsChanged += cb;
-        }
-
-        public void RemoveMyMonsterStatsChangedListener(UnityAction<MyMonster> cb)
-        {
-            m_MyMonsterStatsChanged -= cb;
         }
 
         public void MyMonsterLevelChanged(MyMonster monster, int deltaLevel)
@@ -201,11 +191,6 @@ namespace Game.Main
             m_MyMonsterGradeChanged += cb;
         }
 
-        public void RemoveMyMonsterGradeChangedListener(UnityAction<MyMonster, int> cb)
-        {
-            m_MyMonsterGradeChanged -= cb;
-        }
-
         public void MyMonsterExpChanged(MyMonster monster, int deltaExp)
         {
             if (m_MyMonsterExpChanged != null)
@@ -217,11 +202,6 @@ namespace Game.Main
             m_MyMonsterExpChanged += cb;
         }
 
-        public void RemoveMyMonsterExpChangedListener(UnityAction<MyMonster, int> cb)
-        {
-            m_MyMonsterExpChanged -= cb;
-        }
-
         public void MonstersWereRemoved(List<MyMonster> monsters)
         {
             if (m_MonstersWereRemoved != null)
@@ -231,11 +211,6 @@ namespace Game.Main
         public void AddMonstersWereRemovedListener(UnityAction<List<MyMonster>> cb)
         {
             m_MonstersWereRemoved += cb;
-        }
-
-        public void RemoveMonstersWereRemovedListener(UnityAction<List<MyMonster>> cb)
-        {
-            m_MonstersWereRemoved -= cb;
         }
 
         public void MonsterWasKilled(MonsterOnTheField monster)
