@@ -24,11 +24,6 @@ namespace UnityEngine.Events
             m_Calls.RemoveAll(c => c.Equals(call));
         }
 
-        public void RemoveAllListeners()
-        {
-            m_Calls.Clear();
-        }
-
         // A copy, so that listeners may add or remove listeners while the event runs.
         protected Delegate[] GetCalls()
         {

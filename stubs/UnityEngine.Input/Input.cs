@@ -37,11 +37,6 @@ namespace UnityEngine
             return button == 0 && InputQueue.s_MouseHeld;
         }
 
-        public static bool GetMouseButtonDown(int button)
-        {
-            return button == 0 && InputQueue.s_MouseDown;
-        }
-
         public static bool GetMouseButtonUp(int button)
         {
             return button == 0 && InputQueue.s_MouseUp;

@@ -144,16 +144,6 @@ namespace UnityEngine.Networking
             get { return m_Done ? 1f : 0f; }
         }
 
-        public string GetResponseHeader(string name)
-        {
-            string value;
-            if (m_Done && m_ResponseHeaders != null && m_ResponseHeaders.TryGetValue(name, out value))
-            {
-                return value;
-            }
-            return null;
-        }
-
         #endregion
 
         public UnityWebRequestAsyncOperation SendWebRequest()

@@ -74,17 +74,5 @@ namespace UnityEngine.UI
             }
         }
 
-        // Sizes the rect to the sprite's pixel size (one pixel per unit, as on a reference canvas).
-        public virtual void SetNativeSize()
-        {
-            if (m_Sprite == null)
-            {
-                return;
-            }
-            RectTransform rt = rectTransform;
-            rt.anchorMax = rt.anchorMin;
-            rt.sizeDelta = new Vector2(m_Sprite.rect.width, m_Sprite.rect.height);
-            SetAllDirty();
-        }
     }
 }

@@ -36,8 +36,6 @@ namespace UnityEngine
         }
 
         public Rect pixelRect => new Rect(m_Rect.x * Screen.width, m_Rect.y * Screen.height, m_Rect.width * Screen.width, m_Rect.height * Screen.height);
-        public int pixelWidth => (int)pixelRect.width;
-        public int pixelHeight => (int)pixelRect.height;
         public float aspect => pixelRect.height > 0f ? pixelRect.width / pixelRect.height : 1f;
 
         private Vector2 HalfExtents(float depth)

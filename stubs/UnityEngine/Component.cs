@@ -75,6 +75,5 @@ namespace UnityEngine
 
         public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => ReferenceEquals(c, routine)); }
 
-        public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
     }
 }

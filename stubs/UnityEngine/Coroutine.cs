@@ -52,7 +52,6 @@ namespace UnityEngine
 
         public virtual bool isDone => m_IsDone;
         public virtual float progress => m_IsDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }
 
         public event Action<AsyncOperation> completed

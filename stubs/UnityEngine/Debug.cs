@@ -5,7 +5,6 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        public static bool isDebugBuild => true;
 
         public static void Log(object message) { Engine.Write("Log", Format(message)); }
         public static void Log(object message, Object context) { Engine.Write("Log", Format(message)); }

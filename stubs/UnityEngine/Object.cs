@@ -36,8 +36,6 @@ namespace UnityEngine
             }
         }
 
-        public int GetInstanceID() => m_InstanceId;
-
         internal Object CloneShallow()
         {
             Object copy = (Object)MemberwiseClone();
@@ -99,15 +97,6 @@ namespace UnityEngine
                 return;
             }
             Engine.DestroyNow(obj);
-        }
-
-        public static void DontDestroyOnLoad(Object target)
-        {
-            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go != null)
-            {
-                go.transform.root.gameObject.m_DontDestroyOnLoad = true;
-            }
         }
 
         #endregion

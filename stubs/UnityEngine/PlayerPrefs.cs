@@ -108,15 +108,6 @@ namespace UnityEngine
             }
         }
 
-        public static void DeleteAll()
-        {
-            lock (s_Lock)
-            {
-                Values.Clear();
-                Write();
-            }
-        }
-
         public static void Save()
         {
             lock (s_Lock)

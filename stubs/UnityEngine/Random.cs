@@ -45,8 +45,6 @@ namespace UnityEngine
             return minInclusive - (int)(NextDouble() * ((long)minInclusive - maxExclusive));
         }
 
-        public static Vector3 insideUnitSphere => onUnitSphere * (float)Math.Pow(NextDouble(), 1.0 / 3.0);
-
         public static Vector3 onUnitSphere
         {
             get

@@ -81,12 +81,6 @@ namespace UnityEngine
             set { rotation = Quaternion.LookRotation(value); }
         }
 
-        public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
-        {
-            this.position = position;
-            this.rotation = rotation;
-        }
-
         #region space conversions
 
         public Vector3 TransformPoint(Vector3 position)
@@ -102,12 +96,6 @@ namespace UnityEngine
             Vector3 p = ReferenceEquals(m_Parent, null) ? position : m_Parent.InverseTransformPoint(position);
             return InverseScale(Quaternion.Inverse(m_LocalRotation) * (p - LocalPos), m_LocalScale);
         }
-
-        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-
-        public Vector3 TransformVector(Vector3 vector) => rotation * Vector3.Scale(lossyScale, vector);
 
         public Vector3 InverseTransformVector(Vector3 vector) => InverseScale(Quaternion.Inverse(rotation) * vector, lossyScale);
 
@@ -160,8 +148,6 @@ namespace UnityEngine
 
         public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
 
-        public int GetSiblingIndex() => ReferenceEquals(m_Parent, null) ? 0 : m_Parent.m_Children.IndexOf(this);
-
         public void SetSiblingIndex(int index)
         {
             if (ReferenceEquals(m_Parent, null))
@@ -172,8 +158,6 @@ namespace UnityEngine
             list.Remove(this);
             list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
         }
-
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
@@ -210,14 +194,6 @@ namespace UnityEngine
                 current = found;
             }
             return current;
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform child in m_Children.ToArray())
-            {
-                child.SetParent(null, true);
-            }
         }
 
         public void SetParent(Transform p) { SetParent(p, true); }

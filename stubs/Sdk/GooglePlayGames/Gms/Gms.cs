@@ -13,15 +13,6 @@ namespace Com.Google.Android.Gms.Common.Api
             m_StatusMessage = statusMessage;
         }
 
-        public int getStatusCode()
-        {
-            return m_StatusCode;
-        }
-
-        public string getStatusMessage()
-        {
-            return m_StatusMessage;
-        }
     }
 
     /// <summary>The result of a Java call that has not arrived yet.</summary>

@@ -30,7 +30,6 @@ namespace Matrix.Xmpp.Client
         public event EventHandler<PresenceEventArgs> OnPresence;
 
         public string Username => m_Username;
-        public string XmppDomain => m_XmppDomain;
         public int Port { get; set; }
         public string Password { get; set; }
         public bool Compression { get; set; }
