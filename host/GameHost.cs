@@ -98,6 +98,25 @@ public static class GameHost
         monsters.m_ToggleSwitcher.m_Toggles = NewToggles(monsters.m_ToggleSwitcher.gameObject, 3);
         monsters.m_Scroll.content = NewChild(monsters.m_Scroll.gameObject, "Content").AddComponent<RectTransform>();
         ((RectTransform)monsters.m_Scroll.transform).sizeDelta = new Vector2(1100f, 300f);
+        GUIHeroBar heroBar = monsters.m_HeroBar;
+        heroBar.m_ToggleSwitcher.m_Toggles = NewToggles(heroBar.m_ToggleSwitcher.gameObject, 4);
+        foreach (Component part in new Component[] { heroBar.m_Stats, heroBar.m_ExperienceProgress, heroBar.m_BtnActivate })
+        {
+            part.transform.SetParent(heroBar.m_GeneralTab.transform, false);
+        }
+        heroBar.m_Abilities.m_AbilityNames = new Text[4];
+        heroBar.m_Abilities.m_AbilityDescriptions = new Text[4];
+        for (int i = 0; i < 4; i++)
+        {
+            heroBar.m_Abilities.m_AbilityNames[i] = NewFilled<Text>(heroBar.m_Abilities.gameObject, "Name" + i);
+            heroBar.m_Abilities.m_AbilityDescriptions[i] = NewFilled<Text>(heroBar.m_Abilities.gameObject, "Description" + i);
+        }
+        foreach (Component part in new Component[] { heroBar.m_RevealDesc, heroBar.m_AwakePrice, heroBar.m_BtnAwake })
+        {
+            part.transform.SetParent(heroBar.m_RevealTab.transform, false);
+        }
+        heroBar.m_RTrsRuneSlots = NewChild(heroBar.m_RunesTab, "RuneSlots").AddComponent<RectTransform>();
+        heroBar.m_RTrsStoredRunes = NewChild(heroBar.m_RunesTab, "StoredRunes").AddComponent<RectTransform>();
         PagedSwitcher switcher = NewFilled<PagedSwitcher>(gui.m_WinMain.gameObject, "BottomBar");
         switcher.m_ToggleSwitcher.m_Toggles = NewToggles(switcher.m_ToggleSwitcher.gameObject, 5);
         gui.m_WinMain.m_VertContainers = new[] { new WinMain.VertContainer { m_Container = NewChild(gui.m_WinMain.gameObject, "Container").AddComponent<RectTransform>(), m_Switcher = switcher } };
@@ -161,6 +180,7 @@ public static class GameHost
         for (int i = 0; i < count; i++)
         {
             toggles[i] = NewFilled<ComplexToggle_New>(parent, "Toggle" + i);
+            toggles[i].m_PrefabUIObject = NewFilled<TextToggle>(toggles[i].gameObject, "Label");
             toggles[i].Index = i;
         }
         return toggles;
