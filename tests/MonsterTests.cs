@@ -240,12 +240,21 @@ public class MonsterTests
 
     #region Job 14: awaken, team, slots, rename
 
+    // The hero bar's General/Abilities/Reveal/Runes toggle.
+    private static GUIHeroBar Tab(GUIPageMonsters page, GUIHeroBar.HeroBarType type)
+    {
+        page.m_HeroBar.m_ToggleSwitcher.m_Toggles[(int)type].isOn = true;
+        GameHost.Run(0.1f);
+        return page.m_HeroBar;
+    }
+
     [Fact]
-    public void TeamSlotsFromTheHeroBarThenAwakenAndRename()
+    public void TeamSlotsFromTheHeroBarThenAwakenTwoFromTheRevealTabAndRename()
     {
         GameManager game = GameRun.StartToMainScreen();
         PlayerInfo player = game.GetPlayerInfo();
         MyMonster monster = SummonOne(game);
+        MyMonster other = player.m_ActivatedMonsters.First(m => m != null);
         int team = GameRun.TeamSize(player);
 
         GUIPageMonsters page = OpenMonsters(game, GUIPageMonsters.PageMode.Page_General);
@@ -258,13 +267,30 @@ public class MonsterTests
         Assert.False(player.IsMonsterActive(monster));
         Assert.Equal(team, GameRun.TeamSize(player));
 
-        // Awakening with the elements a reward gives.
-        BasicParams.Price awake = MonstersManager.GetAwakePrice(monster.m_Monster);
+        GUIHeroBar bar = Tab(page, GUIHeroBar.HeroBarType.Abilities);
+        Assert.Equal(monster.GetAbilities().Select(a => LocalizeHelper.LocalizeSpellName(a.m_Name)), bar.m_Abilities.m_AbilityNames.Where(t => t.gameObject.activeSelf).Select(t => t.text));
+
+        // Awakening is refused without the stones, then done with the elements a reward gives.
+        Tab(page, GUIHeroBar.HeroBarType.Reveal);
+        Assert.Equal(LocalizeHelper.LocalizeEnum(GUIHeroBar.HeroBarType.Reveal), ((TextToggle)bar.m_ToggleSwitcher.m_Toggles[2].m_PrefabUIObject).m_Text.text);
+        Assert.True(bar.m_RevealTab.activeSelf && !bar.m_GeneralTab.activeSelf);
+        BasicParams.Price.OneResource stones = MonstersManager.GetAwakePrice(monster.m_Monster).m_Resourses[0];
+        Assert.Contains(stones.m_Amount + " " + LocalizeHelper.LocalizeResources(stones.m_Type), bar.m_AwakePrice.text);
+        Click(bar.m_BtnAwake);
+        Assert.Equal(LocalizeHelper.LocalizeError(IxvotraErrors.NotEnoughResources), Shown(game));
+        Click(game.GetGUIMan().m_WinQuestion.m_BtnYes);
+        Assert.False(monster.IsAwakened());
+
         int[] resources = player.GetRealResources();
-        player.GiveResources(awake);
-        Assert.Equal(IxvotraErrors.NoError, player.AwakeHero(monster));
-        Assert.True(monster.IsAwakened());
+        player.GiveResources(MonstersManager.GetAwakePrice(monster.m_Monster));
+        player.GiveResources(MonstersManager.GetAwakePrice(other.m_Monster));
+        Click(bar.m_BtnAwake);
+        Assert.False(bar.m_BtnAwake.gameObject.activeSelf);
+        Click(MonsterCell(page, other));
+        Click(bar.m_BtnAwake);
+        Assert.True(monster.IsAwakened() && other.IsAwakened());
         Assert.Equal(resources, player.GetRealResources());
+        Assert.Null(Shown(game));
 
         int gems = player.GetResources(PlayerInfo.ResourceType.Gems);
         // The first new name is free, the next costs gems.
@@ -277,15 +303,12 @@ public class MonsterTests
     }
 
     [Fact]
-    public void AwakenSlotsAndRenameRefusedWithoutResourcesTakeNothing()
+    public void SlotsAndRenameRefusedWithoutResourcesTakeNothing()
     {
         GameManager game = GameRun.StartToMainScreen();
         PlayerInfo player = game.GetPlayerInfo();
-        MyMonster monster = player.m_ActivatedMonsters.First(m => m != null);
         int gems = player.GetResources(PlayerInfo.ResourceType.Gems);
 
-        Assert.NotEqual(IxvotraErrors.NoError, player.AwakeHero(monster));
-        Assert.False(monster.IsAwakened());
         Assert.Equal(IxvotraErrors.NameLength, player.ChangeName("Al"));
         Assert.Equal(IxvotraErrors.NoError, player.ChangeName("First"));
         Assert.Equal(IxvotraErrors.TheSameName, player.ChangeName("First"));
@@ -303,23 +326,32 @@ public class MonsterTests
 
     #region Job 15: runes
 
-    // A rune as a won level drops it, shown in the drop window.
-    private static Game.Main.Rune DropRune(GameManager game)
+    // A rune as a won level drops it.
+    private static Game.Main.Rune DropRune(GameManager game, int slot)
     {
         DungeonsManager.DungeonLevel.LevelDrop drop = DungeonsManager.DungeonLevel.m_LevelDrop;
         drop.ClearDrop();
-        drop.m_Rune = Game.Main.Rune.GenerateRune(GeneralQuality.Magic, 1, 1, RuneType.Endurance);
+        drop.m_Rune = Game.Main.Rune.GenerateRune(GeneralQuality.Magic, 1, slot, RuneType.Endurance);
         game.GetPlayerInfo().AddDropFromLevel(drop);
         Assert.False(drop.m_CancelledDrop);
         return drop.m_Rune;
     }
 
+    // A team monster selected on the monsters page, its hero bar on the Runes tab.
     private static MyMonster SelectTeamMonster(GameManager game)
     {
         GUIPageMonsters page = OpenMonsters(game, GUIPageMonsters.PageMode.Page_General);
         MyMonster monster = game.GetPlayerInfo().m_ActivatedMonsters.First(m => m != null);
         Click(MonsterCell(page, monster));
+        Tab(page, GUIHeroBar.HeroBarType.Runes);
         return monster;
+    }
+
+    // Taps the rune's icon among the runes tab's slots or storage, as the next frame shows them.
+    private static void TapRune(RectTransform group, Game.Main.Rune rune)
+    {
+        GameHost.Run(0.1f);
+        Click(group.GetComponentsInChildren<GUIRuneIcon>(false).First(icon => icon.m_Rune == rune));
     }
 
     private static int Magic(PlayerInfo player)
@@ -328,59 +360,69 @@ public class MonsterTests
     }
 
     [Fact]
-    public void RuneDropEngraveUpgradeTakeOffAndSell()
+    public void RunesOfADropEngravedUpgradedTakenOffAndSoldFromTheRunesTab()
     {
         GameManager game = GameRun.StartToMainScreen();
         PlayerInfo player = game.GetPlayerInfo();
         FENNOVO.GUIMan gui = game.GetGUIMan();
         WinRunes runes = gui.m_WinRunes;
-        Game.Main.Rune rune = DropRune(game);
-        Assert.Contains(rune, player.GetRunesByType(RuneType.Endurance));
-
+        GUIHeroBar bar = gui.m_WinMain.m_PageMonsters.m_HeroBar;
+        Game.Main.Rune first = DropRune(game, 1);
         bool closed = false;
-        gui.ShowRuneDrop(rune, () => closed = true, true);
-        Assert.True(runes.m_RuneInfo[0].m_Drop.activeSelf);
+        gui.ShowRuneDrop(first, () => closed = true, true);
         Click(runes.m_RuneInfo[0].m_BtnDropTake);
         Assert.True(closed);
+        Game.Main.Rune second = DropRune(game, 2);
 
-        // Engrave it on the monster the hero bar shows.
+        // Engrave both from the storage on the monster the hero bar shows.
         MyMonster monster = SelectTeamMonster(game);
-        runes.ShowRuneInfo(rune, null);
-        Click(runes.m_RuneInfo[0].m_BtnEngrave);
-        AnswerYes(game);
-        Assert.Equal(rune, monster.GetRune(rune.Slot));
-        Assert.DoesNotContain(rune, player.GetRunesByType(RuneType.Endurance));
+        foreach (Game.Main.Rune rune in new[] { first, second })
+        {
+            TapRune(bar.m_RTrsStoredRunes, rune);
+            Click(runes.m_RuneInfo[0].m_BtnEngrave);
+            AnswerYes(game);
+            Assert.Equal(rune, monster.GetRune(rune.Slot));
+        }
+        Assert.Empty(player.GetRunesByType(RuneType.Endurance));
 
-        // Upgrade once, then x10 (tries until one succeeds).
-        runes.ShowEngravedRuneInfo(rune, null);
+        // Upgrade the first: refused without magic, then once, then x10 (tries until one succeeds).
+        TapRune(bar.m_RTrsRuneSlots, first);
         Click(runes.m_RuneInfo[1].m_BtnPowerUp);
         WinRuneUpgrade upgrade = gui.m_WinRuneUpgrade;
         Assert.True(upgrade.IsShown());
         int magic = Magic(player);
+        player.TakeResources(PlayerInfo.ResourceType.Magic, magic - 50);
+        Click(upgrade.m_PowerUpBtn);
+        Assert.Equal(LocalizeHelper.LocalizeError(IxvotraErrors.NotEnoughMagic), Shown(game));
+        Click(gui.m_WinQuestion.m_BtnYes);
+        Assert.Equal(0, first.Level);
+        player.GiveResources(new BasicParams.Price(PlayerInfo.ResourceType.Magic, magic - 50));
         Click(upgrade.m_PowerUpBtn);
         GameHost.Run(3f);
-        Assert.Equal(1, rune.Level);
+        Assert.Equal(1, first.Level);
         Assert.Equal(magic - 100, Magic(player));
         Click(upgrade.m_PowerUpBtn10x);
-        Assert.True(GameHost.Run(25f, () => rune.Level == 2));
+        Assert.True(GameHost.Run(25f, () => first.Level == 2));
         GameHost.Run(3f);
         Assert.Equal(0, (magic - 100 - Magic(player)) % 200);
         upgrade.CloseWindow();
+        Click(runes.m_RuneInfo[1].m_ExitBtn);
 
-        // Take it off for its price, then sell it from the storage.
+        // Take the second off for its price, then sell it from the storage.
         magic = Magic(player);
+        TapRune(bar.m_RTrsRuneSlots, second);
         Click(runes.m_RuneInfo[1].m_TakeOff);
         AnswerYes(game);
-        Assert.Null(monster.GetRune(rune.Slot));
-        Assert.Contains(rune, player.GetRunesByType(RuneType.Endurance));
+        Assert.Null(monster.GetRune(second.Slot));
         Assert.Equal(magic - BasicParams.GetRunesInfo().GetTakeOffPrice(1).m_Resourses[0].m_Amount, Magic(player));
 
         magic = Magic(player);
-        runes.ShowRuneInfo(rune, null);
+        TapRune(bar.m_RTrsStoredRunes, second);
         Click(runes.m_RuneInfo[0].m_BtnSell);
         AnswerYes(game);
-        Assert.DoesNotContain(rune, player.GetRunesByType(RuneType.Endurance));
-        Assert.Equal(magic + rune.GetSellingPrice(), Magic(player));
+        Assert.Empty(player.GetAllRunes());
+        Assert.Equal(magic + second.GetSellingPrice(), Magic(player));
+        Assert.Equal(first, monster.GetRune(first.Slot));
         Assert.Null(Shown(game));
         NoExceptions();
     }
@@ -391,7 +433,7 @@ public class MonsterTests
         GameManager game = GameRun.StartToMainScreen();
         PlayerInfo player = game.GetPlayerInfo();
         FENNOVO.GUIMan gui = game.GetGUIMan();
-        Game.Main.Rune rune = DropRune(game);
+        Game.Main.Rune rune = DropRune(game, 1);
         MyMonster monster = SelectTeamMonster(game);
         Assert.Equal(IxvotraErrors.NoError, player.PutOnRune(rune, monster));
         while (rune.Level < BasicParams.GetRunesInfo().GetLevelUpsInfo().GetMaxLevel())
@@ -400,7 +442,7 @@ public class MonsterTests
         }
 
         int magic = Magic(player);
-        gui.m_WinRunes.ShowEngravedRuneInfo(rune, null);
+        TapRune(gui.m_WinMain.m_PageMonsters.m_HeroBar.m_RTrsRuneSlots, rune);
         Click(gui.m_WinRunes.m_RuneInfo[1].m_BtnPowerUp);
         Click(gui.m_WinRuneUpgrade.m_PowerUpBtn);
         Assert.Equal(LocalizeHelper.LocalizeError(IxvotraErrors.MaxRuneLevel), Shown(game));
