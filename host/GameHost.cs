@@ -114,13 +114,20 @@ public static class GameHost
         gui.m_WinRuneUpgrade.m_SuccessAnim.AddComponent<Animator>();
         gui.m_WinRunes.m_RuneInfo = new[] { NewFilled<GUIRuneInfo>(gui.m_WinRunes.gameObject, "RuneInfo"), null };
         gui.m_WinSettings.m_SocialBtns = new[] { NewFilled<TextButton>(gui.m_WinSettings.gameObject, "Forum"), NewFilled<TextButton>(gui.m_WinSettings.gameObject, "Privacy"), NewFilled<TextButton>(gui.m_WinSettings.gameObject, "Support") };
+        // Each window a player opens without a close of its own has the close button that Unity's
+        // scene wires to GUIWindow.CloseWindow.
+        foreach (GUIWindow window in new GUIWindow[] { gui.m_WinSettings, gui.m_WinRuneUpgrade, gui.m_WinFAQ, gui.m_WinElements, gui.m_WinLanguage, gui.m_WinPreArena, gui.m_WinAllHeroes, gui.m_WinOneHero, gui.m_WinFriends })
+        {
+            NewFilled<Button>(window.gameObject, "BtnClose").onClick.AddListener(window.CloseWindow);
+        }
         BuildChatScreens(root);
         Activate(root);
     }
 
     // The chat screens (src/TeldeTor) of the GUI scene: TeldeTorMain reads the game's event manager in
     // Start, so it lives in a scene loaded after the lists. Its window manager holds one window per
-    // WinBase.WinType in that order; the icon buffer holds the profile icons.
+    // WinBase.WinType in that order and starts hidden (the Social page shows it); the icon buffer
+    // holds the profile icons, which the icon selection offers.
     private static void BuildChatScreens(GameObject parent)
     {
         GameObject chat = NewChild(parent, "TeldeTor");
@@ -135,13 +142,16 @@ public static class GameHost
             buffer.m_Icons.m_AllIcons.Add(new Sprite { name = "Icon" + i });
         }
         main.m_WinManager = NewWindow<WindowsManager>(chat, "WindowsManager");
+        main.m_WinManager.m_VisibleAtStart = false;
         GameObject windows = main.m_WinManager.gameObject;
         MainMenu menu = NewWindow<MainMenu>(windows, "MainMenu");
         menu.m_Buttons = new[] { NewFilled<ButtonTextIcon>(menu.gameObject, "Profile"), NewFilled<ButtonTextIcon>(menu.gameObject, "Global") };
+        IconSelectionWindow icons = NewWindow<IconSelectionWindow>(windows, "IconSelection");
+        icons.m_Icons = buffer.m_Icons;
         main.m_WinManager.m_AllWindows = new[]
         {
             NewWindow<WelcomeWindow>(windows, "Welcome"), NewWindow<MainWindow>(windows, "Main"), NewWindow<WinBase>(windows, "Loader"),
-            NewWindow<ProfileWindow>(windows, "Profile"), menu, NewWindow<WinBase>(windows, "IconSelection")
+            NewWindow<ProfileWindow>(windows, "Profile"), menu, icons
         };
         FillAll(chat);
     }

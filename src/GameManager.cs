@@ -2052,6 +2052,11 @@ public class GameManager : TransformBase
 
     private void OnRedeemReferralsReward(RedeemReferralRewardServiceResponse response)
     {
+        if (response.Error != IxvotraErrors.NoError)
+        {
+            return;
+        }
+        m_PlayerInfo.GiveResources(BasicParams.GetReferralsInfo().GetStepInfo(response.Step).Reward);
         m_SaveInTime = 1;
     }
 

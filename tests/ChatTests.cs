@@ -25,7 +25,7 @@ public class ChatTests
     [Fact]
     public void ChatLoginRefusedByTheLicenceReconnectsAndClosesOnPause()
     {
-        GameRun.StartToMainScreen();
+        OpenSocialPage(GameRun.StartToMainScreen());
         PlayerPrefsHelper.SetTeldetorLogin("tester");
         PlayerPrefsHelper.SetChatPassword("secret");
         Chat chat = (Chat)Chat.GetInstance();
@@ -55,6 +55,7 @@ public class ChatTests
     public void GlobalRoomJoinedReceivesAndSendsBehindTheLicence()
     {
         GameManager game = GameRun.StartToMainScreen();
+        OpenSocialPage(game);
         PlayerPrefsHelper.SetTeldetorLogin("tester");
         Chat chat = (Chat)Chat.GetInstance();
         chat.SetEventManager(game.GetEventManager());
@@ -100,12 +101,32 @@ public class ChatTests
 
     #region Job 21: chat screens
 
-    // The player walks the chat screens: welcome, menu, profile with its icon, icon selection and back,
-    // the global chat window; the invite button opens the game's friends window.
+    // The chat screens show only while the bottom bar's Social page is shown.
+    [Fact]
+    public void ChatScreensShowOnlyOnTheSocialPage()
+    {
+        GameManager game = GameRun.StartToMainScreen();
+        WindowsManager manager = WindowsManager.GetManager();
+        WinBase welcome = manager.m_AllWindows[(int)WinBase.WinType.Welcome];
+        Assert.False(welcome.IsVisible());
+        Assert.False(manager.GetComponent<UnityEngine.Canvas>().enabled);
+
+        OpenSocialPage(game);
+        Assert.True(welcome.IsVisible());
+        Assert.True(manager.GetComponent<UnityEngine.Canvas>().enabled);
+
+        game.GetGUIMan().m_WinMain.m_VertContainers[0].m_Switcher.m_ToggleSwitcher.m_Toggles[(int)WinMain.PageType.Game].isOn = true;
+        Assert.False(welcome.IsVisible());
+        Assert.False(manager.GetComponent<UnityEngine.Canvas>().enabled);
+    }
+
+    // The player walks the chat screens: welcome, menu, profile with its icon, icon selection (two
+    // choices) and back, the global chat window; the invite button opens the game's friends window.
     [Fact]
     public void ChatScreensMenuProfileIconAndGlobalWindow()
     {
         GameManager game = GameRun.StartToMainScreen();
+        OpenSocialPage(game);
         WindowsManager manager = WindowsManager.GetManager();
         WinBase welcome = manager.m_AllWindows[(int)WinBase.WinType.Welcome];
         MainMenu menu = (MainMenu)manager.m_AllWindows[(int)WinBase.WinType.MainMenu];
@@ -119,16 +140,22 @@ public class ChatTests
         menu.m_Buttons[0].m_Button.onClick.Invoke();
         Assert.True(profile.IsVisible());
         Assert.Equal(game.GetPlayerInfo().PlayerName, profile.m_PlayerName.text);
-        profile.m_PictureBtn.m_Button.onClick.Invoke();
-        Assert.True(manager.m_AllWindows[(int)WinBase.WinType.IconSelection].IsVisible());
-        TeldeTorProfile.GetProfile().ChangeIcon(2);
-        manager.m_AllWindows[(int)WinBase.WinType.IconSelection].m_ExitBtn.onClick.Invoke();
-        Assert.True(profile.IsVisible());
-        Assert.Same(PrefabsBuffer.GetIconById(2), profile.m_PictureBtn.m_Image.sprite);
-        Assert.Equal(2, PlayerPrefs.GetInt("UN_Icon", 0));
+        WinBase icons = manager.m_AllWindows[(int)WinBase.WinType.IconSelection];
+        foreach (int icon in new[] { 2, 1 })
+        {
+            profile.m_PictureBtn.m_Button.onClick.Invoke();
+            Assert.True(icons.IsVisible());
+            ButtonIcon[] buttons = icons.GetComponentsInChildren<ButtonIcon>(false);
+            Assert.Equal(4, buttons.Length);
+            Assert.Same(PrefabsBuffer.GetIconById(icon), buttons[icon].m_Image.sprite);
+            buttons[icon].m_Button.onClick.Invoke();
+            Assert.True(profile.IsVisible());
+            Assert.Same(PrefabsBuffer.GetIconById(icon), profile.m_PictureBtn.m_Image.sprite);
+            Assert.Equal(icon, PlayerPrefs.GetInt("UN_Icon", 0));
+        }
 
         profile.m_MenuBtn.onClick.Invoke();
-        Assert.Same(PrefabsBuffer.GetIconById(2), menu.m_Buttons[0].m_Image.sprite);
+        Assert.Same(PrefabsBuffer.GetIconById(1), menu.m_Buttons[0].m_Image.sprite);
         menu.m_Buttons[1].m_Button.onClick.Invoke();
         Assert.True(manager.m_AllWindows[(int)WinBase.WinType.Main].IsVisible());
 
@@ -147,6 +174,7 @@ public class ChatTests
     public void WelcomeNextWithAnInvalidEmailShowsTheError()
     {
         GameManager game = GameRun.StartToMainScreen();
+        OpenSocialPage(game);
         WelcomeWindow welcome = (WelcomeWindow)WindowsManager.GetManager().m_AllWindows[(int)WinBase.WinType.Welcome];
 
         welcome.m_LoginInput.text = "not-an-email";
@@ -158,6 +186,12 @@ public class ChatTests
     }
 
     #endregion
+
+    // The bottom bar's Social page, which shows the chat screens.
+    private static void OpenSocialPage(GameManager game)
+    {
+        game.GetGUIMan().m_WinMain.m_VertContainers[0].m_Switcher.m_ToggleSwitcher.m_Toggles[(int)WinMain.PageType.Social].isOn = true;
+    }
 
     private static Message GroupChat(string from, string text)
     {

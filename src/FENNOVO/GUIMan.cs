@@ -29,12 +29,13 @@ namespace FENNOVO
 
         #region Windows
         public WinMain m_WinMain;
-        public GUIWindow m_WinFriends;
-        public GUIWindow m_WinLanguage;
+        public WinFriends m_WinFriends;
+        public WinLanguage m_WinLanguage;
         public GUIWindow m_WinFAQ;
         public GUIWindow m_WinElements;
-        public GUIWindow m_WinPreArena;
-        public GUIWindow m_WinAllHeroes;
+        public WinPreArena m_WinPreArena;
+        public WinAllHeroes m_WinAllHeroes;
+        public GUIOneHeroWindow m_WinOneHero;
         public WinSettings m_WinSettings;
         public WinRuneUpgrade m_WinRuneUpgrade;
         public WinChancesTable m_WinChancesTable;
@@ -106,6 +107,7 @@ namespace FENNOVO
             m_AllWindows.Add(m_WinDungeons);
             m_AllWindows.Add(m_WinQuestion);
             m_AllWindows.Add(m_WinStoryMessage);
+            m_AllWindows.Add(m_WinOneHero);
 
             for (int i = 0; i < m_AllWindows.Count; i++)
             {

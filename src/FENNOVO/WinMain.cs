@@ -34,7 +34,7 @@ namespace FENNOVO
         public GUIPageMonsters m_PageMonsters;
         public GUIPageMain m_PageMain;
         public GUIPageWindow m_PageQuests;
-        public GUIPageWindow m_PageSocial;
+        public GUIPageSocial m_PageSocial;
 
         public HPBar m_BossHPBar;
         public RectTransform m_TutorialHPBarPlace;

@@ -26,6 +26,14 @@ namespace TeldeTor
             m_SetVisibleListener = listener;
         }
 
+        public static void SetVisible(bool visible)
+        {
+            if (m_SetVisibleListener != null)
+            {
+                m_SetVisibleListener(visible);
+            }
+        }
+
         public static void OnMessageReceived(TeldeTorMain.RoomData data, ChatMessage message)
         {
             Debug.Log(string.Format("Chat message {0} in {1} room, unread {2}", message.MessageId, data.m_RoomType, data.m_UnreadMessagesCount));
