@@ -170,27 +170,48 @@ public class BattleTests : IDisposable
 
     #region Arena (job 8)
 
+    // The main page's arena button opens the arena window: its search is refused without arena
+    // energy and off-line, as the game shows errors; on-line a cancelled search finds nobody, and a
+    // search finds an opponent, closes the window and the battle changes the rating.
     [Fact]
-    public void ArenaSearchFindsAnOpponentAndTheBattleChangesTheRating()
+    public void ArenaWindowSearchesCancelsAndTheBattleChangesTheRating()
     {
         GameManager game = StartPastTutorial();
         PlayerInfo player = game.GetPlayerInfo();
-        Assert.Equal(IxvotraErrors.ConnectionError, game.TryToStartArena());
+        GUIMan gui = game.GetGUIMan();
+        WinPreArena arena = gui.m_WinPreArena;
+        int arenaEnergy = player.GetCurrentArenaEnergy();
+        Press(MainPage(game).m_BtnArena);
+        Assert.True(arena.IsShown());
+        Assert.Equal(LocalizeHelper.LocalizeString("ArenaEnergy") + ": " + arenaEnergy + "/" + player.GetMaxArenaEnergy(), arena.m_Energy.text);
+        Assert.Equal(LocalizeHelper.LocalizeString("ArenaRating") + ": 0", arena.m_Rating.text);
+
+        BasicParams.Price allEnergy = new BasicParams.Price(PlayerInfo.ResourceType.ArenaEnergy, arenaEnergy);
+        Assert.Equal(IxvotraErrors.NoError, player.TryToTakeResources(allEnergy));
+        Press(arena.m_BtnSearch);
+        Assert.Equal(LocalizeHelper.LocalizeError(IxvotraErrors.NotEnoughArenaEnergy), gui.m_WinQuestion.m_Text.text);
+        Press(gui.m_WinQuestion.m_BtnYes);
+        player.GiveResources(allEnergy);
+        Press(arena.m_BtnSearch);
+        Assert.Equal(LocalizeHelper.LocalizeError(IxvotraErrors.ConnectionError), gui.m_WinQuestion.m_Text.text);
+        Press(gui.m_WinQuestion.m_BtnYes);
 
         m_Server = new StandInServer(Path.Combine(Application.dataPath, "Resources", "Lists"), 0);
         m_Server.Start();
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", m_Server.Url);
-        int arenaEnergy = player.GetCurrentArenaEnergy();
 
         // a cancelled search finds nobody
-        Assert.Equal(IxvotraErrors.NoError, game.TryToStartArena());
-        game.CancelArena();
+        Press(arena.m_BtnSearch);
+        Assert.True(arena.m_BtnCancel.gameObject.activeSelf);
+        Press(arena.m_BtnCancel);
         GameHost.Run(3f);
         Assert.Equal(GameManager.GameMode.Preparations, game.m_GameMode);
+        Assert.True(arena.m_BtnSearch.gameObject.activeSelf);
         Assert.Equal(arenaEnergy, player.GetCurrentArenaEnergy());
 
-        Assert.Equal(IxvotraErrors.NoError, game.TryToStartArena());
+        Press(arena.m_BtnSearch);
         Assert.True(GameHost.Run(10f, () => game.IsArenaBattle()), "no arena battle: " + game.m_GameMode);
+        Assert.False(arena.IsShown());
         Assert.Equal(arenaEnergy - 1, player.GetCurrentArenaEnergy());
         // one opponent for each slot of the player's team
         Assert.Equal(game.GetMyTeamMonsters().Count, game.GetMyEnemyTeamMonsters().Count(m => m != null));

@@ -52,6 +52,12 @@ public static class GameRun
         typeof(Game.Network.HeroMasters.InApp.UnityStore).GetField("m_StoreController", statics).SetValue(null, null);
     }
 
+    // Presses the close button that the host's scene gives the window.
+    public static void Close(FENNOVO.GUIWindow window)
+    {
+        window.transform.Find("BtnClose").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+    }
+
     public static int TeamSize(PlayerInfo player)
     {
         return System.Array.FindAll(player.m_ActivatedMonsters, monster => monster != null).Length;

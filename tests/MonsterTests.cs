@@ -301,6 +301,37 @@ public class MonsterTests
 
     #endregion
 
+    #region Job 30: all heroes and the one-hero window
+
+    // The Monsters page's button opens every monster of the lists; tapping one shows it in the
+    // one-hero window, whose close goes back to the list.
+    [Fact]
+    public void AllHeroesWindowShowsEveryMonsterAndTheTappedOne()
+    {
+        GameManager game = GameRun.StartPastTutorial();
+        GUIMan gui = game.GetGUIMan();
+        Click(OpenMonsters(game, GUIPageMonsters.PageMode.Page_General).m_ElementsBtn);
+        Assert.True(gui.m_WinAllHeroes.IsShown());
+        Monster[] all = MonstersManager.m_AllMonsters.Values.ToArray();
+        TextButton[] heroes = gui.m_WinAllHeroes.GetComponentsInChildren<TextButton>(false);
+        Assert.Equal(all.Select(LocalizeHelper.GetLocalizedMonsterName), heroes.Select(hero => hero.m_Header.text));
+
+        foreach (int i in new[] { 0, all.Length - 1 })
+        {
+            Click(heroes[i]);
+            Assert.True(gui.m_WinOneHero.IsShown());
+            Assert.Same(all[i], gui.m_WinOneHero.m_MonsterInfo.m_MyMonster.m_Monster);
+            GameRun.Close(gui.m_WinOneHero);
+            Assert.False(gui.m_WinOneHero.IsShown());
+            Assert.True(gui.m_WinAllHeroes.IsShown());
+        }
+        GameRun.Close(gui.m_WinAllHeroes);
+        Assert.False(gui.m_WinAllHeroes.IsShown());
+        NoExceptions();
+    }
+
+    #endregion
+
     #region Job 15: runes
 
     // A rune as a won level drops it, shown in the drop window.

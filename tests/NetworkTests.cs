@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using FENNOVO;
 using Game.Network;
 using StandIn;
 using UnityEngine;
@@ -83,17 +84,29 @@ public class NetworkTests : IDisposable
         Assert.True(ServicesManager.IsOnLine());
     }
 
+    // The settings' language window: choosing a language closes it and reloads the localisation,
+    // which the settings show; then back to English.
     [Fact]
-    public void LanguageChangeReloadsTheLocalisation()
+    public void LanguageWindowChangesTheLanguageAndReloadsTheLocalisation()
     {
         StartServer(lists =>
         {
             Edit(lists, "VersionsList.txt", "\"EN\": 1", "\"EN\": 1, \"RU\": 1");
             File.WriteAllText(Path.Combine(lists, "Localization_RU.txt"), File.ReadAllText(Path.Combine(lists, "Localization_EN.txt")).Replace("\"Language\": \"Language\"", "\"Language\": \"Язык\""));
         });
-        GameManager game = StartOnLine();
-        game.GetEventManager().OnLanguageChanged(game, SystemLanguage.Russian);
-        Assert.True(GameHost.Run(5f, () => LocalizeHelper.LocalizeString("Language") == "Язык"), "the localisation was not reloaded");
+        GUIMan gui = StartOnLine().GetGUIMan();
+        DismissStory(gui);
+        Click(gui.m_WinMain.m_PageMain.m_BtnSettings);
+        foreach (var (language, text) in new[] { (SystemLanguage.Russian, "Язык"), (SystemLanguage.English, "Language") })
+        {
+            Click(gui.m_WinSettings.m_LanguageBtn);
+            TextButton[] buttons = gui.m_WinLanguage.GetComponentsInChildren<TextButton>(false);
+            Assert.Equal(new[] { "English", "Russian", "Portuguese", "Spanish" }, buttons.Select(button => button.m_Header.text));
+            Click(buttons.Single(button => button.m_Header.text == LocalizeHelper.GetLanguageName(language)));
+            Assert.False(gui.m_WinLanguage.IsShown());
+            Assert.True(GameHost.Run(5f, () => gui.m_WinSettings.m_LanguageBtn.m_Header.text == text), "the localisation was not reloaded");
+            Assert.Equal(language, Game.Utils.PlayerPrefsHelper.GetLanguage());
+        }
     }
 
     #endregion
@@ -230,5 +243,60 @@ public class NetworkTests : IDisposable
         Assert.True(GameHost.Run(2f, () => Engine.Log.Any(line => line.Contains("ShareReferralLink: http"))), "no referral link");
     }
 
+    // The main page's friends button: the player shares the link and, once an invited friend has
+    // reached step 1's level, redeems it; its reward comes once and a second redeem is refused.
+    [Fact]
+    public void FriendsWindowSharesTheLinkAndRedeemsAReferralStepOnce()
+    {
+        StartServer();
+        GameManager game = StartOnLine();
+        AccountService.Account account = Register(game);
+        string friendId = (string)m_Server.Accounts.Handle(new CommandRequest("{\"command\":\"registration\",\"data\":{}}", null)).Value["id"];
+        AccountService.Account friend = m_Server.Accounts.Find(friendId);
+        friend.Inviter = account.Id;
+        friend.Profile = (System.Text.Json.Nodes.JsonObject)System.Text.Json.Nodes.JsonNode.Parse("{\"playerInfoData\":{\"general\":{\"level\":2}}}");
+        PlayerInfo player = game.GetPlayerInfo();
+        int gems = player.GetResources(PlayerInfo.ResourceType.Gems);
+
+        GUIMan gui = game.GetGUIMan();
+        DismissStory(gui);
+        Click(gui.m_WinMain.m_PageMain.m_BtnFriends);
+        WinFriends friends = gui.m_WinFriends;
+        Assert.True(friends.IsShown());
+        Click(friends.m_BtnShare);
+        Assert.True(GameHost.Run(2f, () => Engine.Log.Any(line => line.Contains("ShareReferralLink: http"))), "no referral link");
+
+        TextButton[] steps = null;
+        Assert.True(GameHost.Run(5f, () => (steps = friends.GetComponentsInChildren<TextButton>(false).Where(button => button != friends.m_BtnShare).ToArray()).Length == 3), "no referral steps");
+        string step1 = LocalizeHelper.LocalizeString("ReferralStep");
+        string reward = " 50 " + LocalizeHelper.LocalizeResources(PlayerInfo.ResourceType.Gems);
+        Assert.Equal(string.Format(step1, 1, 2, reward, 1), steps[0].m_Header.text);
+        Click(steps[0]);
+        Assert.True(GameHost.Run(5f, () => steps[0].m_Header.text == string.Format(step1, 1, 2, reward, 0)), "step 1 not redeemed");
+        Assert.Equal(gems + 50, player.GetResources(PlayerInfo.ResourceType.Gems));
+
+        Click(steps[0]);
+        Assert.True(GameHost.Run(5f, () => gui.m_WinQuestion.IsShown()), "no refusal");
+        Assert.Equal(LocalizeHelper.LocalizeError(IxvotraErrors.AlreadyRedeemed), gui.m_WinQuestion.m_Text.text);
+        Assert.Equal(gems + 50, player.GetResources(PlayerInfo.ResourceType.Gems));
+        Click(gui.m_WinQuestion.m_BtnYes);
+        GameRun.Close(friends);
+        Assert.False(friends.IsShown());
+    }
+
     #endregion
+
+    private static void Click(GUIButtonBase button)
+    {
+        button.m_Button.onClick.Invoke();
+    }
+
+    // The tutorial's story messages keep other windows from opening; the player reads them through.
+    private static void DismissStory(GUIMan gui)
+    {
+        for (int i = 0; i < 20 && gui.m_WinStoryMessage.IsBusy(); i++)
+        {
+            Click(gui.m_WinStoryMessage.m_BtnNext);
+        }
+    }
 }

@@ -272,13 +272,26 @@ public class ServicesTests : IDisposable
         Click(gui.m_WinQuestion.m_BtnYes); // the "no tutorial" message
         DismissStory(gui);
 
+        // Each window closes with its close button: FAQ and language go back to the settings,
+        // the elements window (which closed the settings) back to the main screen.
         Click(settings.m_FAQBtn);
         Assert.True(gui.m_WinFAQ.gameObject.activeSelf);
         Assert.Equal(1, LogCount("Analytics.CustomEvent: OpenFAQ"));
+        GameRun.Close(gui.m_WinFAQ);
+        Assert.False(gui.m_WinFAQ.gameObject.activeSelf);
+        Assert.True(settings.gameObject.activeSelf);
         Click(settings.m_LanguageBtn);
         Assert.True(gui.m_WinLanguage.gameObject.activeSelf);
+        GameRun.Close(gui.m_WinLanguage);
+        Assert.True(settings.gameObject.activeSelf);
         Click(settings.m_ShowElements);
         Assert.True(gui.m_WinElements.gameObject.activeSelf);
+        Assert.False(settings.gameObject.activeSelf);
+        GameRun.Close(gui.m_WinElements);
+        Assert.False(gui.m_WinElements.gameObject.activeSelf);
+        GameRun.Close(OpenSettings(game));
+        Assert.False(settings.gameObject.activeSelf);
+        Assert.True(gui.m_WinMain.gameObject.activeSelf);
     }
 
     [Fact]
