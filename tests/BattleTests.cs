@@ -218,7 +218,9 @@ public class BattleTests : IDisposable
         Press(page.m_BtnMeetEvee);
         Assert.True(GameHost.Run(10f, () => game.m_GameMode == GameManager.GameMode.BossFight), "no fight: " + game.m_GameMode);
 
-        Assert.True(page.m_BtnSpeed.gameObject.activeSelf);
+        // the page's top bar hides for the battle, the controls stay on the screen
+        Assert.False(page.m_TopTrm.gameObject.activeSelf);
+        Assert.True(page.m_BtnSpeed.gameObject.activeInHierarchy && page.m_TglPlay.gameObject.activeInHierarchy && page.m_BtnSettings.gameObject.activeInHierarchy);
         Press(page.m_BtnSpeed);
         Assert.Equal(2f, Time.timeScale);
         Press(page.m_BtnSpeed);

@@ -226,6 +226,35 @@ public class ServicesTests : IDisposable
         Assert.False(GameCenter.Instance.WasRegisteredSuccessfully());
     }
 
+    // A second device signs in to the account bound to the first device's profile and loads that one.
+    [Fact]
+    public void GooglePlayOnASecondDeviceLoadsTheOtherProgress()
+    {
+        m_Server = new StandInServer(Path.Combine(ResourcesDir(), "Lists"), 0);
+        m_Server.Start();
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", m_Server.Url);
+        Engine.RealTime = true;
+        string[] logins = new string[2];
+        GameManager game = null;
+        for (int device = 0; device < 2; device++)
+        {
+            game = GameRun.StartToMainScreen();
+            game.GetServicesManager().GetHM().Registration();
+            Assert.True(GameHost.Run(20f, () => PlayerPrefsHelper.HasLogin()), "not registered");
+            logins[device] = PlayerPrefsHelper.GetLogin();
+            if (GameCenter.Instance.IsLoggedIn())
+            {
+                GameCenter.Instance.Logout();
+            }
+            Click(OpenSettings(game).m_SocialBtns[1]);
+            Assert.True(GameHost.Run(20f, () => GameCenter.Instance.WasRegisteredSuccessfully() || game.GetGUIMan().m_WinQuestion.gameObject.activeSelf), "no answer to the bind");
+        }
+        Assert.NotEqual(logins[0], logins[1]);
+        Click(game.GetGUIMan().m_WinQuestion.m_BtnYes);
+        Assert.True(GameHost.Run(20f, () => PlayerPrefsHelper.GetLogin() == logins[0]), "other progress not loaded");
+        Assert.DoesNotContain(Engine.Log, line => line.Contains("WrongAccount"));
+    }
+
     [Fact]
     public void GooglePlayBindFailsOffLine()
     {

@@ -316,7 +316,7 @@ namespace FENNOVO
             BindNetworkServiceResponse response = info.m_Response;
             ShowQuestion("AccountConflict", delegate
             {
-                ProfileSync.Load(m_GameManager, PlayerPrefsHelper.GetLogin(), response.Network, response.NetworkId, response.NetworkKey, ConflictWasResolved);
+                ProfileSync.Load(m_GameManager, (string)response.Value["login"], response.Network, response.NetworkId, response.NetworkKey, ConflictWasResolved);
             }, delegate
             {
                 ProfileSync.Resolve(m_GameManager, response.Network, response.NetworkId, response.NetworkKey, ConflictWasResolved);

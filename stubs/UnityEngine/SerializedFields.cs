@@ -129,7 +129,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (!isObject)
+                if (!isObject && !typeof(Transform).IsAssignableFrom(ft))
                 {
                     Component existing = FindOnSelfOrAncestors(c.gameObject, ft);
                     if (existing != null)
