@@ -310,6 +310,18 @@ public class ServicesTests : IDisposable
         Assert.True(gui.m_WinElements.gameObject.activeSelf);
     }
 
+    // All windows closed over the tutorial's greeting (its second message queued): other windows open again.
+    [Fact]
+    public void WindowsOpenAfterAllAreClosedOverAQueuedStoryMessage()
+    {
+        GUIMan gui = GameRun.StartToMainScreen().GetGUIMan();
+        Assert.True(gui.m_WinStoryMessage.IsBusy());
+        gui.CloseAllWindowsButMain();
+        Assert.False(gui.m_WinStoryMessage.gameObject.activeSelf);
+        Click(gui.m_WinMain.m_PageMain.m_BtnSettings);
+        Assert.True(gui.m_WinSettings.gameObject.activeSelf);
+    }
+
     [Fact]
     public void SaveButtonSavesTheProgress()
     {

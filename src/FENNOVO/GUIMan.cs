@@ -278,6 +278,7 @@ namespace FENNOVO
             {
                 CloseWindow(m_OpenedWindows[m_OpenedWindows.Count - 1].m_Window);
             }
+            m_WinStoryMessage.DropMessages();
         }
 
         public void SwitchPage(WinMain.PageType type)

@@ -56,6 +56,16 @@ namespace FENNOVO
             m_Messages.Enqueue(new StoryMessage { m_Key = key, m_IconIndex = iconIndex, m_Unit = unit });
         }
 
+        /// <summary>
+        /// Forgets the messages still queued, as when the window was closed with all the others.
+        /// </summary>
+        public void DropMessages()
+        {
+            m_Busy = false;
+            m_Callback = null;
+            m_Messages.Clear();
+        }
+
         private void ShowNextMessage()
         {
             StoryMessage message = m_Messages.Dequeue();
