@@ -123,6 +123,7 @@ public class ProgressTests
         GameManager game = GameRun.StartToMainScreen();
         Assert.Equal(TutorialNew.TutorialPhase.Greetings, Phase(game));
         Assert.True(game.GetGUIMan().m_WinStoryMessage.IsBusy());
+        Assert.False(game.GetGUIMan().m_WinMain.m_PageMain.m_BtnMeetEvee.gameObject.activeSelf); // until the tutorial shows it
 
         Assert.True(PlayUntil(game, 30f, () => Phase(game) == TutorialNew.TutorialPhase.GoToSecondWave));
         game.SaveProgress();

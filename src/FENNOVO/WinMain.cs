@@ -67,10 +67,20 @@ namespace FENNOVO
             }
 
             m_GUIPlayerInfo.Init(this);
+            GetEventManager().AddPlayerWasLoadedListener(PlayerWasLoaded);
 
             m_BossHPBarParent = m_BossHPBar.transform.parent;
             m_BossHPBars.Add(m_BossHPBar);
             m_BossHPBar.gameObject.SetActive(false);
+        }
+
+        // A new profile starts in the tutorial, which shows the main page's controls step by step.
+        private void PlayerWasLoaded(PlayerInfo pInfo)
+        {
+            if (pInfo.m_TutorialNew != null)
+            {
+                m_PageMain.PrepareForTutorial();
+            }
         }
 
         private void PageToggleWasChanged(ComplexToggle_New toggle)
