@@ -67,19 +67,19 @@ public class ProgressTests
             }
             else if (hero != null && !monsters.m_HeroBar.gameObject.activeInHierarchy)
             {
-                // Power up: the screen names the monster and its material.
-                GUIMonsterButton main = monsters.GetMonsterButtonByName(BasicParams.m_TutorialData.GetPowerUpMonster());
-                if (evolution.GetMyMonsterSelected() != null && evolution.GetMyMonsterSelected() != main.m_MyMonster)
+                // Power up: the monster under the arrow, then the material the screen names after it.
+                string material = gui.m_SmallMessage.m_Text.text.Split('+').Last().Trim();
+                if (evolution.GetMyMonsterSelected() != null && evolution.GetMyMonsterSelected() != hero.m_MyMonster)
                 {
                     Press(evolution.m_MainSlot);
                 }
                 else if (evolution.GetMyMonsterSelected() == null)
                 {
-                    Press(main);
+                    Press(hero);
                 }
                 else if (evolution.GetMyMonsterSelectedMaterials().All(m => m == null))
                 {
-                    Press(monsters.m_Scroll.content.GetComponentsInChildren<GUIMonsterButton>().First(b => b.m_MyMonster != null && b.m_MyMonster.GetName() == "Goblin_Fire" && !player.IsMonsterActive(b.m_MyMonster)));
+                    Press(monsters.m_Scroll.content.GetComponentsInChildren<GUIMonsterButton>().First(b => b != hero && b.m_MyMonster != null && LocalizeHelper.GetLocalizedMonsterName(b.m_MyMonster.m_Monster) == material && !player.IsMonsterActive(b.m_MyMonster)));
                 }
                 else
                 {

@@ -145,6 +145,7 @@ namespace FENNOVO
             }
             m_SmallMessage.UpdateObject(deltaTime);
             m_GestureMessage.UpdateObject(deltaTime);
+            KeepArrowOnTutorialMonster();
         }
 
         public void LocalizeEverything()
@@ -608,6 +609,21 @@ namespace FENNOVO
             }
         }
 
+        // The monsters page hands its buttons to other monsters when it refreshes; the arrow follows
+        // the tutorial's monster.
+        private void KeepArrowOnTutorialMonster()
+        {
+            if (m_TutorialMonsterName == null || m_ArrowHint == null)
+            {
+                return;
+            }
+            GUIMonsterButton button = GetPageMonsters().GetMonsterButtonByName(m_TutorialMonsterName);
+            if (button != null && m_ArrowHint.m_Transform.parent != button.transform)
+            {
+                MakeArrowHint(button.transform);
+            }
+        }
+
         private void TutorialStepIsDone()
         {
             RemoveArrowHint();
@@ -654,7 +670,7 @@ namespace FENNOVO
         public void PreparePowerUpTutorial(UnityAction poweredUp, string monsterName, string materialName)
         {
             StartTutorialOnMonstersPage(poweredUp, monsterName, GUIPageMonsters.PageMode.Page_Evolution);
-            ShowTextOnTheScreen(string.Format("{0} + {1}", LocalizeHelper.GetLocalizedMonsterName(monsterName), LocalizeHelper.GetLocalizedMonsterName(materialName)));
+            ShowTextOnTheScreen(string.Format("{0} + {1}", LocalizeHelper.GetLocalizedMonsterName(MonstersManager.GetMonsterByName(monsterName)), LocalizeHelper.GetLocalizedMonsterName(MonstersManager.GetMonsterByName(materialName))));
             m_GameManager.GetEventManager().AddMonsterPowerUpListener(TutorialMonsterWasPoweredUp);
         }
 
