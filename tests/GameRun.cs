@@ -45,6 +45,7 @@ public static class GameRun
     {
         System.Reflection.BindingFlags statics = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
         InputController.m_OnGestureClbck = null;
+        typeof(SoundManager).GetField("m_LastTimeClick", statics).SetValue(null, 0f);
         typeof(QuestsManager).GetField("m_QuestsHolder", statics).SetValue(null, null);
         typeof(LocalizeHelper).GetField("m_EventManager", statics).SetValue(null, null);
         typeof(ShopParameters).GetField("m_Store", statics).SetValue(null, null);

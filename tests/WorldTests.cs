@@ -78,6 +78,22 @@ public class WorldTests
         Assert.Equal(Vector3.zero, CameraTracker.m_RealCameraTrm.localPosition);
     }
 
+    // Job 29: a tap asks for the click, a story or small message for the message sound.
+    [Fact]
+    public void TapsAndMessagesPlayTheirSounds()
+    {
+        GameManager game = GameRun.StartToMainScreen(); // the tutorial's greeting is read
+        SoundManager sounds = PrefabManager.GetSoundManager();
+        AudioSource source = sounds.GetComponents<AudioSource>().First(s => !s.loop);
+        GUIPageMain page = game.GetGUIMan().m_WinMain.m_PageMain;
+        Assert.NotNull(sounds.m_ButtonClick);
+        Assert.Same(sounds.m_ShowMessage, source.lastOneShot);
+        page.m_BtnSettings.m_Button.onClick.Invoke();
+        Assert.Same(sounds.m_ButtonClick, source.lastOneShot);
+        page.m_TglPlay.m_Toggle.isOn = !page.m_TglPlay.m_Toggle.isOn; // "Auto play: On" on the screen
+        Assert.Same(sounds.m_ShowMessage, source.lastOneShot);
+    }
+
     // Job 30: the HP bars over the monsters follow the damage and the battle labels pop up over them.
     [Fact]
     public void StoryBattleShowsHPBarsAndBattleLabels()

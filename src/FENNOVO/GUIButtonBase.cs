@@ -18,6 +18,7 @@ namespace FENNOVO
 
         protected virtual void ButtonWasClicked()
         {
+            SoundManager.PlayButtonClick();
             if (m_OnBtnClickClbck != null)
             {
                 m_OnBtnClickClbck(this);

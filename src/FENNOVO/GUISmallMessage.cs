@@ -31,6 +31,7 @@ namespace FENNOVO
             m_Text.color = color;
             m_TimeLeft = m_ShowTime;
             gameObject.SetActive(true);
+            SoundManager.PlayMessageSound();
         }
 
         public void UpdateObject(float deltaTime)

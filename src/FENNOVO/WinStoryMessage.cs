@@ -69,6 +69,7 @@ namespace FENNOVO
         private void ShowNextMessage()
         {
             StoryMessage message = m_Messages.Dequeue();
+            SoundManager.PlayMessageSound();
             m_Text.text = LocalizeHelper.LocalizeString(message.m_Key);
             m_CharacterName.text = LocalizeHelper.LocalizeString(message.m_Unit.ToString());
             int icon = (int)message.m_Unit * IconsPerCharacter + message.m_IconIndex;
