@@ -39,6 +39,22 @@ public static class GameRun
         return StartToMainScreen(dir);
     }
 
+    // Wins a stage of the player's story planet from the battle button, two strong monsters joining the team.
+    public static void WinStoryStage(GameManager game, int stage)
+    {
+        PlayerInfo player = game.GetPlayerInfo();
+        for (int i = 0; i < 2 && Array.IndexOf(player.m_ActivatedMonsters, null) >= 0; i++)
+        {
+            MyMonster strong;
+            player.SummonHero("Golem_Fire", 6, 40, GeneralQuality.Legendary, out strong);
+            player.ActivateMonster(strong, Array.IndexOf(player.m_ActivatedMonsters, null));
+        }
+        player.SetPlayerPlanetLevel(stage);
+        game.GetGUIMan().m_WinMain.m_PageMain.m_BtnMeetEvee.m_Button.onClick.Invoke();
+        Assert.True(GameHost.Run(200f, () => game.m_GameMode == GameManager.GameMode.WaitingForActionsFromPlayer), "no match over: " + game.m_GameMode);
+        Assert.Equal(LocalizeHelper.LocalizeString("Victory"), game.GetGUIMan().m_WinMatchOver.m_Header.text);
+    }
+
     // A device runs one game a process; these statics would keep the listeners, store and quests of
     // the games that earlier tests started in this one.
     public static void ForgetEarlierGames()

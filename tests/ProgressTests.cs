@@ -133,6 +133,45 @@ public class ProgressTests
         Assert.DoesNotContain(Engine.Log, line => line.StartsWith("[Exception]"));
     }
 
+    // The first win of Location 01's stage 4 starts the runes tutorial back on the main screen: a rune
+    // given, engraved on the monster that has a free slot, then the power-up window under its arrow.
+    [Fact]
+    public void RunesTutorialFollowsTheFirstWinOfItsStage()
+    {
+        GameManager game = GameRun.StartPastTutorial();
+        GUIMan gui = game.GetGUIMan();
+        WinRunes runes = gui.m_WinRunes;
+        GameRun.WinStoryStage(game, RunesTutorial.StageNum);
+        Assert.Equal(RunesTutorial.LocationName, game.m_LaunchingLevel.m_DungeonDifficulty.m_Dungeon.m_DungeonName);
+        Assert.False(runes.IsShown());
+        Press(gui.m_WinMatchOver.m_BtnBack);
+        Assert.True(GameHost.Run(10f, () => runes.IsShown()), "no rune given");
+        Assert.True(runes.m_RuneInfo[0].m_Drop.activeSelf);
+        Game.Main.Rune rune = runes.m_RuneInfo[0].m_Rune;
+
+        Press(runes.m_RuneInfo[0].m_BtnDropTake);
+        Assert.NotNull(runes.m_RuneInfo[0].m_BtnEngrave.GetComponentInChildren<GUIArrowHelper>());
+        GameHost.Run(0.2f);
+        Press(runes.m_RuneInfo[0].m_BtnEngrave);
+        Press(gui.m_WinQuestion.m_BtnYes);
+        Assert.Contains(game.GetPlayerInfo().m_SortedListOfMonsters, monster => monster.GetRune(rune.Slot) == rune);
+
+        // the engraved rune, as the hero bar opens it, and its power-up button under the arrow
+        runes.ShowEngravedRuneInfo(rune, null);
+        Assert.NotNull(runes.m_RuneInfo[1].m_BtnPowerUp.GetComponentInChildren<GUIArrowHelper>());
+        Press(runes.m_RuneInfo[1].m_BtnPowerUp);
+        gui.m_WinRuneUpgrade.CloseWindow();
+        Assert.Null(gui.GetComponentInChildren<GUIArrowHelper>());
+        Press(runes.m_RuneInfo[1].m_ExitBtn);
+        Assert.False(runes.IsShown());
+
+        // a later win of the same stage gives no more
+        GameRun.WinStoryStage(game, RunesTutorial.StageNum);
+        Press(gui.m_WinMatchOver.m_BtnBack);
+        GameHost.Run(3f);
+        Assert.False(runes.IsShown());
+    }
+
     #endregion
 
     #region Jobs 1 and 3: the saved profile, loaded at the next start; reset

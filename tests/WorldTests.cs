@@ -119,6 +119,19 @@ public class WorldTests
         Assert.True(labels > 0);
     }
 
+    // Job 30: the first win of a planet's last stage levels the player up, and the level-up popup shows it.
+    [Fact]
+    public void LastStageWonLevelsUpAndShowsThePopup()
+    {
+        GameManager game = GameRun.StartPastTutorial();
+        GameRun.WinStoryStage(game, game.GetPlayerInfo().GetCurrentLevel().m_DungeonDifficulty.m_Levels.Count);
+        FENNOVO.GUILevelUp popup = game.GetGUIMan().GetComponentInChildren<FENNOVO.GUILevelUp>();
+        Assert.Equal(1, game.GetPlayerInfo().m_PlayerLevel);
+        Assert.Equal(game.GetPlayerInfo().GetPlayerLevelForUI().ToString(), popup.m_LevelNumber.text);
+        GameHost.Run(4f);
+        Assert.False(popup.gameObject.activeInHierarchy);
+    }
+
     // Job 31: landscape edits on the running game's planet pay energy, refuse what they can't do, undo and revert.
     [Fact]
     public void PlanetEditsPayEnergyAndUndoAndRevert()

@@ -26,6 +26,7 @@ namespace FENNOVO
         private const float HorizontalRefAspect = 16f / 9f;
         private const float VerticalRefAspect = 9f / 16f;
         private const float BlackScreenFadeTime = 0.5f;
+        private const float LevelUpShowTime = 3f;
 
         #region Windows
         public WinMain m_WinMain;
@@ -70,6 +71,7 @@ namespace FENNOVO
         private UnityAction m_BattleStartClbck;
         private UnityAction m_TutorialClbck;
         private string m_TutorialMonsterName;
+        private bool m_RunesTutorialWaits;
 
         private void Awake()
         {
@@ -124,6 +126,9 @@ namespace FENNOVO
 
             LocalizeEverything();
             m_WinMain.Show();
+            manager.GetEventManager().AddPlayerLevelUpListener(PlayerLevelUp);
+            manager.GetEventManager().AddMatchOverListener(MatchIsOver);
+            manager.GetEventManager().AddGameModeChangeListener(GameModeChanged);
         }
 
         private void RegisterWindow(GUIWindow.WinType type, GUIWindow window)
@@ -477,6 +482,19 @@ namespace FENNOVO
             }
         }
 
+        private void PlayerLevelUp(PlayerInfo pInfo, int deltaLevel, int timeSec)
+        {
+            StartCoroutine(ShowLevelUp(pInfo.GetPlayerLevelForUI()));
+        }
+
+        private IEnumerator ShowLevelUp(int newLevel)
+        {
+            PrefabManagerUI.PrefabInfoUIWithComponent<GUILevelUp> levelUp = PrefabManagerUI.GetInstantiatedPrefab(PrefabManagerUI.GUIPrefabs.LevelUp, PrefabManagerUI.GetPrefabInfoUIWithComponent<GUILevelUp>, null, this, m_WinMain.m_RectTransform) as PrefabManagerUI.PrefabInfoUIWithComponent<GUILevelUp>;
+            levelUp.m_Component.Show(newLevel);
+            yield return new WaitForSeconds(LevelUpShowTime);
+            levelUp.ReturnPrefab(this);
+        }
+
         public HPBar GetBossHPBar()
         {
             return m_WinMain.GetBossHPBar(m_BossIndex++);
@@ -682,6 +700,37 @@ namespace FENNOVO
             }
             m_GameManager.GetEventManager().RemoveMonsterPowerUpListener(TutorialMonsterWasPoweredUp);
             TutorialStepIsDone();
+        }
+
+        // The player's statistics hear the match over after this manager (added before the player),
+        // so the level is not complete yet when it is won for the first time.
+        private void MatchIsOver(int victoryTeam, int myTeam, GameManager.GameMode mode, DungeonsManager.DungeonLevel level, PlayerInfo info, DungeonsManager.DungeonLevel.LevelDrop drop,
+            int gesturesDrawn, int duration, bool gaveUp, int currXSpeed)
+        {
+            if (victoryTeam == myTeam && mode == GameManager.GameMode.BossFight && level.m_LevelOrder == RunesTutorial.StageNum
+                && level.m_DungeonDifficulty.m_Difficulty == RunesTutorial.Difficulty && level.m_DungeonDifficulty.m_Dungeon.m_DungeonName == RunesTutorial.LocationName
+                && !info.IsLevelComplete(level))
+            {
+                m_RunesTutorialWaits = true;
+            }
+        }
+
+        // The runes tutorial starts back on the main screen; each step starts the next when it closes.
+        private void GameModeChanged(GameManager.GameMode mode)
+        {
+            if (!m_RunesTutorialWaits || mode != GameManager.GameMode.Preparations)
+            {
+                return;
+            }
+            m_RunesTutorialWaits = false;
+            PlayerInfo pInfo = m_GameManager.GetPlayerInfo();
+            RunesTutorial.StartTutorialGiveRune(pInfo, delegate
+            {
+                RunesTutorial.StartTutorialEngrave(pInfo, delegate
+                {
+                    RunesTutorial.StartTutorialPowerUp(pInfo, RemoveArrowHint);
+                });
+            });
         }
 
         public void ShowRuneDrop(Rune rune, UnityAction closed, bool showSell)
