@@ -67,19 +67,19 @@ public class ProgressTests
             }
             else if (hero != null && !monsters.m_HeroBar.gameObject.activeInHierarchy)
             {
-                // Power up: the screen names the monster and its material.
-                GUIMonsterButton main = monsters.GetMonsterButtonByName(BasicParams.m_TutorialData.GetPowerUpMonster());
-                if (evolution.GetMyMonsterSelected() != null && evolution.GetMyMonsterSelected() != main.m_MyMonster)
+                // Power up: the monster under the arrow, then the material the screen names after it.
+                string material = gui.m_SmallMessage.m_Text.text.Split('+').Last().Trim();
+                if (evolution.GetMyMonsterSelected() != null && evolution.GetMyMonsterSelected() != hero.m_MyMonster)
                 {
                     Press(evolution.m_MainSlot);
                 }
                 else if (evolution.GetMyMonsterSelected() == null)
                 {
-                    Press(main);
+                    Press(hero);
                 }
                 else if (evolution.GetMyMonsterSelectedMaterials().All(m => m == null))
                 {
-                    Press(monsters.m_Scroll.content.GetComponentsInChildren<GUIMonsterButton>().First(b => b.m_MyMonster != null && b.m_MyMonster.GetName() == "Goblin_Fire" && !player.IsMonsterActive(b.m_MyMonster)));
+                    Press(monsters.m_Scroll.content.GetComponentsInChildren<GUIMonsterButton>().First(b => b != hero && b.m_MyMonster != null && LocalizeHelper.GetLocalizedMonsterName(b.m_MyMonster.m_Monster) == material && !player.IsMonsterActive(b.m_MyMonster)));
                 }
                 else
                 {
@@ -123,6 +123,7 @@ public class ProgressTests
         GameManager game = GameRun.StartToMainScreen();
         Assert.Equal(TutorialNew.TutorialPhase.Greetings, Phase(game));
         Assert.True(game.GetGUIMan().m_WinStoryMessage.IsBusy());
+        Assert.False(game.GetGUIMan().m_WinMain.m_PageMain.m_BtnMeetEvee.gameObject.activeSelf); // until the tutorial shows it
 
         Assert.True(PlayUntil(game, 30f, () => Phase(game) == TutorialNew.TutorialPhase.GoToSecondWave));
         game.SaveProgress();
@@ -130,6 +131,45 @@ public class ProgressTests
         Assert.False(game.GetPlayerInfo().CanSaveProgress());
         Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "save.sv")));
         Assert.DoesNotContain(Engine.Log, line => line.StartsWith("[Exception]"));
+    }
+
+    // The first win of Location 01's stage 4 starts the runes tutorial back on the main screen: a rune
+    // given, engraved on the monster that has a free slot, then the power-up window under its arrow.
+    [Fact]
+    public void RunesTutorialFollowsTheFirstWinOfItsStage()
+    {
+        GameManager game = GameRun.StartPastTutorial();
+        GUIMan gui = game.GetGUIMan();
+        WinRunes runes = gui.m_WinRunes;
+        GameRun.WinStoryStage(game, RunesTutorial.StageNum);
+        Assert.Equal(RunesTutorial.LocationName, game.m_LaunchingLevel.m_DungeonDifficulty.m_Dungeon.m_DungeonName);
+        Assert.False(runes.IsShown());
+        Press(gui.m_WinMatchOver.m_BtnBack);
+        Assert.True(GameHost.Run(10f, () => runes.IsShown()), "no rune given");
+        Assert.True(runes.m_RuneInfo[0].m_Drop.activeSelf);
+        Game.Main.Rune rune = runes.m_RuneInfo[0].m_Rune;
+
+        Press(runes.m_RuneInfo[0].m_BtnDropTake);
+        Assert.NotNull(runes.m_RuneInfo[0].m_BtnEngrave.GetComponentInChildren<GUIArrowHelper>());
+        GameHost.Run(0.2f);
+        Press(runes.m_RuneInfo[0].m_BtnEngrave);
+        Press(gui.m_WinQuestion.m_BtnYes);
+        Assert.Contains(game.GetPlayerInfo().m_SortedListOfMonsters, monster => monster.GetRune(rune.Slot) == rune);
+
+        // the engraved rune, as the hero bar opens it, and its power-up button under the arrow
+        runes.ShowEngravedRuneInfo(rune, null);
+        Assert.NotNull(runes.m_RuneInfo[1].m_BtnPowerUp.GetComponentInChildren<GUIArrowHelper>());
+        Press(runes.m_RuneInfo[1].m_BtnPowerUp);
+        gui.m_WinRuneUpgrade.CloseWindow();
+        Assert.Null(gui.GetComponentInChildren<GUIArrowHelper>());
+        Press(runes.m_RuneInfo[1].m_ExitBtn);
+        Assert.False(runes.IsShown());
+
+        // a later win of the same stage gives no more
+        GameRun.WinStoryStage(game, RunesTutorial.StageNum);
+        Press(gui.m_WinMatchOver.m_BtnBack);
+        GameHost.Run(3f);
+        Assert.False(runes.IsShown());
     }
 
     #endregion

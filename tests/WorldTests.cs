@@ -78,6 +78,22 @@ public class WorldTests
         Assert.Equal(Vector3.zero, CameraTracker.m_RealCameraTrm.localPosition);
     }
 
+    // Job 29: a tap asks for the click, a story or small message for the message sound.
+    [Fact]
+    public void TapsAndMessagesPlayTheirSounds()
+    {
+        GameManager game = GameRun.StartToMainScreen(); // the tutorial's greeting is read
+        SoundManager sounds = PrefabManager.GetSoundManager();
+        AudioSource source = sounds.GetComponents<AudioSource>().First(s => !s.loop);
+        GUIPageMain page = game.GetGUIMan().m_WinMain.m_PageMain;
+        Assert.NotNull(sounds.m_ButtonClick);
+        Assert.Same(sounds.m_ShowMessage, source.lastOneShot);
+        page.m_BtnSettings.m_Button.onClick.Invoke();
+        Assert.Same(sounds.m_ButtonClick, source.lastOneShot);
+        page.m_TglPlay.m_Toggle.isOn = !page.m_TglPlay.m_Toggle.isOn; // "Auto play: On" on the screen
+        Assert.Same(sounds.m_ShowMessage, source.lastOneShot);
+    }
+
     // Job 30: the HP bars over the monsters follow the damage and the battle labels pop up over them.
     [Fact]
     public void StoryBattleShowsHPBarsAndBattleLabels()
@@ -101,6 +117,19 @@ public class WorldTests
         Assert.NotEqual(GameManager.GameMode.BossFight, game.m_GameMode);
         Assert.True(lowestHP < 1f);
         Assert.True(labels > 0);
+    }
+
+    // Job 30: the first win of a planet's last stage levels the player up, and the level-up popup shows it.
+    [Fact]
+    public void LastStageWonLevelsUpAndShowsThePopup()
+    {
+        GameManager game = GameRun.StartPastTutorial();
+        GameRun.WinStoryStage(game, game.GetPlayerInfo().GetCurrentLevel().m_DungeonDifficulty.m_Levels.Count);
+        FENNOVO.GUILevelUp popup = game.GetGUIMan().GetComponentInChildren<FENNOVO.GUILevelUp>();
+        Assert.Equal(1, game.GetPlayerInfo().m_PlayerLevel);
+        Assert.Equal(game.GetPlayerInfo().GetPlayerLevelForUI().ToString(), popup.m_LevelNumber.text);
+        GameHost.Run(4f);
+        Assert.False(popup.gameObject.activeInHierarchy);
     }
 
     // Job 31: landscape edits on the running game's planet pay energy, refuse what they can't do, undo and revert.

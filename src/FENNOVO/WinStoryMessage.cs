@@ -56,9 +56,20 @@ namespace FENNOVO
             m_Messages.Enqueue(new StoryMessage { m_Key = key, m_IconIndex = iconIndex, m_Unit = unit });
         }
 
+        /// <summary>
+        /// Forgets the messages still queued, as when the window was closed with all the others.
+        /// </summary>
+        public void DropMessages()
+        {
+            m_Busy = false;
+            m_Callback = null;
+            m_Messages.Clear();
+        }
+
         private void ShowNextMessage()
         {
             StoryMessage message = m_Messages.Dequeue();
+            SoundManager.PlayMessageSound();
             m_Text.text = LocalizeHelper.LocalizeString(message.m_Key);
             m_CharacterName.text = LocalizeHelper.LocalizeString(message.m_Unit.ToString());
             int icon = (int)message.m_Unit * IconsPerCharacter + message.m_IconIndex;
