@@ -124,11 +124,6 @@ namespace UnityEngine.Networking
             get { return m_Done && m_NetworkError; }
         }
 
-        public bool isHttpError
-        {
-            get { return m_Done && !m_NetworkError && m_ResponseCode >= 400; }
-        }
-
         public long responseCode
         {
             get { return m_Done ? m_ResponseCode : 0; }

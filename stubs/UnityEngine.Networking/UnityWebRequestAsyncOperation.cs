@@ -15,11 +15,6 @@ namespace UnityEngine.Networking
             get { return webRequest.isDone; }
         }
 
-        public override float progress
-        {
-            get { return webRequest.downloadProgress; }
-        }
-
         // Called by the request once its results are in place (from its worker thread; completed listeners run on the main thread).
         internal void MarkDone()
         {

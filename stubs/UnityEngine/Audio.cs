@@ -9,7 +9,6 @@ namespace UnityEngine
     public sealed class AudioListener : Behaviour
     {
         public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 
     public sealed class AudioSource : Behaviour
@@ -33,8 +32,6 @@ namespace UnityEngine
                 return loop || Time.unscaledTime - m_PlayStart < clip.length;
             }
         }
-
-        public float time => isPlaying ? Time.unscaledTime - m_PlayStart : 0f;
 
         public void Play()
         {

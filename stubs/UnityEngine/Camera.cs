@@ -13,22 +13,6 @@ namespace UnityEngine
         public int cullingMask = -1;
         private Rect m_Rect = new Rect(0f, 0f, 1f, 1f);
 
-        public static Camera main
-        {
-            get
-            {
-                foreach (Object o in Engine.FindObjects(typeof(Camera), false))
-                {
-                    Camera c = (Camera)o;
-                    if (c.enabled && c.CompareTag("MainCamera"))
-                    {
-                        return c;
-                    }
-                }
-                return null;
-            }
-        }
-
         public Rect rect
         {
             get { return m_Rect; }

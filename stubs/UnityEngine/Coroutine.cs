@@ -48,37 +48,12 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         private volatile bool m_IsDone;
-        private Action<AsyncOperation> m_Completed;
 
         public virtual bool isDone => m_IsDone;
-        public virtual float progress => m_IsDone ? 1f : 0f;
-        public int priority { get; set; }
-
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (m_IsDone)
-                {
-                    value(this);
-                }
-                else
-                {
-                    m_Completed += value;
-                }
-            }
-            remove { m_Completed -= value; }
-        }
 
         protected internal void Complete()
         {
             m_IsDone = true;
-            Action<AsyncOperation> cb = m_Completed;
-            m_Completed = null;
-            if (cb != null)
-            {
-                Engine.RunOnMainThread(() => cb(this));
-            }
         }
     }
 }

@@ -132,14 +132,6 @@ namespace UnityEngine
             RunPendingDestroys();
         }
 
-        public static void RunFrames(int count, float dt)
-        {
-            for (int i = 0; i < count; i++)
-            {
-                Tick(dt);
-            }
-        }
-
         public static bool RunUntil(Func<bool> done, float maxSeconds, float dt)
         {
             float elapsed = 0f;

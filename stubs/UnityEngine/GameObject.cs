@@ -37,7 +37,6 @@ namespace UnityEngine
             Engine.RegisterGameObject(this);
         }
 
-        public GameObject gameObject => this;
         public Transform transform => m_Transform;
         public int layer { get; set; }
 
@@ -63,9 +62,6 @@ namespace UnityEngine
                 return ReferenceEquals(p, null) ? !m_IsAsset : p.m_GameObject.activeInHierarchy;
             }
         }
-
-        [Obsolete("use activeSelf / activeInHierarchy")]
-        public bool active { get => activeInHierarchy; set => SetActive(value); }
 
         public void SetActive(bool value)
         {
@@ -159,12 +155,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
         }
 
         public T[] GetComponents<T>()
@@ -279,35 +269,6 @@ namespace UnityEngine
                 if (c != null)
                 {
                     return c;
-                }
-            }
-            return null;
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            List<T> result = new List<T>();
-            for (Transform t = m_Transform; !ReferenceEquals(t, null); t = t.m_Parent)
-            {
-                if (includeInactive || t.m_GameObject.m_ActiveSelf)
-                {
-                    result.AddRange(t.m_GameObject.GetComponents<T>());
-                }
-            }
-            return result.ToArray();
-        }
-
-        #endregion
-
-        #region find
-
-        public static GameObject Find(string name)
-        {
-            foreach (GameObject go in Engine.AllGameObjects())
-            {
-                if (go.activeInHierarchy && go.name == name)
-                {
-                    return go;
                 }
             }
             return null;

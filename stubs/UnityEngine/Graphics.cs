@@ -9,7 +9,6 @@ namespace UnityEngine
         private Material m_SharedMaterial;
         private bool m_Instanced;
 
-        public bool enabled { get; set; } = true;
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
         public bool receiveShadows { get; set; } = true;
 
@@ -70,12 +69,6 @@ namespace UnityEngine
     {
         private Mesh m_Mesh;
 
-        public Mesh sharedMesh
-        {
-            get { return m_Mesh; }
-            set { m_Mesh = value; }
-        }
-
         public Mesh mesh
         {
             get
@@ -103,7 +96,6 @@ namespace UnityEngine
 
         private static T[] Copy<T>(T[] a) => a == null ? new T[0] : (T[])a.Clone();
 
-        public int vertexCount => m_Vertices.Length;
         public Vector3[] vertices { get => Copy(m_Vertices); set => m_Vertices = Copy(value); }
         public Vector3[] normals { get => Copy(m_Normals); set => m_Normals = Copy(value); }
         public Vector2[] uv { get => Copy(m_Uv); set => m_Uv = Copy(value); }
@@ -112,33 +104,6 @@ namespace UnityEngine
         public Vector2[] uv4 { get => Copy(m_Uv4); set => m_Uv4 = Copy(value); }
         public Color[] colors { get => Copy(m_Colors); set => m_Colors = Copy(value); }
         public int[] triangles { get => Copy(m_Triangles); set => m_Triangles = Copy(value); }
-
-        public void Clear()
-        {
-            m_Vertices = new Vector3[0];
-            m_Normals = new Vector3[0];
-            m_Uv = m_Uv2 = m_Uv3 = m_Uv4 = new Vector2[0];
-            m_Colors = new Color[0];
-            m_Triangles = new int[0];
-        }
-
-        public void RecalculateNormals()
-        {
-            Vector3[] n = new Vector3[m_Vertices.Length];
-            for (int i = 0; i + 2 < m_Triangles.Length; i += 3)
-            {
-                int a = m_Triangles[i], b = m_Triangles[i + 1], c = m_Triangles[i + 2];
-                Vector3 face = Vector3.Cross(m_Vertices[b] - m_Vertices[a], m_Vertices[c] - m_Vertices[a]);
-                n[a] += face;
-                n[b] += face;
-                n[c] += face;
-            }
-            for (int i = 0; i < n.Length; i++)
-            {
-                n[i] = n[i].normalized;
-            }
-            m_Normals = n;
-        }
     }
 
     public sealed class Shader : Object
@@ -165,7 +130,6 @@ namespace UnityEngine
     public class Material : Object
     {
         private readonly Dictionary<int, object> m_Properties = new Dictionary<int, object>();
-        private static readonly int s_Color = Shader.PropertyToID("_Color");
 
         public Shader shader { get; set; }
 
@@ -194,22 +158,12 @@ namespace UnityEngine
             return m_Properties.TryGetValue(id, out v) && v is T t ? t : defaultValue;
         }
 
-        public Color color { get => GetColor(s_Color); set => SetColor(s_Color, value); }
-
-        public bool HasProperty(string name) => m_Properties.ContainsKey(Shader.PropertyToID(name));
-        public bool HasProperty(int nameID) => m_Properties.ContainsKey(nameID);
         public void SetColor(string name, Color value) { m_Properties[Shader.PropertyToID(name)] = value; }
         public void SetColor(int nameID, Color value) { m_Properties[nameID] = value; }
         public Color GetColor(string name) => Get(Shader.PropertyToID(name), Color.white);
         public Color GetColor(int nameID) => Get(nameID, Color.white);
         public void SetFloat(string name, float value) { m_Properties[Shader.PropertyToID(name)] = value; }
         public void SetFloat(int nameID, float value) { m_Properties[nameID] = value; }
-        public float GetFloat(string name) => Get(Shader.PropertyToID(name), 0f);
-        public float GetFloat(int nameID) => Get(nameID, 0f);
-        public void SetTexture(string name, Texture value) { m_Properties[Shader.PropertyToID(name)] = value; }
-        public void SetTexture(int nameID, Texture value) { m_Properties[nameID] = value; }
-        public Texture GetTexture(string name) => Get<Texture>(Shader.PropertyToID(name), null);
-        public Texture GetTexture(int nameID) => Get<Texture>(nameID, null);
         public void SetTextureOffset(string name, Vector2 value) { m_Properties[Shader.PropertyToID(name + "_ST.offset")] = value; }
         public void SetTextureScale(string name, Vector2 value) { m_Properties[Shader.PropertyToID(name + "_ST.scale")] = value; }
     }
@@ -231,7 +185,5 @@ namespace UnityEngine
 
     public sealed class Sprite : Object
     {
-        public Texture2D texture { get; internal set; }
-        public Rect rect { get; internal set; }
     }
 }

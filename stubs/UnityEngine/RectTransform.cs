@@ -73,12 +73,6 @@ namespace UnityEngine
             set { Change(() => m_AnchorMax = value); }
         }
 
-        public Vector2 pivot
-        {
-            get { return m_Pivot; }
-            set { Change(() => m_Pivot = value); }
-        }
-
         public Vector2 sizeDelta
         {
             get { return m_SizeDelta; }
@@ -89,12 +83,6 @@ namespace UnityEngine
         {
             get { return m_AnchoredPosition; }
             set { m_AnchoredPosition = value; }
-        }
-
-        public Vector3 anchoredPosition3D
-        {
-            get { return new Vector3(m_AnchoredPosition.x, m_AnchoredPosition.y, m_Z); }
-            set { m_AnchoredPosition = value; m_Z = value.z; }
         }
 
         public Vector2 offsetMin

@@ -36,8 +36,6 @@ namespace UnityEngine
             }
         }
 
-        public byte[] bytes => (byte[])m_Bytes.Clone();
-
         public override string ToString() => text;
     }
 
