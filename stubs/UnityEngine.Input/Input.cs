@@ -3,27 +3,14 @@ namespace UnityEngine
 {
     public static class Input
     {
-        private static bool s_MultiTouchEnabled = true;
-
         public static int touchCount
         {
             get { return InputQueue.s_Touches.Length; }
         }
 
-        public static Touch[] touches
-        {
-            get { return (Touch[])InputQueue.s_Touches.Clone(); }
-        }
-
         public static Touch GetTouch(int index)
         {
             return InputQueue.s_Touches[index];
-        }
-
-        public static bool multiTouchEnabled
-        {
-            get { return s_MultiTouchEnabled; }
-            set { s_MultiTouchEnabled = value; }
         }
 
         public static Vector3 mousePosition
@@ -40,11 +27,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button)
         {
             return button == 0 && InputQueue.s_MouseUp;
-        }
-
-        public static bool GetKey(KeyCode key)
-        {
-            return InputQueue.s_KeysHeld.Contains(key);
         }
 
         public static bool GetKeyDown(KeyCode key)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.Graphic and MaskableGraphic (Unity UI): colour, material and raycast flag kept; nothing is drawn, dirty marks are only recorded.
+// Stand-in for UnityEngine.UI.Graphic and MaskableGraphic (Unity UI): colour and material kept; nothing is drawn, dirty marks are only recorded.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -7,7 +7,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] protected Color m_Color = Color.white;
         [SerializeField] protected Material m_Material;
-        [SerializeField] private bool m_RaycastTarget = true;
 
         private RectTransform m_RectTransform;
         protected bool m_VertsDirty;
@@ -41,12 +40,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public virtual bool raycastTarget
-        {
-            get { return m_RaycastTarget; }
-            set { m_RaycastTarget = value; }
-        }
-
         public RectTransform rectTransform
         {
             get
@@ -57,12 +50,6 @@ namespace UnityEngine.UI
                 }
                 return m_RectTransform;
             }
-        }
-
-        // The nearest Canvas on this object or its parents.
-        public Canvas canvas
-        {
-            get { return GetComponentInParent<Canvas>(); }
         }
 
         public virtual void SetAllDirty()
@@ -81,18 +68,9 @@ namespace UnityEngine.UI
             m_MaterialDirty = true;
         }
 
-        // Unity's default mesh: one quad over the rect in the graphic's colour.
+        // Unity fills the graphic's mesh here; nothing is drawn in this stand-in.
         protected virtual void OnPopulateMesh(VertexHelper vh)
         {
-            Rect r = rectTransform != null ? rectTransform.rect : new Rect(0f, 0f, 0f, 0f);
-            Color32 c = color;
-            vh.Clear();
-            vh.AddVert(new Vector3(r.xMin, r.yMin), c, new Vector2(0f, 0f));
-            vh.AddVert(new Vector3(r.xMin, r.yMax), c, new Vector2(0f, 1f));
-            vh.AddVert(new Vector3(r.xMax, r.yMax), c, new Vector2(1f, 1f));
-            vh.AddVert(new Vector3(r.xMax, r.yMin), c, new Vector2(1f, 0f));
-            vh.AddTriangle(0, 1, 2);
-            vh.AddTriangle(2, 3, 0);
         }
 
         protected override void OnEnable()
@@ -110,20 +88,5 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        [SerializeField] private bool m_Maskable = true;
-
-        public bool maskable
-        {
-            get { return m_Maskable; }
-            set
-            {
-                if (m_Maskable == value)
-                {
-                    return;
-                }
-                m_Maskable = value;
-                SetMaterialDirty();
-            }
-        }
     }
 }

@@ -1,20 +1,10 @@
-// Stand-in for UnityEngine.UI.Image (Unity UI): keeps the sprite, fill and draw type set on it; nothing is rendered.
+// Stand-in for UnityEngine.UI.Image (Unity UI): keeps the sprite and fill set on it; nothing is rendered.
 namespace UnityEngine.UI
 {
     public class Image : MaskableGraphic
     {
-        public enum Type
-        {
-            Simple,
-            Sliced,
-            Tiled,
-            Filled
-        }
-
         [SerializeField] private Sprite m_Sprite;
-        [SerializeField] private Type m_Type = Type.Simple;
         [SerializeField] private float m_FillAmount = 1f;
-        [SerializeField] private bool m_PreserveAspect;
 
         public Sprite sprite
         {
@@ -27,20 +17,6 @@ namespace UnityEngine.UI
                 }
                 m_Sprite = value;
                 SetAllDirty();
-            }
-        }
-
-        public Type type
-        {
-            get { return m_Type; }
-            set
-            {
-                if (m_Type == value)
-                {
-                    return;
-                }
-                m_Type = value;
-                SetVerticesDirty();
             }
         }
 
@@ -59,20 +35,5 @@ namespace UnityEngine.UI
                 SetVerticesDirty();
             }
         }
-
-        public bool preserveAspect
-        {
-            get { return m_PreserveAspect; }
-            set
-            {
-                if (m_PreserveAspect == value)
-                {
-                    return;
-                }
-                m_PreserveAspect = value;
-                SetVerticesDirty();
-            }
-        }
-
     }
 }

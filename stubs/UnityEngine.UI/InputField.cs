@@ -1,50 +1,14 @@
 // Stand-in for UnityEngine.UI.InputField (Unity UI): keeps the text, shows it on its Text component, gains focus on ActivateInputField (with the touch keyboard where there is one).
-using UnityEngine.Events;
-
 namespace UnityEngine.UI
 {
     public class InputField : Selectable
     {
-        public class SubmitEvent : UnityEvent<string>
-        {
-        }
-
-        public class OnChangeEvent : UnityEvent<string>
-        {
-        }
-
         [SerializeField] protected Text m_TextComponent;
         [SerializeField] protected Graphic m_Placeholder;
-        [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
-        [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [SerializeField] protected string m_Text = string.Empty;
 
         protected TouchScreenKeyboard m_Keyboard;
         private bool m_AllowInput;
-
-        public Text textComponent
-        {
-            get { return m_TextComponent; }
-            set { m_TextComponent = value; UpdateLabel(); }
-        }
-
-        public Graphic placeholder
-        {
-            get { return m_Placeholder; }
-            set { m_Placeholder = value; UpdateLabel(); }
-        }
-
-        public SubmitEvent onEndEdit
-        {
-            get { return m_OnEndEdit; }
-            set { m_OnEndEdit = value; }
-        }
-
-        public OnChangeEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
-        }
 
         public bool isFocused
         {
@@ -66,7 +30,6 @@ namespace UnityEngine.UI
                 {
                     m_Keyboard.text = m_Text;
                 }
-                m_OnValueChanged.Invoke(m_Text);
                 UpdateLabel();
             }
         }
@@ -85,7 +48,7 @@ namespace UnityEngine.UI
             m_AllowInput = true;
         }
 
-        // Drops the focus, closes the touch keyboard and reports the text through onEndEdit.
+        // Drops the focus and closes the touch keyboard.
         public void DeactivateInputField()
         {
             if (!m_AllowInput)
@@ -99,7 +62,6 @@ namespace UnityEngine.UI
                 m_Keyboard = null;
             }
             UpdateLabel();
-            m_OnEndEdit.Invoke(m_Text);
         }
 
         protected override void OnDeselect()

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.Slider (Unity UI): value clamped to min..max (rounded for whole numbers); a change calls onValueChanged.
+// Stand-in for UnityEngine.UI.Slider (Unity UI): value clamped to min..max; a change calls onValueChanged.
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
@@ -11,7 +11,6 @@ namespace UnityEngine.UI
 
         [SerializeField] private float m_MinValue = 0f;
         [SerializeField] private float m_MaxValue = 1f;
-        [SerializeField] private bool m_WholeNumbers;
         [SerializeField] protected float m_Value;
 
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
@@ -50,34 +49,15 @@ namespace UnityEngine.UI
             }
         }
 
-        public bool wholeNumbers
-        {
-            get { return m_WholeNumbers; }
-            set
-            {
-                if (m_WholeNumbers == value)
-                {
-                    return;
-                }
-                m_WholeNumbers = value;
-                Set(m_Value, true);
-            }
-        }
-
         public virtual float value
         {
-            get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; }
+            get { return m_Value; }
             set { Set(value, true); }
         }
 
         private float ClampValue(float input)
         {
-            float newValue = Mathf.Clamp(input, minValue, maxValue);
-            if (m_WholeNumbers)
-            {
-                newValue = Mathf.Round(newValue);
-            }
-            return newValue;
+            return Mathf.Clamp(input, minValue, maxValue);
         }
 
         protected virtual void Set(float input, bool sendCallback)

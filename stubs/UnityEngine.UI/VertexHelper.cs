@@ -10,16 +10,6 @@ namespace UnityEngine.UI
         private readonly List<Vector2> m_Uv0s = new List<Vector2>();
         private readonly List<int> m_Indices = new List<int>();
 
-        public int currentVertCount
-        {
-            get { return m_Positions.Count; }
-        }
-
-        public int currentIndexCount
-        {
-            get { return m_Indices.Count; }
-        }
-
         public void Clear()
         {
             m_Positions.Clear();

@@ -590,25 +590,8 @@ namespace UnityEngine
                 parent.m_Children.RemoveAll(x => ReferenceEquals(x, go.m_Transform));
                 go.m_Transform.m_Parent = null;
             }
-            DisableTree(go);
+            Deactivate(go);
             DestroyTree(go);
-        }
-
-        private static void DisableTree(GameObject go)
-        {
-            foreach (Component c in go.m_Components.ToArray())
-            {
-                MonoBehaviour mb = c as MonoBehaviour;
-                if (mb != null)
-                {
-                    SendDisable(mb);
-                    StopCoroutines(mb, co => true);
-                }
-            }
-            foreach (Transform child in go.m_Transform.m_Children.ToArray())
-            {
-                DisableTree(child.m_GameObject);
-            }
         }
 
         private static void DestroyTree(GameObject go)

@@ -51,7 +51,6 @@ namespace UnityEngine
             return m;
         }
         public static float Exp(float power) => (float)Math.Exp(power);
-        public static float Round(float f) => (float)Math.Round(f);
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
         public static int RoundToInt(float f) => (int)Math.Round(f);
         public static float Sign(float f) => f >= 0f ? 1f : -1f;

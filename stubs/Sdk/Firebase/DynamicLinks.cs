@@ -8,21 +8,11 @@ namespace Firebase.DynamicLinks
 {
     public sealed class ReceivedDynamicLink
     {
-        public ReceivedDynamicLink(Uri url)
-        {
-            Url = url;
-        }
-
         public Uri Url { get; private set; }
     }
 
     public sealed class ReceivedDynamicLinkEventArgs : EventArgs
     {
-        public ReceivedDynamicLinkEventArgs(ReceivedDynamicLink receivedDynamicLink)
-        {
-            ReceivedDynamicLink = receivedDynamicLink;
-        }
-
         public ReceivedDynamicLink ReceivedDynamicLink { get; private set; }
     }
 

@@ -26,23 +26,12 @@ namespace Firebase.Invites
 
     public sealed class InviteReceivedEventArgs : EventArgs
     {
-        public InviteReceivedEventArgs(string invitationId, Uri deepLink)
-        {
-            InvitationId = invitationId;
-            DeepLink = deepLink;
-        }
-
         public string InvitationId { get; private set; }
         public Uri DeepLink { get; private set; }
     }
 
     public sealed class InviteErrorReceivedEventArgs : EventArgs
     {
-        public InviteErrorReceivedEventArgs(string errorMessage)
-        {
-            ErrorMessage = errorMessage;
-        }
-
         public string ErrorMessage { get; private set; }
     }
 

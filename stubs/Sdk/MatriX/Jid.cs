@@ -43,7 +43,6 @@ namespace Matrix
 
         public string User => m_User;
         public string Server => m_Server;
-        public string Resource => m_Resource;
 
         /// <summary>user@server, or the server alone when there is no user part.</summary>
         public string Bare => string.IsNullOrEmpty(m_User) ? m_Server : m_User + "@" + m_Server;
