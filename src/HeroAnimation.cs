@@ -27,7 +27,6 @@ public class HeroAnimation : MonoBehaviour
 
     public void Init(Monster monster)
     {
-        ApplyElement(monster.m_Params.Params.ElementType);
     }
 
     public float GetHPBarHeight()
@@ -102,8 +101,6 @@ public class HeroAnimation : MonoBehaviour
 
     public void ApplyElement(ElementType type)
     {
-        if (m_HeroColoring != null)
-            m_HeroColoring.ApplyElement(type);
     }
 
     public void SetBool(int hash, bool value)

@@ -30,16 +30,6 @@ namespace FENNOVO
             gameObject.SetActive(!p_hide);
         }
 
-        public override void BlockElement(bool block)
-        {
-            m_Button.interactable = !block;
-        }
-
-        public override void BlockForTutorial(bool block)
-        {
-            m_Button.interactable = !block;
-        }
-
         public override void ClearForBuffer()
         {
             base.ClearForBuffer();

@@ -17,10 +17,6 @@ namespace Game.Network.HeroMasters.HMFirebase
 
         private EventManager m_EventManager;
 
-        public DynamicLinksManager()
-        {
-        }
-
         public void Init(EventManager em)
         {
             m_EventManager = em;

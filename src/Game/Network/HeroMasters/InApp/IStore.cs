@@ -17,8 +17,6 @@ namespace Game.Network.HeroMasters.InApp
 
         void BuyConsumable(string id);
 
-        void BuyNonConsumable(string id);
-
         IStore SetOnInAppPurchaseSuccededListener(Action<string, string> listener);
 
         IStore SetOnInAppPurchaseFailedListener(Action<string, string> listener);
