@@ -60,17 +60,39 @@ public static class GameHost
         return manager;
     }
 
+    // The test battle scene: the first scene with GameManagerForTests, on its flat ground of hexes.
+    public static GameManagerForTests BootTestBattle(string persistentDataPath)
+    {
+        GameManagerForTests manager = Boot<GameManagerForTests>(persistentDataPath);
+        GameObject ground = NewObject("HexGridFlat");
+        ground.AddComponent<MeshFilter>();
+        ground.AddComponent<MeshRenderer>();
+        ground.AddComponent<HexGridFlat>();
+        ground.transform.localScale = Vector3.one * 10f;
+        Activate(ground);
+        return manager;
+    }
+
     // Runs frames until the game quits, the condition holds or the time has passed.
     public static bool Run(float seconds, Func<bool> until = null)
     {
         return Engine.RunUntil(() => Engine.QuitRequested || (until != null && until()), seconds, FrameTime);
     }
 
+    // [game | test-battle | analyser] [SECONDS]
     public static int Main(string[] args)
     {
-        float seconds = args.Length > 0 ? float.Parse(args[0], System.Globalization.CultureInfo.InvariantCulture) : 60f;
+        int next = args.Length > 0 && !char.IsDigit(args[0][0]) ? 1 : 0;
+        string scene = next == 1 ? args[0] : "game";
+        float seconds = args.Length > next ? float.Parse(args[next], System.Globalization.CultureInfo.InvariantCulture) : 60f;
         Engine.RealTime = Environment.GetEnvironmentVariable("GAME_SERVER_URL") != null;
-        Boot();
+        switch (scene)
+        {
+            case "game": Boot(); break;
+            case "test-battle": BootTestBattle(null); break;
+            case "analyser": Boot<GameManagerAnalyser>(null); break;
+            default: Console.Error.WriteLine("usage: host [game | test-battle | analyser] [SECONDS]"); return 1;
+        }
         Run(seconds);
         Engine.Pause(true);
         Application.Quit();

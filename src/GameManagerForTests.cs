@@ -21,6 +21,7 @@ public class GameManagerForTests : GameManager
 			m_BattleManager = new BattleManager(this);
 
 		m_BattleManager.m_FlatSurface = true;
+		m_BattleManager.SetAutoBattle(true);
 		PrefabManager.m_Instance.InitPrefabManager(m_BattleManager.MakeTestArmy);
 	}
 }

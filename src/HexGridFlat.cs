@@ -24,6 +24,7 @@ public class HexGridFlat : HexGridSphereWithSkirts
 
     protected override void Start()
     {
+	PrefabManager.m_Instance.InitPrefabManager(WaitForAssets);
     }
 
     public override void SaveToFile()

@@ -131,20 +131,34 @@ public class WorldTests
         Assert.False(planet.AreThereAnyChanges());
     }
 
-    // Job 33: the test battle scene builds its test army once the prefabs are ready and fights on its own.
-    [Fact]
-    public void TestBattleSceneBuildsItsArmyAndFights()
+    // A tap with the mouse at the centre of an OnGUI rect (GUI y counts from the top, the mouse from the bottom).
+    private static void Tap(Rect rect)
     {
-        GameManager game = GameHost.Boot<GameManagerForTests>(GameRun.NewDataDir());
-        // the scene's army comes from the debug keys "<team * 10 + slot>"
-        for (int slot = 0; slot < 5; slot++)
-        {
-            PlayerPrefs.SetString(slot.ToString(), "Goblin_Fire");
-            PlayerPrefs.SetString((10 + slot).ToString(), "Slime_Fire");
-        }
-        Assert.True(GameHost.Run(20f, () => UnityEngine.Object.FindObjectsOfType<HPBar>().Length == 10));
+        Vector2 position = new Vector2(rect.center.x, Screen.height - rect.center.y);
+        InputQueue.PushMouse(position, true);
+        InputQueue.PushMouse(position, false);
+        GameHost.Run(1f, () => InputQueue.Count == 0);
+    }
+
+    // Job 32, 33: the test battle scene (host "test-battle") starts with its army of each slot on its flat
+    // ground; its buttons randomize the armies and choose a slot's monster, and the armies fight.
+    [Fact]
+    public void TestBattleSceneFightsTheArmiesChosenOnItsButtonsOnFlatGround()
+    {
+        GameManager game = GameHost.BootTestBattle(GameRun.NewDataDir());
+        HexGridFlat ground = UnityEngine.Object.FindObjectOfType<HexGridFlat>();
+        Assert.True(GameHost.Run(20f, () => ground.IsInitialized() && UnityEngine.Object.FindObjectsOfType<HPBar>().Length == 10));
+        Assert.Equal(31 * 13, ground.GetAllHexes().Count);
+        Assert.All(ground.GetAllHexes().Values, hex => Assert.Equal(0f, hex.m_CenterPoint.y));
         Assert.Equal(GameManager.GameMode.TestMode, game.m_GameMode);
-        game.SetAutoBattle(true);
+
+        Tap(new Rect(0, Screen.height - 150, 100, 50));
+        string[] names = Enumerable.Range(0, 15).Select(key => PlayerPrefs.GetString(key.ToString(), null)).Where(name => name != null).ToArray();
+        Assert.Equal(10, names.Length);
+        Tap(new Rect(100, Screen.height - 100, 100, 50));
+        Tap(new Rect(300, 100, 100, 50));
+        Assert.Equal(MonstersManager.m_AllMonsters.Keys.ElementAt(3), PlayerPrefs.GetString("11"));
+
         float lowestHP = 1f;
         GameHost.Run(20f, () =>
         {
