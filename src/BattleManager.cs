@@ -543,7 +543,8 @@ public class BattleManager
 			ChangeMonster(team, i, null);
 		m_MonstersByTeam[team].Clear();
 
-		m_GameManager.GetGUIMan().ResetBossIndex();
+		if (m_GameManager.GetGUIMan()!=null)
+			m_GameManager.GetGUIMan().ResetBossIndex();
 		int slots_to_create = m_GameManager.GetTeamSlotsCount(team);
 
 		for (int i=0; i<slots_to_create; i++)

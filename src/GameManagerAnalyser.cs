@@ -9,7 +9,9 @@
  */
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text;
 using UnityEngine;
 
 public class GameManagerAnalyser : GameManager
@@ -26,8 +28,40 @@ public class GameManagerAnalyser : GameManager
     private bool[] m_ElementTypes = new bool[6];
 	private const int HERO_TABLE_OFFSET = 7;
 
+	private bool m_PrefabsAreReady = false;
+
+	/// <summary>
+	/// One button per grade and per element switches it on or off; once the prefabs are ready, Start
+	/// begins the run with the grades and elements switched on.
+	/// </summary>
 	void OnGUI()
 	{
+		if (m_Playing)
+			return;
+		const float height = 50;
+		const float width = 100;
+		Rect but = new Rect(0, 0, width, height);
+		for (int i = 0; i < m_Grades.Length; i++)
+		{
+			if (GUI.Button(but, "Grade " + (i + 1) + (m_Grades[i] ? " ON" : " OFF")))
+				m_Grades[i] = !m_Grades[i];
+			but.x += but.width;
+		}
+		but.x = 0;
+		but.y += but.height;
+		for (int i = 0; i < m_ElementTypes.Length; i++)
+		{
+			if (GUI.Button(but, (ElementType)i + (m_ElementTypes[i] ? " ON" : " OFF")))
+				m_ElementTypes[i] = !m_ElementTypes[i];
+			but.x += but.width;
+		}
+		but.x = 0;
+		but.y += but.height;
+		if (m_PrefabsAreReady && GUI.Button(but, "Start"))
+		{
+			m_Playing = true;
+			InitGame();
+		}
 	}
 
 	private float m_BattleStartTime = 0;
@@ -221,12 +255,46 @@ public class GameManagerAnalyser : GameManager
 		m_CurrentBattles++;
 	}
 
+	/// <summary>
+	/// Writes the tallies as a CSV sheet (cells split by ';') in the data folder: per grade a title
+	/// row, then one row per pair (names, wins, losses) with, from column HERO_TABLE_OFFSET, one
+	/// hero's tally (name, wins, losses).
+	/// </summary>
 	private void SaveToExcell()
 	{
+		StringBuilder sheet = new StringBuilder();
+		foreach (KeyValuePair<int, List<BattlesResults>> grade in m_Battles)
+		{
+			List<BattlesResults> pairs = grade.Value;
+			List<BattlesResults> heroes = m_HeroesBattles[grade.Key].Values.ToList();
+			sheet.AppendLine("Grade " + grade.Key);
+			for (int i = 0; i < pairs.Count || i < heroes.Count; i++)
+			{
+				string[] cells = new string[HERO_TABLE_OFFSET + 3];
+				if (i < pairs.Count)
+				{
+					cells[0] = pairs[i].Name1;
+					cells[1] = pairs[i].Name2;
+					cells[2] = pairs[i].Wins.ToString();
+					cells[3] = pairs[i].Loses.ToString();
+				}
+				if (i < heroes.Count)
+				{
+					cells[HERO_TABLE_OFFSET] = heroes[i].Name;
+					cells[HERO_TABLE_OFFSET + 1] = heroes[i].Wins.ToString();
+					cells[HERO_TABLE_OFFSET + 2] = heroes[i].Loses.ToString();
+				}
+				sheet.AppendLine(string.Join(";", cells));
+			}
+		}
+		string path = PrefabManager.GetPathForFile("BattlesResults.csv");
+		File.WriteAllText(path, sheet.ToString());
+		Debug.Log("SaveToExcell: " + path);
 	}
 
 	void PrefabsAreReady()
 	{
+		m_PrefabsAreReady = true;
 	}
 
 	protected override void InitGame()

@@ -168,4 +168,32 @@ public class WorldTests
         Assert.True(lowestHP < 1f);
         Assert.DoesNotContain(Engine.Log, line => line.StartsWith("[Exception]"));
     }
+
+    // Job 33: the analyser (host "analyser"), with grades 3 and 4 and every element switched on on its buttons,
+    // plays every pair of heroes against every pair to the end and writes its sheet, whose tallies add up.
+    [Fact]
+    public void AnalyserPlaysItsRoundRobinAndWritesTheSheet()
+    {
+        string dir = GameRun.NewDataDir();
+        GameManager game = GameHost.Boot<GameManagerAnalyser>(dir);
+        Assert.True(GameHost.Run(20f, () => GameManager.GetGameManager() == game && !PrefabManager.IsLoadingAnything()));
+        GameHost.Run(0.5f);
+        Tap(new Rect(200, 0, 100, 50));
+        Tap(new Rect(300, 0, 100, 50));
+        for (int element = 0; element < (int)ElementType.Count; element++)
+        {
+            Tap(new Rect(element * 100, 50, 100, 50));
+        }
+        Tap(new Rect(0, 100, 100, 50));
+        Assert.True(GameHost.Run(60f, () => Engine.Log.Any(line => line.Contains("Finished completly"))));
+        Assert.DoesNotContain(Engine.Log, line => line.StartsWith("[Exception]"));
+
+        int battles = Engine.Log.Count(line => line.Contains("Match duration"));
+        Assert.Equal(2, battles);
+        string[][] rows = System.IO.File.ReadAllLines(System.IO.Path.Combine(dir, "BattlesResults.csv")).Select(row => row.Split(';')).ToArray();
+        Assert.Equal(new[] { "Grade 3", "Grade 4" }, rows.Where(row => row.Length == 1).Select(row => row[0]));
+        Func<int, int> tally = column => rows.Where(row => row.Length > 1 && row[column] != "").Sum(row => int.Parse(row[column + 1]) + int.Parse(row[column + 2]));
+        Assert.Equal(2 * battles, tally(1));
+        Assert.Equal(4 * battles, tally(7));
+    }
 }
