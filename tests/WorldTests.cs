@@ -140,7 +140,7 @@ public class WorldTests
         GameHost.Run(1f, () => InputQueue.Count == 0);
     }
 
-    // Job 32, 33: the test battle scene (host "test-battle") starts with its army of each slot on its flat
+    // Job 32, 33: the test battle scene (host "test-battle") starts with Morth in every slot on its flat
     // ground; its buttons randomize the armies and choose a slot's monster, and the armies fight.
     [Fact]
     public void TestBattleSceneFightsTheArmiesChosenOnItsButtonsOnFlatGround()
@@ -169,7 +169,7 @@ public class WorldTests
         Assert.DoesNotContain(Engine.Log, line => line.StartsWith("[Exception]"));
     }
 
-    // Job 33: the analyser (host "analyser"), with grades 3 and 4 and every element switched on on its buttons,
+    // Job 33: the analyser (host "analyser"), with grades 3 and 4 (one pair each) and every element switched on,
     // plays every pair of heroes against every pair to the end and writes its sheet, whose tallies add up.
     [Fact]
     public void AnalyserPlaysItsRoundRobinAndWritesTheSheet()
