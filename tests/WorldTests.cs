@@ -163,7 +163,7 @@ public class WorldTests
     // A tap with the mouse at the centre of an OnGUI rect (GUI y counts from the top, the mouse from the bottom).
     private static void Tap(Rect rect)
     {
-        Vector2 position = new Vector2(rect.center.x, Screen.height - rect.center.y);
+        Vector2 position = new Vector2(rect.x + rect.width / 2f, Screen.height - rect.y - rect.height / 2f);
         InputQueue.PushMouse(position, true);
         InputQueue.PushMouse(position, false);
         GameHost.Run(1f, () => InputQueue.Count == 0);
