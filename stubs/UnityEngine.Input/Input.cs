@@ -29,9 +29,10 @@ namespace UnityEngine
             return button == 0 && InputQueue.s_MouseUp;
         }
 
+        // The device is a touch screen with no keyboard.
         public static bool GetKeyDown(KeyCode key)
         {
-            return InputQueue.s_KeysDown.Contains(key);
+            return false;
         }
     }
 }

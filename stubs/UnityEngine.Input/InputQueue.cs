@@ -11,9 +11,6 @@ namespace UnityEngine
             public bool m_HasMouse;
             public Vector3 m_MousePosition;
             public bool m_MouseHeld;
-            public bool m_HasKey;
-            public KeyCode m_Key;
-            public bool m_KeyHeld;
         }
 
         private static readonly Touch[] s_NoTouches = new Touch[0];
@@ -22,11 +19,7 @@ namespace UnityEngine
         internal static Touch[] s_Touches = s_NoTouches;
         internal static Vector3 s_MousePosition;
         internal static bool s_MouseHeld;
-        internal static bool s_MouseDown;
         internal static bool s_MouseUp;
-        internal static readonly HashSet<KeyCode> s_KeysHeld = new HashSet<KeyCode>();
-        internal static readonly HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>();
-        internal static readonly HashSet<KeyCode> s_KeysUp = new HashSet<KeyCode>();
 
         // One frame whose touches are exactly these (phase, position and finger id as given).
         public static void Enqueue(params Touch[] frameTouches)
@@ -38,12 +31,6 @@ namespace UnityEngine
         public static void PushMouse(Vector2 pos, bool down)
         {
             Add(new Frame { m_Touches = s_NoTouches, m_HasMouse = true, m_MousePosition = new Vector3(pos.x, pos.y, 0f), m_MouseHeld = down });
-        }
-
-        // One frame in which key goes down (held from then on) or is released.
-        public static void PushKey(KeyCode key, bool down)
-        {
-            Add(new Frame { m_Touches = s_NoTouches, m_HasKey = true, m_Key = key, m_KeyHeld = down });
         }
 
         // Frames still waiting.
@@ -58,7 +45,7 @@ namespace UnityEngine
             }
         }
 
-        // Drops the waiting frames and releases the mouse button and the keys.
+        // Drops the waiting frames and releases the mouse button.
         public static void Clear()
         {
             lock (s_Frames)
@@ -67,21 +54,14 @@ namespace UnityEngine
             }
             s_Touches = s_NoTouches;
             s_MouseHeld = false;
-            s_MouseDown = false;
             s_MouseUp = false;
-            s_KeysHeld.Clear();
-            s_KeysDown.Clear();
-            s_KeysUp.Clear();
         }
 
-        // Takes the next frame: its touches last this frame only; the mouse and keys keep their state until a frame changes it.
+        // Takes the next frame: its touches last this frame only; the mouse keeps its state until a frame changes it.
         public static void NextFrame()
         {
             s_Touches = s_NoTouches;
-            s_MouseDown = false;
             s_MouseUp = false;
-            s_KeysDown.Clear();
-            s_KeysUp.Clear();
 
             Frame frame = null;
             lock (s_Frames)
@@ -100,23 +80,8 @@ namespace UnityEngine
             if (frame.m_HasMouse)
             {
                 s_MousePosition = frame.m_MousePosition;
-                s_MouseDown = frame.m_MouseHeld && !s_MouseHeld;
                 s_MouseUp = !frame.m_MouseHeld && s_MouseHeld;
                 s_MouseHeld = frame.m_MouseHeld;
-            }
-            if (frame.m_HasKey)
-            {
-                if (frame.m_KeyHeld)
-                {
-                    if (s_KeysHeld.Add(frame.m_Key))
-                    {
-                        s_KeysDown.Add(frame.m_Key);
-                    }
-                }
-                else if (s_KeysHeld.Remove(frame.m_Key))
-                {
-                    s_KeysUp.Add(frame.m_Key);
-                }
             }
         }
 
