@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using FENNOVO;
+using Game.Events;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -178,6 +180,30 @@ public class ProgressTests
         MyMonster loaded = game.GetPlayerInfo().GetAllMonsters()[summoned.m_InstanceId];
         Assert.Equal(ElementType.Water, loaded.GetElementType());
         Assert.Equal("GoblinWater_Fire", loaded.GetName());
+    }
+
+    // A saved player who starts on the next day: the save tells of yesterday. The profile loads (its
+    // events are saved while the Scores event's children have no info yet) and the day's bonus is paid.
+    [Fact]
+    public void SavedPlayerStartingTheNextDayGetsTheSecondDailyBonus()
+    {
+        GameManager game = GameRun.StartPastTutorial();
+        string save = Path.Combine(Application.persistentDataPath, "save.sv");
+        CloseLikeADevice();
+        JObject data = JObject.Parse(File.ReadAllText(save));
+        JObject general = (JObject)data["playerInfoData"]["general"];
+        general["login_day"] = general.Value<int>("login_day") - 1;
+        foreach (JObject ev in data["playerInfoData"]["events"].Where(ev => ev["currentDay"] != null))
+        {
+            ev["currentDay"] = ev.Value<int>("currentDay") - 1;
+        }
+        File.WriteAllText(save, data.ToString());
+
+        game = GameRun.StartToMainScreen(Path.GetDirectoryName(save));
+        PlayerEvent bonus = Assert.Single(game.GetPlayerInfo().GetPlayerActiveEvents().GetDailyBonusEvent().ActiveEvents);
+        Assert.Equal("DailyBonus_2", bonus.EventName);
+        Assert.True(((OnLoginResourcesEvent)bonus).Claimed);
+        Assert.DoesNotContain(Engine.Log, line => line.StartsWith("[Exception]"));
     }
 
     #endregion

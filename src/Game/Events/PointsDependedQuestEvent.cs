@@ -35,6 +35,7 @@ namespace Game.Events
             m_PlayerInfo.GetEventManager().QuestEventPointsChanged(this, points);
         }
         
+        [JsonIgnore]
         public int QuestId => ((PointsDependedQuestEventInfo) Info).QuestId;
 
         public override void Reset()
