@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Game.Events;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -39,7 +40,7 @@ public class QuestTests
         // a scroll summon completes quest 2 (and the daily summon quest); its claim pays a common scroll
         SummonWithCommonScroll(player);
         Assert.True(quests.HasQuestCompleted(Quests, 2));
-        Assert.True(quests.HasQuestCompleted(Daily, 3));
+        Assert.True(quests.HasQuestCompleted(Daily, 103));
         int scrolls = player.GetResources(PlayerInfo.ResourceType.CommonScroll);
         quests.ClaimQuest(QuestsManager.GetQuest(Quests, 2));
         Assert.Equal(scrolls + 1, player.GetResources(PlayerInfo.ResourceType.CommonScroll));
@@ -53,17 +54,33 @@ public class QuestTests
         PlayerInfo player = game.GetPlayerInfo();
         PlayerQuests quests = player.m_PlayerQuests;
         SummonWithCommonScroll(player);
-        quests.ClaimQuest(QuestsManager.GetQuest(Daily, 3));
-        Assert.True(quests.HasQuestClaimed(Daily, 3));
+        quests.ClaimQuest(QuestsManager.GetQuest(Daily, 103));
+        Assert.True(quests.HasQuestClaimed(Daily, 103));
 
         game.GetEventManager().OnDayChanged(IxvotraTime.GetCurrentDay() + 1);
-        Assert.False(quests.HasQuestClaimed(Daily, 3));
-        Assert.False(quests.HasQuestCompleted(Daily, 3));
+        Assert.False(quests.HasQuestClaimed(Daily, 103));
+        Assert.False(quests.HasQuestCompleted(Daily, 103));
         int magic = player.GetResources(PlayerInfo.ResourceType.Magic);
         SummonWithCommonScroll(player);
-        quests.ClaimQuest(QuestsManager.GetQuest(Daily, 3));
+        quests.ClaimQuest(QuestsManager.GetQuest(Daily, 103));
         Assert.Equal(magic + 300, player.GetResources(PlayerInfo.ResourceType.Magic));
         Assert.DoesNotContain(Engine.Log, line => line.StartsWith("[Exception]"));
+    }
+
+    // Every quest has an id of its own: finishing the tutorial's quest pays the Scores event nothing,
+    // and its kill quest, once done, pays its points.
+    [Fact]
+    public void EventQuestAloneCountsForTheScoresEvent()
+    {
+        GameManager game = GameRun.StartPastTutorial();
+        PlayerInfo player = game.GetPlayerInfo();
+        ScoresEvent scores = (ScoresEvent)player.GetPlayerActiveEvents().Events.Single(ev => ev.EventName == "Scores_Event");
+        Assert.True(player.m_PlayerQuests.HasQuestCompleted(Quests, 1));
+        Assert.Equal(0, scores.TotalPoints);
+
+        int quest = ((PointsRewardedQuestEventInfo)scores.ActiveEvents.Single(ev => ev.EventName == "Scores_Kill").Info).QuestId;
+        game.GetEventManager().QuestCompleted(player.m_PlayerQuests.GetQuestsByType(QuestsManager.QuestListType.EventsQuests).m_ActiveQuests[quest], player);
+        Assert.Equal(20, scores.TotalPoints);
     }
 
     // A newer quests list, as the loader hands it over while the game runs, changes a running task's count.
@@ -73,12 +90,12 @@ public class QuestTests
         GameManager game = GameRun.StartPastTutorial();
         PlayerInfo player = game.GetPlayerInfo();
         JObject list = JObject.Parse(File.ReadAllText(Path.Combine(Application.dataPath, "Resources", "Lists", "QuestsList.txt")));
-        list["DailyQuests"]["3"]["tasks"][0]["count"] = 2;
+        list["DailyQuests"]["103"]["tasks"][0]["count"] = 2;
         QuestsManager.PrepareQuests(game.GetEventManager(), list.ToObject<Dictionary<string, Dictionary<int, QuestsManager.QuestBase>>>());
 
         SummonWithCommonScroll(player);
-        Assert.False(player.m_PlayerQuests.HasQuestCompleted(Daily, 3));
+        Assert.False(player.m_PlayerQuests.HasQuestCompleted(Daily, 103));
         SummonWithCommonScroll(player);
-        Assert.True(player.m_PlayerQuests.HasQuestCompleted(Daily, 3));
+        Assert.True(player.m_PlayerQuests.HasQuestCompleted(Daily, 103));
     }
 }

@@ -120,12 +120,12 @@ public class ServicesTests : IDisposable
         int raised = 0;
         game.GetEventManager().AddQuestEventPointsChangeListener((ev, points) => raised++);
 
-        CompleteEventQuest(game, 1);
+        CompleteEventQuest(game, 401);
         Assert.Equal(20, scores.TotalPoints);
         Assert.Equal(1, raised);
         Assert.Equal(IxvotraErrors.NotEnoughPoints, scores.ClaimReward(0));
 
-        CompleteEventQuest(game, 3);
+        CompleteEventQuest(game, 403);
         Assert.Equal(50, scores.TotalPoints);
         int magic = player.GetResources(PlayerInfo.ResourceType.Magic);
         Assert.Equal(IxvotraErrors.NoError, scores.ClaimReward(0));
@@ -146,7 +146,7 @@ public class ServicesTests : IDisposable
             pms.Remove("dailyPointsMax");
         });
 
-        CompleteEventQuest(game, 1);
+        CompleteEventQuest(game, 401);
         Assert.Equal(20, Scores(game.GetPlayerInfo()).TotalPoints);
         Assert.Equal(20, Scores(game.GetPlayerInfo()).TodayPoints);
     }
