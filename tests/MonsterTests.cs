@@ -107,6 +107,27 @@ public class MonsterTests
         NoExceptions();
     }
 
+    // Each element scroll gives monsters of its elements alone, at every grade its chances give.
+    [Fact]
+    public void ElementScrollsGiveMonstersOfTheirElements()
+    {
+        GameManager game = GameRun.StartPastTutorial();
+        PlayerInfo player = game.GetPlayerInfo();
+        player.m_AvailableSlots = 1000;
+        foreach (string name in new[] { "LightScroll", "DarkScroll", "DarkAndLightScroll" })
+        {
+            BasicParams.SummonClass.ScrollSummon summon = (BasicParams.SummonClass.ScrollSummon)BasicParams.m_SummonClass.m_Summons.First(s => s.m_Name == name);
+            player.GiveResources(new BasicParams.Price(summon.m_Price.m_Resourses[0].m_Type, 30));
+            int[] before = player.GetAllMonsters().Keys.ToArray();
+            Assert.Equal(IxvotraErrors.NoError, player.SummonHero(summon, 30));
+            foreach (MyMonster monster in player.GetAllMonsters().Values.Where(m => !before.Contains(m.m_InstanceId)))
+            {
+                Assert.True(summon.m_ElementType[(int)monster.GetElementType()] > 0, name + " gave " + monster.GetName());
+            }
+        }
+        NoExceptions();
+    }
+
     #endregion
 
     #region Job 12: power up
