@@ -74,7 +74,7 @@ public class MonsterTests
         player.GiveResources(new BasicParams.Price(PlayerInfo.ResourceType.CommonScroll, 8));
         game.GetGUIMan().OfferHeroSlotsPurchase();
         AnswerYes(game);
-        Assert.Equal(15, player.m_AvailableSlots);
+        Assert.Equal(20, player.m_AvailableSlots);
         Assert.True(evolution.m_BtnSummon10x.gameObject.activeSelf);
         Click(evolution.m_BtnSummon10x);
 
@@ -90,6 +90,12 @@ public class MonsterTests
     {
         GameManager game = GameRun.StartToMainScreen();
         PlayerInfo player = game.GetPlayerInfo();
+        // 11 monsters in a storage of 15
+        MyMonster added;
+        while (player.GetAllMonsters().Count < 11)
+        {
+            player.SummonHero("Goblin_Fire", 1, 1, GeneralQuality.Common, out added);
+        }
         GUIPageMonsters page = OpenMonsters(game, GUIPageMonsters.PageMode.Page_Summon);
         int before = player.GetAllMonsters().Count;
 
@@ -104,6 +110,13 @@ public class MonsterTests
         Assert.Equal(10, player.GetResources(PlayerInfo.ResourceType.CommonScroll));
         Assert.Equal(before, player.GetAllMonsters().Count);
         Assert.False(game.GetGUIMan().m_WinSummon.IsShown());
+        Click(game.GetGUIMan().m_WinQuestion.m_BtnYes);
+
+        // the storage is not full, and its "more slots" cell offers slots
+        Assert.True(player.GetAllMonsters().Count < player.m_AvailableSlots);
+        page = OpenMonsters(game, GUIPageMonsters.PageMode.Page_General);
+        Click(Cell<GUIMonsterButton>(page, b => b.m_MyMonster == null));
+        Assert.Equal(string.Format(LocalizeHelper.LocalizeString("BuySlots"), 5, 50, LocalizeHelper.LocalizeResources(PlayerInfo.ResourceType.Gems)), Shown(game));
         NoExceptions();
     }
 
@@ -316,7 +329,7 @@ public class MonsterTests
         Assert.Equal(IxvotraErrors.NotEnoughGems, player.PurchaseSlotExpansion(BasicParams.GetPriceForExtention(0).m_OriginalPrice));
         Assert.Equal(10, player.GetResources(PlayerInfo.ResourceType.Gems));
         Assert.Equal("First", player.PlayerName);
-        Assert.Equal(10, player.m_AvailableSlots);
+        Assert.Equal(15, player.m_AvailableSlots);
         NoExceptions();
     }
 
