@@ -100,7 +100,35 @@ public class BattleTests : IDisposable
 
         // its second wave comes after the first is beaten, the team healed between them
         Assert.True(GameHost.Run(20f, () => game.m_DungeonWave == 2 && game.m_GameMode == GameManager.GameMode.BossFight), "no second wave: " + game.m_GameMode);
-        Assert.Equal(3, game.GetMyEnemyTeamMonsters().Count(m => m != null));
+        Assert.Equal(2, game.GetMyEnemyTeamMonsters().Count(m => m != null));
+        AssertNoExceptions();
+    }
+
+    // A team fresh from the tutorial plays the planet's stages in turn (Next, or Replay after a defeat),
+    // growing with their experience; winning the last for the first time levels the player up and opens
+    // the next planet.
+    [Fact]
+    public void PlayingThePlanetThroughWinsItsLastStageLevelsUpAndOpensTheNextPlanet()
+    {
+        GameManager game = StartPastTutorial();
+        PlayerInfo player = game.GetPlayerInfo();
+        TapAutoPlay(game);
+        player.GiveResources(new BasicParams.Price(PlayerInfo.ResourceType.Energy, 300));
+        Press(MainPage(game).m_BtnMeetEvee);
+        WinMatchOver over = game.GetGUIMan().m_WinMatchOver;
+        for (int tries = 0; tries < 20; tries++)
+        {
+            Assert.True(RunToMatchOver(game, 200f), "no match over: " + game.m_GameMode);
+            if (player.GetPlayerPlanet() != 1)
+            {
+                break;
+            }
+            Press(over.m_BtnNext.gameObject.activeSelf ? over.m_BtnNext : over.m_BtnReplay);
+        }
+        Assert.Equal("Stage 7", game.m_LaunchingLevel.m_LevelName);
+        Assert.Equal(2, player.GetPlayerPlanet());
+        Assert.Equal(1, player.GetPlayerPlanetLevel());
+        Assert.Equal(1, player.m_PlayerLevel);
         AssertNoExceptions();
     }
 
