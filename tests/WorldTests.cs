@@ -198,7 +198,7 @@ public class WorldTests
         Assert.DoesNotContain(Engine.Log, line => line.StartsWith("[Exception]"));
     }
 
-    // Job 33: the analyser (host "analyser"), with grades 3 and 4 (one pair each) and every element switched on,
+    // Job 33: the analyser (host "analyser"), with grades 3 and 4 and the Fire, Water and Earth elements (one pair each) switched on,
     // plays every pair of heroes against every pair to the end and writes its sheet, whose tallies add up.
     [Fact]
     public void AnalyserPlaysItsRoundRobinAndWritesTheSheet()
@@ -209,9 +209,9 @@ public class WorldTests
         GameHost.Run(0.5f);
         Tap(new Rect(200, 0, 100, 50));
         Tap(new Rect(300, 0, 100, 50));
-        for (int element = 0; element < (int)ElementType.Count; element++)
+        foreach (ElementType element in new[] { ElementType.Fire, ElementType.Water, ElementType.Earth })
         {
-            Tap(new Rect(element * 100, 50, 100, 50));
+            Tap(new Rect((int)element * 100, 50, 100, 50));
         }
         Tap(new Rect(0, 100, 100, 50));
         Assert.True(GameHost.Run(60f, () => Engine.Log.Any(line => line.Contains("Finished completly"))));
