@@ -105,8 +105,8 @@ public class BattleTests : IDisposable
     }
 
     // A team fresh from the tutorial plays the planet's stages in turn (Next, or Replay after a defeat),
-    // growing with their experience; winning the last for the first time levels the player up and opens
-    // the next planet.
+    // growing with their experience; winning the last for the first time levels the player up, shows the
+    // level-up popup (job 30) and opens the next planet.
     [Fact]
     public void PlayingThePlanetThroughWinsItsLastStageLevelsUpAndOpensTheNextPlanet()
     {
@@ -129,6 +129,10 @@ public class BattleTests : IDisposable
         Assert.Equal(2, player.GetPlayerPlanet());
         Assert.Equal(1, player.GetPlayerPlanetLevel());
         Assert.Equal(1, player.m_PlayerLevel);
+        FENNOVO.GUILevelUp popup = game.GetGUIMan().GetComponentInChildren<FENNOVO.GUILevelUp>();
+        Assert.Equal(player.GetPlayerLevelForUI().ToString(), popup.m_LevelNumber.text);
+        GameHost.Run(4f);
+        Assert.False(popup.gameObject.activeInHierarchy);
         AssertNoExceptions();
     }
 
