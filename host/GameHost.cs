@@ -126,19 +126,25 @@ public static class GameHost
         {
             part.transform.SetParent(heroBar.m_GeneralTab.transform, false);
         }
-        heroBar.m_Abilities.m_AbilityNames = new Text[4];
-        heroBar.m_Abilities.m_AbilityDescriptions = new Text[4];
-        for (int i = 0; i < 4; i++)
+        GUIOneHeroWindow oneHero = gui.m_WinOneHero;
+        foreach (GUIAbilitiesView abilities in new[] { heroBar.m_Abilities, oneHero.m_AbilitiesView })
         {
-            heroBar.m_Abilities.m_AbilityNames[i] = NewFilled<Text>(heroBar.m_Abilities.gameObject, "Name" + i);
-            heroBar.m_Abilities.m_AbilityDescriptions[i] = NewFilled<Text>(heroBar.m_Abilities.gameObject, "Description" + i);
+            abilities.m_AbilityNames = NewTexts(abilities.gameObject, "Name", 4);
+            abilities.m_AbilityDescriptions = NewTexts(abilities.gameObject, "Description", 4);
         }
+        oneHero.m_PowerUpNumbers.m_Labels = NewTexts(oneHero.m_PowerUpNumbers.gameObject, "Label", (int)MonstersManager.Characteristic.Count);
+        oneHero.m_PowerUpNumbers.m_InitialNumbers = NewTexts(oneHero.m_PowerUpNumbers.gameObject, "Number", (int)MonstersManager.Characteristic.Count);
         foreach (Component part in new Component[] { heroBar.m_RevealDesc, heroBar.m_AwakePrice, heroBar.m_BtnAwake })
         {
             part.transform.SetParent(heroBar.m_RevealTab.transform, false);
         }
         heroBar.m_RTrsRuneSlots = NewChild(heroBar.m_RunesTab, "RuneSlots").AddComponent<RectTransform>();
         heroBar.m_RTrsStoredRunes = NewChild(heroBar.m_RunesTab, "StoredRunes").AddComponent<RectTransform>();
+        GUIPageMain main = gui.m_WinMain.m_PageMain;
+        foreach (Component button in new Component[] { main.m_BtnFriends, main.m_BtnLeaders, main.m_BtnDungeon, main.m_BtnArena })
+        {
+            button.transform.SetParent(main.m_TopTrm, false);
+        }
         PagedSwitcher switcher = NewFilled<PagedSwitcher>(gui.m_WinMain.gameObject, "BottomBar");
         switcher.m_ToggleSwitcher.m_Toggles = NewToggles(switcher.m_ToggleSwitcher.gameObject, 5);
         gui.m_WinMain.m_VertContainers = new[] { new WinMain.VertContainer { m_Container = NewChild(gui.m_WinMain.gameObject, "Container").AddComponent<RectTransform>(), m_Switcher = switcher } };
@@ -154,7 +160,7 @@ public static class GameHost
         gui.m_StageName.gameObject.AddComponent<Animator>();
         gui.m_WinRuneUpgrade.m_SuccessAnim.AddComponent<Animator>();
         gui.m_WinRunes.m_RuneInfo = new[] { NewFilled<GUIRuneInfo>(gui.m_WinRunes.gameObject, "RuneInfo"), null };
-        gui.m_WinSettings.m_SocialBtns = new[] { NewFilled<TextButton>(gui.m_WinSettings.gameObject, "Forum"), NewFilled<TextButton>(gui.m_WinSettings.gameObject, "Privacy"), NewFilled<TextButton>(gui.m_WinSettings.gameObject, "Support") };
+        gui.m_WinSettings.m_SocialBtns = new[] { NewFilled<TextButton>(gui.m_WinSettings.gameObject, "Forum"), NewFilled<TextButton>(gui.m_WinSettings.gameObject, "GooglePlay"), NewFilled<TextButton>(gui.m_WinSettings.gameObject, "GooglePlayLeaders") };
         // Each window a player opens without a close of its own has the close button that Unity's
         // scene wires to GUIWindow.CloseWindow.
         foreach (GUIWindow window in new GUIWindow[] { gui.m_WinSettings, gui.m_WinRuneUpgrade, gui.m_WinFAQ, gui.m_WinElements, gui.m_WinLanguage, gui.m_WinPreArena, gui.m_WinAllHeroes, gui.m_WinOneHero, gui.m_WinFriends })
@@ -204,6 +210,16 @@ public static class GameHost
         obj.AddComponent<Canvas>();
         obj.AddComponent<GraphicRaycaster>();
         return obj.AddComponent<T>();
+    }
+
+    private static Text[] NewTexts(GameObject parent, string name, int count)
+    {
+        Text[] texts = new Text[count];
+        for (int i = 0; i < count; i++)
+        {
+            texts[i] = NewFilled<Text>(parent, name + i);
+        }
+        return texts;
     }
 
     private static ComplexToggle_New[] NewToggles(GameObject parent, int count)

@@ -31,8 +31,8 @@ public class GameManagerAnalyser : GameManager
 	private bool m_PrefabsAreReady = false;
 
 	/// <summary>
-	/// One button per grade and per element switches it on or off; once the prefabs are ready, Start
-	/// begins the run with the grades and elements switched on.
+	/// One button per grade and per element switches it on or off; once the prefabs are ready and a grade
+	/// and an element are on, Start begins the run with the grades and elements switched on.
 	/// </summary>
 	void OnGUI()
 	{
@@ -57,7 +57,7 @@ public class GameManagerAnalyser : GameManager
 		}
 		but.x = 0;
 		but.y += but.height;
-		if (m_PrefabsAreReady && GUI.Button(but, "Start"))
+		if (m_PrefabsAreReady && Array.IndexOf(m_Grades, true) >= 0 && Array.IndexOf(m_ElementTypes, true) >= 0 && GUI.Button(but, "Start"))
 		{
 			m_Playing = true;
 			InitGame();

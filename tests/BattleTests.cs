@@ -133,6 +133,17 @@ public class BattleTests : IDisposable
         Assert.Equal(player.GetPlayerLevelForUI().ToString(), popup.m_LevelNumber.text);
         GameHost.Run(4f);
         Assert.False(popup.gameObject.activeInHierarchy);
+
+        // back from the match over, the new planet is announced and the world travels there (job 28)
+        MeshRenderer planet = game.m_PlanetLocation.GetComponentInChildren<HexGridEditable>().GetComponent<MeshRenderer>();
+        Assert.Contains("PlanetMaterial1", planet.sharedMaterial.name);
+        Press(over.m_BtnBack);
+        Assert.True(GameHost.Run(5f, () => game.m_GameMode == GameManager.GameMode.Preparations), "not back: " + game.m_GameMode);
+        WinQuestion announcement = game.GetGUIMan().m_WinQuestion;
+        Assert.EndsWith(LocalizeHelper.LocalizeString(DungeonsManager.GetDungeonByNumber(DungeonsManager.DungeonType.Story, 2).m_DungeonName), announcement.m_Text.text);
+        Press(announcement.m_BtnYes);
+        Assert.True(GameHost.Run(10f, () => !game.m_Splash.gameObject.activeSelf && planet.sharedMaterial.name.Contains("PlanetMaterial2")), "still " + planet.sharedMaterial.name);
+        Assert.Equal(GameManager.GameMode.Preparations, game.m_GameMode);
         AssertNoExceptions();
     }
 
@@ -162,6 +173,14 @@ public class BattleTests : IDisposable
 
         WinMatchOver over = game.GetGUIMan().m_WinMatchOver;
         Assert.True(over.gameObject.activeSelf);
+        // a Replay refused for want of energy shows why and leaves the window, its Replay and Back
+        BasicParams.Price allEnergy = new BasicParams.Price(PlayerInfo.ResourceType.Energy, player.GetCurrentEnergy());
+        Assert.Equal(IxvotraErrors.NoError, player.TryToTakeResources(allEnergy));
+        Press(over.m_BtnReplay);
+        Assert.Equal(LocalizeHelper.LocalizeError(IxvotraErrors.NotEnoughEnergy), game.GetGUIMan().m_WinQuestion.m_Text.text);
+        Press(game.GetGUIMan().m_WinQuestion.m_BtnYes);
+        Assert.True(over.IsShown());
+        player.GiveResources(allEnergy);
         Press(over.m_BtnReplay);
         Assert.Same(launched, game.m_LaunchingLevel);
         Assert.Equal(GameManager.GameMode.PrepareForDungeon, game.m_GameMode);
@@ -273,6 +292,7 @@ public class BattleTests : IDisposable
 
         // the page's top bar hides for the battle, the controls stay on the screen
         Assert.False(page.m_TopTrm.gameObject.activeSelf);
+        Assert.DoesNotContain(new GUIButtonBase[] { page.m_BtnFriends, page.m_BtnLeaders, page.m_BtnDungeon, page.m_BtnArena }, button => button.gameObject.activeInHierarchy);
         Assert.True(page.m_BtnSpeed.gameObject.activeInHierarchy && page.m_TglPlay.gameObject.activeInHierarchy && page.m_BtnSettings.gameObject.activeInHierarchy);
         Press(page.m_BtnSpeed);
         Assert.Equal(2f, Time.timeScale);

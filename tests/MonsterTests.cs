@@ -127,7 +127,7 @@ public class MonsterTests
         GameManager game = GameRun.StartPastTutorial();
         PlayerInfo player = game.GetPlayerInfo();
         player.m_AvailableSlots = 1000;
-        foreach (string name in new[] { "LightScroll", "DarkScroll", "DarkAndLightScroll" })
+        foreach (string name in new[] { "AirScroll", "EarthScroll", "LightScroll", "DarkScroll", "DarkAndLightScroll" })
         {
             BasicParams.SummonClass.ScrollSummon summon = (BasicParams.SummonClass.ScrollSummon)BasicParams.m_SummonClass.m_Summons.First(s => s.m_Name == name);
             player.GiveResources(new BasicParams.Price(summon.m_Price.m_Resourses[0].m_Type, 30));
@@ -377,7 +377,10 @@ public class MonsterTests
         {
             Click(heroes[i]);
             Assert.True(gui.m_WinOneHero.IsShown());
-            Assert.Same(all[i], gui.m_WinOneHero.m_MonsterInfo.m_MyMonster.m_Monster);
+            MyMonster shown = gui.m_WinOneHero.m_MonsterInfo.m_MyMonster;
+            Assert.Same(all[i], shown.m_Monster);
+            Assert.Equal(LocalizeHelper.LocalizeSpellName(shown.GetAbilities()[0].m_Name), gui.m_WinOneHero.m_AbilitiesView.m_AbilityNames[0].text);
+            Assert.Equal(shown.GetBaseCharacteristics(MonstersManager.Characteristic.Hitpoints).ToString(), gui.m_WinOneHero.m_PowerUpNumbers.m_InitialNumbers[0].text);
             GameRun.Close(gui.m_WinOneHero);
             Assert.False(gui.m_WinOneHero.IsShown());
             Assert.True(gui.m_WinAllHeroes.IsShown());

@@ -55,7 +55,7 @@ public class NetworkTests : IDisposable
     // A newer English localisation on the server, its "Language" text changed.
     private static void NewerEnglish(string lists)
     {
-        Edit(lists, "VersionsList.txt", "\"EN\": 2", "\"EN\": 3");
+        Edit(lists, "VersionsList.txt", "\"EN\": 3", "\"EN\": 4");
         Edit(lists, "Localization_EN.txt", "\"Language\": \"Language\"", "\"Language\": \"New Language\"");
     }
 
@@ -91,7 +91,7 @@ public class NetworkTests : IDisposable
     {
         StartServer(lists =>
         {
-            Edit(lists, "VersionsList.txt", "\"EN\": 2", "\"EN\": 2, \"RU\": 1");
+            Edit(lists, "VersionsList.txt", "\"EN\": 3", "\"EN\": 3, \"RU\": 1");
             File.WriteAllText(Path.Combine(lists, "Localization_RU.txt"), File.ReadAllText(Path.Combine(lists, "Localization_EN.txt")).Replace("\"Language\": \"Language\"", "\"Language\": \"Язык\""));
         });
         GUIMan gui = StartOnLine().GetGUIMan();

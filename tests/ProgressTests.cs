@@ -158,11 +158,12 @@ public class ProgressTests
         Press(gui.m_WinQuestion.m_BtnYes);
         Assert.Contains(game.GetPlayerInfo().m_SortedListOfMonsters, monster => monster.GetRune(rune.Slot) == rune);
 
-        // the engraved rune, as the hero bar opens it, and its power-up button under the arrow
-        runes.ShowEngravedRuneInfo(rune, null);
+        // the engraved rune shows, its power-up button under the arrow
+        Assert.True(runes.m_RuneInfo[1].m_Shown);
+        Assert.Same(rune, runes.m_RuneInfo[1].m_Rune);
         Assert.NotNull(runes.m_RuneInfo[1].m_BtnPowerUp.GetComponentInChildren<GUIArrowHelper>());
         Press(runes.m_RuneInfo[1].m_BtnPowerUp);
-        gui.m_WinRuneUpgrade.CloseWindow();
+        GameRun.Close(gui.m_WinRuneUpgrade);
         Assert.Null(gui.GetComponentInChildren<GUIArrowHelper>());
         Press(runes.m_RuneInfo[1].m_ExitBtn);
         Assert.False(runes.IsShown());

@@ -190,7 +190,7 @@ public class WorldTests
         Assert.DoesNotContain(Engine.Log, line => line.StartsWith("[Exception]"));
     }
 
-    // Job 33: the analyser (host "analyser"), with grades 3 and 4 and the Fire, Water and Earth elements (one pair each) switched on,
+    // Job 33: the analyser (host "analyser") offers Start once a grade and an element are on; with grades 3 and 4 and the Fire and Earth elements (one pair each) switched on, it
     // plays every pair of heroes against every pair to the end and writes its sheet, whose tallies add up.
     [Fact]
     public void AnalyserPlaysItsRoundRobinAndWritesTheSheet()
@@ -199,13 +199,16 @@ public class WorldTests
         GameManager game = GameHost.Boot<GameManagerAnalyser>(dir);
         Assert.True(GameHost.Run(20f, () => GameManager.GetGameManager() == game && !PrefabManager.IsLoadingAnything()));
         GameHost.Run(0.5f);
+        Rect start = new Rect(0, 100, 100, 50);
+        Tap(start); // no grade and no element on: no Start
         Tap(new Rect(200, 0, 100, 50));
         Tap(new Rect(300, 0, 100, 50));
-        foreach (ElementType element in new[] { ElementType.Fire, ElementType.Water, ElementType.Earth })
+        Tap(start); // no element on: no Start
+        foreach (ElementType element in new[] { ElementType.Fire, ElementType.Earth })
         {
             Tap(new Rect((int)element * 100, 50, 100, 50));
         }
-        Tap(new Rect(0, 100, 100, 50));
+        Tap(start);
         Assert.True(GameHost.Run(60f, () => Engine.Log.Any(line => line.Contains("Finished completly"))));
         Assert.DoesNotContain(Engine.Log, line => line.StartsWith("[Exception]"));
 

@@ -759,8 +759,10 @@ namespace FENNOVO
             MakeArrowHint(m_WinRunes.GetEngraveButton().transform);
         }
 
+        // The rune just engraved (the engrave step's info) shows among the engraved ones, its power-up button on screen.
         public void PrepareRuneUpgradeTutorial(UnityAction closed)
         {
+            m_WinRunes.ShowEngravedRuneInfo(m_WinRunes.m_RuneInfo[0].m_Rune, null);
             MakeArrowHint(m_WinRunes.GetPowerUpButtonOnEngradedRunes().transform);
             m_WinRuneUpgrade.AddCloseCallback(delegate
             {

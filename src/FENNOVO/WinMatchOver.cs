@@ -31,6 +31,8 @@ namespace FENNOVO
 
         private float m_ShortTimeLeft;
 
+        private bool m_NewPlanet;
+
         protected override void InInitWindow()
         {
             base.InInitWindow();
@@ -75,6 +77,7 @@ namespace FENNOVO
         {
             m_StoryMessage.gameObject.SetActive(true);
             m_StoryMessage.text = LocalizeHelper.LocalizeString(result.ToString());
+            m_NewPlanet |= result == StoryCompleteResult.NewPlanet;
         }
 
         public void MakeShortMatchOver(UnityAction callback)
@@ -122,30 +125,36 @@ namespace FENNOVO
             }
         }
 
-        private void ButtonResult(IxvotraErrors error)
+        // The window closes once the game takes the button; a refusal shows over it.
+        private bool ButtonResult(IxvotraErrors error)
         {
             if (error != IxvotraErrors.NoError)
             {
                 m_MyManager.ShowError(error);
+                return false;
             }
+            CloseWindow();
+            return true;
         }
 
         private void ReplayClicked(GUIButtonBase btn)
         {
-            CloseWindow();
             ButtonResult(GetGameManager().ReplayBoss());
         }
 
         private void NextClicked(GUIButtonBase btn)
         {
-            CloseWindow();
             ButtonResult(GetGameManager().NextBoss());
         }
 
+        // Back on the planet that was finished, the new one is announced and the world travels there.
         private void BackClicked(GUIButtonBase btn)
         {
-            CloseWindow();
-            ButtonResult(GetGameManager().GoBack());
+            if (ButtonResult(GetGameManager().GoBack()) && m_NewPlanet)
+            {
+                m_NewPlanet = false;
+                m_MyManager.ShowNewStory(DungeonsManager.GetDungeonByNumber(DungeonsManager.DungeonType.Story, GetPlayerInfo().GetPlayerPlanet()), GetGameManager().TravelToNewPlanetWithAnimation);
+            }
         }
 
         public override void Localize()
