@@ -126,6 +126,12 @@ public static class GameHost
         {
             part.transform.SetParent(heroBar.m_GeneralTab.transform, false);
         }
+        foreach (Component part in new Component[] { heroBar.m_RevealDesc, heroBar.m_AwakePrice, heroBar.m_BtnAwake })
+        {
+            part.transform.SetParent(heroBar.m_RevealTab.transform, false);
+        }
+        heroBar.m_RTrsRuneSlots = NewChild(heroBar.m_RunesTab, "RuneSlots").AddComponent<RectTransform>();
+        heroBar.m_RTrsStoredRunes = NewChild(heroBar.m_RunesTab, "StoredRunes").AddComponent<RectTransform>();
         GUIOneHeroWindow oneHero = gui.m_WinOneHero;
         foreach (GUIAbilitiesView abilities in new[] { heroBar.m_Abilities, oneHero.m_AbilitiesView })
         {
@@ -134,12 +140,6 @@ public static class GameHost
         }
         oneHero.m_PowerUpNumbers.m_Labels = NewTexts(oneHero.m_PowerUpNumbers.gameObject, "Label", (int)MonstersManager.Characteristic.Count);
         oneHero.m_PowerUpNumbers.m_InitialNumbers = NewTexts(oneHero.m_PowerUpNumbers.gameObject, "Number", (int)MonstersManager.Characteristic.Count);
-        foreach (Component part in new Component[] { heroBar.m_RevealDesc, heroBar.m_AwakePrice, heroBar.m_BtnAwake })
-        {
-            part.transform.SetParent(heroBar.m_RevealTab.transform, false);
-        }
-        heroBar.m_RTrsRuneSlots = NewChild(heroBar.m_RunesTab, "RuneSlots").AddComponent<RectTransform>();
-        heroBar.m_RTrsStoredRunes = NewChild(heroBar.m_RunesTab, "StoredRunes").AddComponent<RectTransform>();
         GUIPageMain main = gui.m_WinMain.m_PageMain;
         foreach (Component button in new Component[] { main.m_BtnFriends, main.m_BtnLeaders, main.m_BtnDungeon, main.m_BtnArena })
         {

@@ -759,7 +759,7 @@ namespace FENNOVO
             MakeArrowHint(m_WinRunes.GetEngraveButton().transform);
         }
 
-        // The rune just engraved (the engrave step's info) shows among the engraved ones, its power-up button on screen.
+        // Shows the rune that the engrave step has just engraved (still held by the first rune info), so its power-up button is on screen.
         public void PrepareRuneUpgradeTutorial(UnityAction closed)
         {
             m_WinRunes.ShowEngravedRuneInfo(m_WinRunes.m_RuneInfo[0].m_Rune, null);

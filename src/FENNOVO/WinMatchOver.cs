@@ -147,7 +147,7 @@ namespace FENNOVO
             ButtonResult(GetGameManager().NextBoss());
         }
 
-        // Back on the planet that was finished, the new one is announced and the world travels there.
+        // Back from a match over that opened a new planet, the new planet is announced and the world travels there.
         private void BackClicked(GUIButtonBase btn)
         {
             if (ButtonResult(GetGameManager().GoBack()) && m_NewPlanet)
