@@ -141,9 +141,23 @@ public class BattleTests : IDisposable
         Assert.True(GameHost.Run(5f, () => game.m_GameMode == GameManager.GameMode.Preparations), "not back: " + game.m_GameMode);
         WinQuestion announcement = game.GetGUIMan().m_WinQuestion;
         Assert.EndsWith(LocalizeHelper.LocalizeString(DungeonsManager.GetDungeonByNumber(DungeonsManager.DungeonType.Story, 2).m_DungeonName), announcement.m_Text.text);
+        // the runes tutorial that stage 4's first win left waiting opens its rune drop under the announcement
+        WinRunes runes = game.GetGUIMan().m_WinRunes;
+        Assert.True(GameHost.Run(5f, () => runes.IsShown()), "no rune given");
+        Assert.True(announcement.gameObject.activeInHierarchy);
         Press(announcement.m_BtnYes);
         Assert.True(GameHost.Run(10f, () => !game.m_Splash.gameObject.activeSelf && planet.sharedMaterial.name.Contains("PlanetMaterial2")), "still " + planet.sharedMaterial.name);
         Assert.Equal(GameManager.GameMode.Preparations, game.m_GameMode);
+
+        // then the tutorial goes on: the drop taken, Engrave asks its question
+        Game.Main.Rune rune = runes.m_RuneInfo[0].m_Rune;
+        Press(runes.m_RuneInfo[0].m_BtnDropTake);
+        GameHost.Run(0.2f);
+        Press(runes.m_RuneInfo[0].m_BtnEngrave);
+        Assert.True(announcement.gameObject.activeInHierarchy);
+        Assert.Equal(LocalizeHelper.LocalizeString("EngraveConfirm"), announcement.m_Text.text);
+        Press(announcement.m_BtnYes);
+        Assert.Contains(player.m_SortedListOfMonsters, monster => monster.GetRune(rune.Slot) == rune);
         AssertNoExceptions();
     }
 

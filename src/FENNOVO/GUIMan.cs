@@ -201,6 +201,14 @@ namespace FENNOVO
                 return;
             }
             GUIWindow below = GetTopWindow();
+            if (below == m_WinQuestion)
+            {
+                // a question stays on top until it is answered: the window opens under it
+                CloseWindow(m_WinQuestion);
+                OpenWindow(window, prepare, p_saveCurrWindow);
+                OpenWindow(m_WinQuestion, GUIWindow.PrepareType.VisAndLocked, true);
+                return;
+            }
             switch (prepare)
             {
                 case GUIWindow.PrepareType.VisAndLocked:
