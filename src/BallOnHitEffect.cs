@@ -13,5 +13,6 @@ public class BallOnHitEffect : TransformBase
                 this) as PrefabManager.PrefabInfoGameObject;
         pInfo.m_Transform.localPosition = m_Transform.localPosition;
         pInfo.m_Transform.localRotation = m_Transform.localRotation;
+        pInfo.m_Transform.localScale *= scale;
     }
 }
