@@ -267,6 +267,7 @@ public class BattleManager
 			m_MonstersByTeam[team].Add(mon);
 			return mon;
 		}
+		m_MonstersByTeam[team].Add(null);
 		return null;
 	}
 	private void StepIsDone()
@@ -610,7 +611,7 @@ public class BattleManager
 	{
 		m_UsedGestures++;
 		MonsterOnTheField mtf;
-		if (m_TakenGestures.TryGetValue(touch.type, out mtf))
+		if (m_TakenGestures.TryGetValue(touch.type, out mtf) && mtf != null)
 			mtf.PerformSuperAttack(this);
 		// WARNING!
 		// always return true to be sure we are releasing touch InputController in any case
