@@ -34,7 +34,7 @@ public class BuffCharacteristicEachMove : BuffWithValue
 	{
 		m_BattleManager.GetEventManager().RemoveMonsterPerformedAttackListener(MonsterPerformedAttack);
 
-		if(m_AccumulatedValue > 0f)
+		if(m_AccumulatedValue != 0f)
 		{
 			m_Monster.RemoveBuffStat(m_Characteristic, m_AccumulatedValue);
 		}
