@@ -170,7 +170,7 @@ public class DamageCalculator
 
         if (m_Default > float.Epsilon)
         {
-            dependsLoc += string.Format(" + {0}", m_Default * coef);
+            dependsLoc += string.Format(depends > 0 ? " + {0}" : "{0}", m_Default * coef);
         }
 
         if (attackLogic != null && attackLogic.m_Repeat > 0)
