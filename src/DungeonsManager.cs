@@ -109,7 +109,8 @@ public class DungeonsManager
             m_Difficulty = dif;
             m_Levels = lvls;
             m_GeneralDrop = drop;
-            m_GeneralDrop.CalculateChances();
+            if (m_GeneralDrop != null)
+                m_GeneralDrop.CalculateChances();
 
             if (m_Levels != null)
             {
@@ -146,8 +147,9 @@ public class DungeonsManager
                     for (int i = 0; i < prev.m_Levels.Count; i++)
                     {
                         DungeonLevel newLevel =
-                            new DungeonLevel(prev.m_Levels[i],
-                                m_ExpScale > 0.01f ? m_ExpScale : m_DifficultyScale);
+                            new DungeonLevel(prev.m_Levels[i], m_DifficultyScale);
+                        newLevel.m_WinExperience = HelpMethods.Round(prev.m_Levels[i].m_WinExperience *
+                                                                     (m_ExpScale > 0.01f ? m_ExpScale : m_DifficultyScale));
                         newLevel.SetInfo(this, i + 1);
                         m_Levels.Add(newLevel);
                     }
@@ -212,7 +214,7 @@ public class DungeonsManager
             public List<Talk> m_TalksAfter;
 
             [JsonProperty("cameraNumber", DefaultValueHandling = DefaultValueHandling.Ignore), DefaultValue(-1)]
-            public int m_CameraNumber;
+            public int m_CameraNumber = -1;
 
             [JsonProperty("enemyRespawnNumber", DefaultValueHandling = DefaultValueHandling.Ignore), DefaultValue(-1)]
             public int m_EnemyRespawnNumber = -1;
@@ -362,6 +364,8 @@ public class DungeonsManager
                 wav.m_Params = new DungeonWave.DungeonWaveParams();
                 wav.m_Params.m_EnemyRespawnNumber = prevWav.m_Params.m_EnemyRespawnNumber;
                 wav.m_Params.m_CameraNumber = prevWav.m_Params.m_CameraNumber;
+                wav.m_Params.m_TalksBefore = prevWav.m_Params.m_TalksBefore;
+                wav.m_Params.m_TalksAfter = prevWav.m_Params.m_TalksAfter;
                 wav.m_DungeonMonsters = new List<DungeonMonster>(prevWav.m_DungeonMonsters.Count);
                 for (int j = 0; j < prevWav.m_DungeonMonsters.Count; j++)
                 {
@@ -372,6 +376,7 @@ public class DungeonsManager
                     mon.m_Grade = prevMon.m_Grade;
                     mon.m_Level = prevMon.m_Level;
                     mon.m_BossScale = prevMon.m_BossScale;
+                    mon.m_Count = prevMon.m_Count;
                     wav.m_DungeonMonsters.Add(mon);
                 }
 
