@@ -10,6 +10,7 @@ namespace FENNOVO
 		public Text m_WaveNum;
 
 		Animator m_Animator;
+		Coroutine m_RemoveLabelCoroutine;
 
 		void Awake()
 		{
@@ -23,7 +24,9 @@ namespace FENNOVO
 			m_WaveNum.gameObject.SetActive(false);
 			m_Animator.SetTrigger(AnimationsManager.Animation_Appear);
 
-			AnimationsManager.m_Instance.StartCoroutine(RemoveLabelWithDelay());
+			if(m_RemoveLabelCoroutine != null)
+				AnimationsManager.m_Instance.StopCoroutine(m_RemoveLabelCoroutine);
+			m_RemoveLabelCoroutine = AnimationsManager.m_Instance.StartCoroutine(RemoveLabelWithDelay());
 		}
 		public void ShowNewLevel(DungeonsManager.DungeonLevel level,int wave)
 		{
@@ -56,7 +59,9 @@ namespace FENNOVO
 
 			m_Animator.SetTrigger(AnimationsManager.Animation_Appear);
 
-			AnimationsManager.m_Instance.StartCoroutine(RemoveLabelWithDelay());
+			if(m_RemoveLabelCoroutine != null)
+				AnimationsManager.m_Instance.StopCoroutine(m_RemoveLabelCoroutine);
+			m_RemoveLabelCoroutine = AnimationsManager.m_Instance.StartCoroutine(RemoveLabelWithDelay());
 		}
 
 		IEnumerator RemoveLabelWithDelay()
