@@ -142,7 +142,8 @@ namespace FENNOVO
                 GameCenter.Instance.Init();
                 GameCenter.Instance.SignIn((bool res) => {
                     SetGooglePlayAuthorized(res);
-                    ProfileSync.BindGP(m_MyManager.GetGameManager(), OnBinded);
+                    if (res)
+                        ProfileSync.BindGP(m_MyManager.GetGameManager(), OnBinded);
                 });
             }
         }
