@@ -38,11 +38,11 @@ namespace Game.Android
             if (PlayGamesPlatform.Instance.IsAuthenticated()) {
                 //获取验证码
                 string code1 = PlayGamesPlatform.Instance.GetServerAuthCode();
-                UnityEngine.Debug.Log("code1: " + code1);
+                UnityEngine.Debug.Log("code1 present: " + !string.IsNullOrEmpty(code1));
                 if (string.IsNullOrEmpty(code1)) {
                     PlayGamesPlatform.Instance.GetAnotherServerAuthCode(true, s => {
-                        UnityEngine.Debug.Log("code2: " + s);
-                        UnityEngine.Debug.Log("idToken2: " + PlayGamesPlatform.Instance.GetIdToken());
+                        UnityEngine.Debug.Log("code2 present: " + !string.IsNullOrEmpty(s));
+                        UnityEngine.Debug.Log("idToken2 present: " + !string.IsNullOrEmpty(PlayGamesPlatform.Instance.GetIdToken()));
                         if (callBack != null) {
                             callBack.Invoke(new TokenMeta(PlayGamesPlatform.Instance.GetUserId(), s));
                         }
