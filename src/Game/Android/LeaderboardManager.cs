@@ -22,6 +22,10 @@ namespace Game.Android
             if (!Game.GameCenter.GameCenter.Instance.IsLoggedIn())
             {
                 UnityEngine.Debug.LogError("Show: not loged in");
+                if (result != null)
+                {
+                    result.Invoke(false);
+                }
                 return;
             }
 
@@ -29,6 +33,10 @@ namespace Game.Android
             if (string.IsNullOrEmpty(id))
             {
                 UnityEngine.Debug.LogError("Sumbit: no leaderboard " + leaderboardName);
+                if (result != null)
+                {
+                    result.Invoke(false);
+                }
                 return;
             }
 
@@ -71,7 +79,7 @@ namespace Game.Android
                 long current = 0L;
                 for (int i = 0; i < data.Scores.Length; i++)
                 {
-                    if (data.Scores[i].userID.Equals(Game.GameCenter.GameCenter.Instance.GetLogin()))
+                    if (data.Scores[i].userID.Equals(Game.GameCenter.GameCenter.Instance.GetUserId()))
                     {
                         UnityEngine.Debug.LogWarning("Found me: " + data.Scores[i].userID + " => " + data.Scores[i].value);
                         current = data.Scores[i].value;
