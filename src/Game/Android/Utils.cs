@@ -127,8 +127,9 @@ namespace Game.Android
             }
             
             // The first collected intent becomes the chooser's target and the rest become initial
-            // intents. At least one package must have been collected, since index 0 is read
-            // unconditionally.
+            // intents. If no package was collected, nothing is shown.
+            if (targetedShareIntents.Count == 0)
+                return;
             Intent chooserIntent = targetedShareIntents[0];
             targetedShareIntents.RemoveAt(0);
 
@@ -163,6 +164,7 @@ namespace Game.Android
             {
                 IntPtr contextclass = UnityEngine.AndroidJNI.FindClass("android/content/ContextWrapper");
                 IntPtr mid_getFilesDir = UnityEngine.AndroidJNIHelper.GetMethodID(contextclass, "getFilesDir", "()Ljava/io/File;");
+                UnityEngine.AndroidJNI.DeleteLocalRef(contextclass);
                 using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
                 {
                     using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity"))
@@ -171,6 +173,8 @@ namespace Game.Android
                         IntPtr rawFile = UnityEngine.AndroidJNI.FindClass("java/io/File");
                         IntPtr mGetAbsolutePath = UnityEngine.AndroidJNIHelper.GetMethodID(rawFile, "getAbsolutePath", "()Ljava/lang/String;");
                         string gpathAbsolutePath = UnityEngine.AndroidJNI.CallStringMethod(GPath, mGetAbsolutePath, new jvalue[0]);
+                        UnityEngine.AndroidJNI.DeleteLocalRef(rawFile);
+                        UnityEngine.AndroidJNI.DeleteLocalRef(GPath);
                         if(gpathAbsolutePath != null)
                            return gpathAbsolutePath;
 

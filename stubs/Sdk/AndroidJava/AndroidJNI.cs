@@ -18,6 +18,10 @@ namespace UnityEngine
             return IntPtr.Zero;
         }
 
+        public static void DeleteLocalRef(IntPtr obj)
+        {
+        }
+
         public static IntPtr NewStringUTF(string bytes)
         {
             return IntPtr.Zero;
