@@ -33,13 +33,17 @@ namespace Game.Events
 		protected override DateTime GetDate(int hour, int minute)
 		{
 			var now = IxvotraTime.GetTimeNow();
-			var result = new DateTime(now.Year, now.Month, MonthDay, hour, minute, 0);
-			if (result < now)
+			var result = new DateTime(now.Year, now.Month, 1, hour, minute, 0);
+			if (MonthDay > DateTime.DaysInMonth(result.Year, result.Month) || result.AddDays(MonthDay - 1) < now)
+			{
+				result = result.AddMonths(1);
+			}
+			if (MonthDay > DateTime.DaysInMonth(result.Year, result.Month))
 			{
 				result = result.AddMonths(1);
 			}
 
-			return result;
+			return result.AddDays(MonthDay - 1);
 		}
 
 		public override string ToString()
