@@ -73,6 +73,7 @@ namespace Game.Events
                 if (!_subscribed)
                 {
                     m_PlayerInfo.GetEventManager().AddQuestCompletedListener(OnQuestCompleted);
+                    _subscribed = true;
                 }
                 var quests = m_PlayerInfo.m_PlayerQuests.GetQuestsByType(QuestsManager.QuestListType.EventsQuests).m_ActiveQuests;
                 if (quests.ContainsKey(QuestId))
