@@ -70,7 +70,7 @@ namespace Game.Main
 
         public static void Resolve(GameManager manager, BasicParams.SocialNetwork network, string id, string token, UnityAction<BindInfo> callback)
         {
-            manager.GetServicesManager().GetHM().ResolveNetwork(BasicParams.SocialNetwork.gpg, id, token, resp =>
+            manager.GetServicesManager().GetHM().ResolveNetwork(network, id, token, resp =>
             {
                 OnResolve(resp, callback);
             });
@@ -79,7 +79,7 @@ namespace Game.Main
 
         public static void Load(GameManager manager, string login, BasicParams.SocialNetwork network, string id, string token, UnityAction<BindInfo> callback)
         {
-            manager.GetServicesManager().GetHM().LoadAcc(login, BasicParams.SocialNetwork.gpg, id, token, resp =>
+            manager.GetServicesManager().GetHM().LoadAcc(login, network, id, token, resp =>
             {
                 OnLoad(resp, callback);
             });
