@@ -142,6 +142,7 @@ namespace Game.Main
                 m_HiddenValue = new Game.Utils.Types.ProtectedInt(stat.HiddenValue);
                 m_RuneStats = stat.m_RuneStats;
                 Characteristic = stat.Characteristic;
+                _AbsoluteStat.Value = stat._AbsoluteStat.Value;
             }
 
             [JsonConstructor]
@@ -425,6 +426,8 @@ namespace Game.Main
                     for (int i = 0; i < numberOfCharacteristics; i++)
                     {
                         if (i == (int)MainStat.Characteristic)
+                            continue;
+                        if (HasPrefixStat() && i == (int)PrefixStat.Characteristic)
                             continue;
                         bool add = true;
                         foreach (int val in difSubstats)
