@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using static Game.Main.Rune;
 using Game.Utils;
 using Game.Utils.Json;
@@ -204,7 +205,7 @@ namespace Game.Models
 
                 var name = scrollSummonParameters.Get<string>("name");
                 var ratingsString = scrollSummonParameters.Get<string>("summonChances").Split(',');
-                var ratings = Array.ConvertAll(ratingsString, float.Parse);
+                var ratings = Array.ConvertAll(ratingsString, s => float.Parse(s, CultureInfo.InvariantCulture));
                 var elementsString = scrollSummonParameters.Get<string>("elements").Split(',');
                 var elements =Array.ConvertAll(elementsString, byte.Parse);
                 var show = scrollSummonParameters.Get<int>("show") == 1;
@@ -299,9 +300,9 @@ namespace Game.Models
                     var runeBonus = runeBonusString.Split('/');
 
                     bonusesDataCharacteristics.Add((int)characteristic,
-                        new BasicParams.RunesInfo.RuneCharacteristicBonusInfo(float.Parse(runeBonus[0]),
-                        float.Parse(runeBonus[1]),
-                        float.Parse(runeBonus[2])));
+                        new BasicParams.RunesInfo.RuneCharacteristicBonusInfo(float.Parse(runeBonus[0], CultureInfo.InvariantCulture),
+                        float.Parse(runeBonus[1], CultureInfo.InvariantCulture),
+                        float.Parse(runeBonus[2], CultureInfo.InvariantCulture)));
                 }
 
                 bonusDataBylevels.Add(level, bonusesDataCharacteristics);
