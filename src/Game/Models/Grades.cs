@@ -324,6 +324,14 @@ namespace Game.Models {
 			MobType = pms.MobType;
 			AssetFolder = pms.AssetFolder;
 			AssetName = pms.AssetName;
+			m_AwakenedHP = pms.m_AwakenedHP;
+			m_AwakenedATK = pms.m_AwakenedATK;
+			m_AwakenedDEF = pms.m_AwakenedDEF;
+			m_NaturalGrade = pms.m_NaturalGrade;
+			m_AwakePriceNumber = pms.m_AwakePriceNumber;
+			m_DropPlace = pms.m_DropPlace;
+			Attacks = pms.Attacks;
+			m_Scale = pms.m_Scale;
 		}
 
 		public bool IsBorthAtMaxLevel() {
