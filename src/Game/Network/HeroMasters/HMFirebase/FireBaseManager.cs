@@ -200,6 +200,9 @@ namespace Game.Network.HeroMasters.HMFirebase
                 UnityEngine.Debug.Log("SendInvite: " + result.Count + " invites sent successfully.");
                 AnalyticsEvents.m_Instance.FriendsWereInvited ( result.Count );
             }
+            if (sendTask.IsCanceled || sendTask.IsFaulted) {
+                return default(SendInviteResult);
+            }
             return sendTask.Result;
         }
 
