@@ -146,6 +146,8 @@ namespace Game.Network.Http
                 {
                     m_Www.Dispose();
                     Failed(ERROR_TIMEOUT);
+                    if (m_CallBack != null)
+                        m_CallBack(this);
                     yield break;
                 }
 
@@ -205,7 +207,7 @@ namespace Game.Network.Http
                 {
                     try
                     {
-                        if(m_Www.isNetworkError)
+                        if(!m_Www.isNetworkError)
                         {
                             return m_Www.responseCode;
                         }
