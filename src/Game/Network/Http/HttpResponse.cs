@@ -49,19 +49,19 @@ namespace Game.Network.Http
             }
             catch(Exception e)
             {
-                Debug.LogError("AsJson: " + e.StackTrace);
+                Debug.LogError("AsJson: " + e.Message + "\n" + e.StackTrace);
             }
             return m_Result;
         }
 
         public string AsText()
         {
-            return m_Data.text;
+            return m_Data != null ? m_Data.text : m_Result?.ToString();
         }
 
         public byte[] AsBytes()
         {
-            return m_Data.data;
+            return m_Data != null ? m_Data.data : (m_Result != null ? System.Text.Encoding.UTF8.GetBytes(m_Result.ToString()) : null);
         }
     }
 }
