@@ -396,7 +396,7 @@ namespace Game.Network
             if (localVersions != null)
             {
                 //версии есть, записать
-                m_AllDics[(int) ListType.Versions].OnListLoaded(localVersions);
+                m_AllDics[(int) ListType.Versions].OnListLoaded(localVersions, false);
                 //проверить версию локальных листов
                 if (resourceOk)
                 {
@@ -441,7 +441,7 @@ namespace Game.Network
                         }
                         else
                         {
-                            m_AllDics[i].OnListLoaded(ParseList((ListType) i, textAsset), textAsset.text);
+                            m_AllDics[i].OnListLoaded(ParseList((ListType) i, textAsset), textAsset.text, false);
                             OnLoaded((ListType) i, m_AllDics[i].GetObject());
                         }
                     }
@@ -489,7 +489,7 @@ namespace Game.Network
             var dic = LoadList(type);
             if (dic != null)
             {
-                m_AllDics[(int) type].OnListLoaded(dic);
+                m_AllDics[(int) type].OnListLoaded(dic, false);
                 OnLoaded(type, m_AllDics[(int) type].GetObject());
                 return true;
             }
@@ -609,6 +609,7 @@ namespace Game.Network
             if (type == ListType.Versions)
             {
                 var ver = (Versions) ParseList(type, obj);
+                if (ver == null) yield break;
                 if (Application.isPlaying)
                 {
                     {
@@ -665,6 +666,7 @@ namespace Game.Network
                     OnLoaded(type, m_AllDics[(int) type].GetObject());
                     JsonFileSaver.SaveToFileEnc(PrefabManager.GetPathForFile(GetFilePath(type)), originalStr);
 
+                    var reloaded = false;
                     for (var i = (int) ListType.Monsters; i < (int) ListType.Count; i++)
                     {
                         Debug.LogWarning("[" + ((ListType) i).ToStringCached() + "]: " + ver.GetListVersion((ListType) i) + " => " + original.GetListVersion((ListType) i));
@@ -672,13 +674,19 @@ namespace Game.Network
                             || !m_AllDics[i].HasObject()) //версия не совпадает, слать запрос
                         {
                             m_AllDics[i].Clear();
-                            var cor = AddListTypeToLoad((ListType) i);
+                            var cor = LoadListFromInternet((ListType) i, false);
                             yield return cor;
+                            reloaded = true;
                         }
                         else
                         {
                             m_AllDics[i].OnListLoaded();
                         }
+                    }
+
+                    if (reloaded && notifyAfterAllLoaded && HasAllLoaded(true))
+                    {
+                        OnAllLoaded();
                     }
                 }
             }
@@ -917,7 +925,7 @@ namespace Game.Network
                 if (mismatchIndexResultsComparison == 0)
                     // mismatched version arrays indexes checking
                     // which of arrays has greater index
-                    mismatchIndexResultsComparison = array1.Length > array2.Length ? 1 : -1;
+                    mismatchIndexResultsComparison = array1.Length == array2.Length ? 0 : array1.Length > array2.Length ? 1 : -1;
 
                 return mismatchIndexResultsComparison;
             }
