@@ -97,11 +97,11 @@ namespace Game.Network.Teldetor
             var savedTeldetorToken = Game.Utils.PlayerPrefsHelper.GetTeldetorToken();
             var savedEmail = Game.Utils.PlayerPrefsHelper.GetTeldetorEmail();
             var savedChatPassword = Game.Utils.PlayerPrefsHelper.GetChatPassword();
-            if (string.Equals(email, savedEmail) && !string.IsNullOrEmpty(savedTeldetorToken) &&
+            if (string.Equals(email, savedEmail, System.StringComparison.OrdinalIgnoreCase) && !string.IsNullOrEmpty(savedTeldetorToken) &&
                 !string.IsNullOrEmpty(savedTeldetorId))
             {
                 var val = new TeldetorRegistrationServiceResponse(savedTeldetorId, savedTeldetorToken,
-                    email, savedChatPassword);
+                    savedEmail, savedChatPassword);
                 m_EventManager.OnTeldetorRegistered(val);
                 cb?.Invoke(val);
                 return;
@@ -206,6 +206,7 @@ namespace Game.Network.Teldetor
                 switch (rr.Error)
                 {
                     case "parsing_error":
+                        cb(rr);
                         break;
                     default:
                         cb(rr);
@@ -298,7 +299,9 @@ namespace Game.Network.Teldetor
             else
             {
                 Debug.LogError($"OnAuth: !success => {rr.Error}");
-                cb?.Invoke(new TeldetorAuthServiceResponse(ServiceResponse.GetError(rr.Error)));
+                var valErr = new TeldetorAuthServiceResponse(ServiceResponse.GetError(rr.Error));
+                m_EventManager.OnTeldetorAuth(valErr);
+                cb?.Invoke(valErr);
             }
         }
     }
