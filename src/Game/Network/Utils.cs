@@ -181,8 +181,8 @@ namespace Game.Network
 				}
 				else
 				{
-					// This path wraps the download handler rather than the request.
-					Ok(www.downloadHandler);
+					// This path wraps the request, as the polling path does.
+					Ok();
 				}
 			}
 
@@ -212,7 +212,7 @@ namespace Game.Network
 					{
 						try
 						{
-							if (www.isNetworkError)
+							if (!www.isNetworkError)
 							{
 								return www.responseCode;
 							}
