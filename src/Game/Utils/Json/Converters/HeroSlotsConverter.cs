@@ -34,7 +34,8 @@ namespace Game.Utils.Json.Converters
             HeroSlots.HeroSlotsParams heroSlotsParams = root.Get<JObject>("params").ToObject<HeroSlots.HeroSlotsParams>();
             Dictionary<string, JObject> childs = root.Get("childs").ToObject<Dictionary<string, JObject>>();
             List<BasicParams.DoublePrice> slots = new List<BasicParams.DoublePrice>();
-            for (int i = 1; i <= childs.Count; i++)
+            int firstKey = childs.ContainsKey("0") ? 0 : 1;
+            for (int i = firstKey; i < firstKey + childs.Count; i++)
             {
                 JObject pricingNode = childs[i.ToString()].Get<JObject>("childs");
                 Dictionary<string, JObject> origPriceDict = pricingNode.Get<JObject>("originalPrice").Get("childs").ToObject<Dictionary<string, JObject>>();
