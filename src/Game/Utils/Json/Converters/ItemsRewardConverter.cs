@@ -18,7 +18,7 @@ namespace Game.Utils.Json.Converters
         {
             get
             {
-                return true;
+                return false;
             }
         }
 
