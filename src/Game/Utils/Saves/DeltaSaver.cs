@@ -161,7 +161,7 @@ namespace Game.Utils.Saves
                 m_OldDeltaData = decodedOldDeltas == null ? null : JsonConvert.DeserializeObject<DeltaData>(decodedOldDeltas);
             }
 
-            InitSubs();
+            if (!pause) InitSubs();
         }
 
         public void Print()
@@ -326,7 +326,7 @@ namespace Game.Utils.Saves
             {
                 chancesOutput.Add(chances[i]);
             }
-            toSave["summonChances"] = chancesOutput;
+            toSave["ResourcesChances"] = chancesOutput;
         }
 
         private void OnLastUpdateTimeChanged(long time)
