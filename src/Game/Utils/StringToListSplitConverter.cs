@@ -1,5 +1,7 @@
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using System;
+using System.Linq;
 
 namespace Game.Utils
 {
@@ -38,7 +40,20 @@ namespace Game.Utils
 
                 public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
                 {
-                    return ((object)reader.Value).ToString().Replace(" ", string.Empty).Split(',');
+                    if (reader.TokenType == JsonToken.Null)
+                    {
+                        return null;
+                    }
+                    if (reader.TokenType == JsonToken.StartArray)
+                    {
+                        return JArray.Load(reader).Values<string>().ToArray();
+                    }
+                    string text = ((object)reader.Value).ToString();
+                    if (text == "[]")
+                    {
+                        return new string[0];
+                    }
+                    return text.Replace(" ", string.Empty).Split(',');
                 }
 
                 public override bool CanConvert(Type objectType)
