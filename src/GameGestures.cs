@@ -154,12 +154,16 @@ public class GameGestures
 			{
 				m_GestureTouch[id].endTouchTime = Time.realtimeSinceStartup;
 
-				if (m_GestureTouch[id].m_Recognizer != null)
+				if (m_GestureTouch[id].m_Recognizer != null || !m_DrawGestures)
 				{
 					if (m_GestureTouch[id].b_AlreadyRecognized)
 						m_GestureTouch[id].type = GestureType.TouchFinished; 
 					else
 					{
+						if (m_GestureTouch[id].m_Recognizer == null)
+							CheckForGesture(m_GestureTouch[id]);
+						else
+						{
 						var gesture = m_GestureTouch[id].m_Recognizer.GetLastGesture();
 						switch(gesture)
 						{
@@ -185,6 +189,7 @@ public class GameGestures
 							default:
 								CheckForGesture(m_GestureTouch[id]);
 								break;
+						}
 						}
 
 						for (int i = 0; i < m_GestureTouch.Length; ++i)
@@ -316,7 +321,7 @@ public class GameGestures
 					float lowestPoint = float.MaxValue;
 					int lowestIndex = 0;
 
-					for (int i = 1; i < touchPoints.Count; ++i)
+					for (int i = 0; i < touchPoints.Count; ++i)
 					{
 						if (touchPoints[i].y < lowestPoint)
 						{
