@@ -810,7 +810,10 @@ public class GameManager : TransformBase
                 DateTime now = DateTime.UtcNow;
                 float allPause = (float)(now - m_PauseTime).TotalSeconds;
                 float realPause = UnityEngine.Time.realtimeSinceStartup - m_PauseRealTime;
-                m_PlayerInfo.ChangeTimersBecauseOfPause(allPause - realPause);
+                if (m_PlayerInfo != null)
+                {
+                    m_PlayerInfo.ChangeTimersBecauseOfPause(allPause - realPause);
+                }
             }
 
             
