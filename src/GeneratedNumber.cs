@@ -166,7 +166,7 @@ public class GeneratedNumber : PrefabInfoInitializer
         m_Time = 0;
         m_Transform.parent = CameraTrackerUI.m_CameraTrm;
         float horSize = Screen.width * MaxY / Screen.height;
-        m_Transform.localPosition = m_InitPoint = new Vector3((screenPos.x - 0.5f) * horSize,
+        m_Transform.localPosition = m_InitPoint = new Vector3((screenPos.x - 0.5f) * horSize * 2,
             (screenPos.y - 0.5f) * MaxY * 2, DefaultZ);
 
         m_Transform.localRotation = Quaternion.identity;
