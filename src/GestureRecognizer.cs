@@ -67,7 +67,7 @@ public class GestureRecognizer : PrefabInfoInitializer {
         float minV = 0;
         int maxInd = 0;
         int minInd = 0;
-        for (int i = 1; i < points.Count - 2; i++)
+        for (int i = 1; i < points.Count - 1; i++)
         {
             float dot = normal.x * points[i].x + normal.y * points[i].y + normal.z; // Normal must be already normalized
             if (dot >= 0)
