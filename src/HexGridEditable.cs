@@ -260,7 +260,7 @@ public class HexGridEditable : HexGridSphereWithSkirts
 
 
 
-    public void SetEnergy(int energy) { EnergyCount = energy; }
+    public void SetEnergy(int energy) { m_InitialEnergyCount = energy; EnergyCount = energy; }
     public bool AreThereAnyChanges()
     {
         return m_StoryInfo.Count > 0;
