@@ -31,7 +31,7 @@ public class HexGridFlat : HexGridSphereWithSkirts
     {
 	string path = Application.dataPath;
 	string dir = path + "/Resources/FlatScene.txt";
-	FileStream file = File.Open((string)dir, FileMode.OpenOrCreate);
+	FileStream file = File.Open((string)dir, FileMode.Create);
 	BinaryWriter bw = new BinaryWriter(file);
 
 	Vector3[] vertices = m_MyMesh.vertices;
@@ -583,6 +583,7 @@ public class HexGridFlatModel : HexGridFlat
 	if (pointsCount != m_Hexes.Count)
 	{
 	    Debug.LogError("Wrong Hexes amount!! " + pointsCount + " <> " + m_Hexes.Count);
+	    CloseFile();
 	    return;
 	}
 	for (int i = 0; i < pointsCount; i++)
@@ -667,7 +668,7 @@ public class HexGridFlatModel : HexGridFlat
 	    m_AllHouses.Add(key, house_type);
 	}
 
-	int points_count = br.ReadInt32();
+	int points_count = version >= 4 ? br.ReadInt32() : 0;
 	for (int i = 0; i < points_count; i++)
 	{
 	    int key = br.ReadInt32();
@@ -725,6 +726,7 @@ public class HexGridFlatModel : HexGridFlat
 	if (pointsCount != m_Hexes.Count)
 	{
 	    Debug.LogError("Wrong Hexes amount!! " + pointsCount + " <> " + m_Hexes.Count);
+	    CloseFile();
 	    return;
 	}
 	for (int i = 0; i < pointsCount; i++)
