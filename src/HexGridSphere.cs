@@ -340,6 +340,11 @@ public class HexGridSphere : MonoBehaviour {
 
                     if (type != GridType.Grass)
                     {
+                        if (around_vertices.Count == 6)
+                        {
+                            DecGridCellsCount(GridType.Grass);
+                            IncGridCellsCount(type);
+                        }
                         float height = GetHeightForGrid(type);
                         for (int i = 0; i <= around_vertices.Count; ++i)
                         {
