@@ -1666,6 +1666,8 @@ public class HexGridSphereWithSkirts : HexGridSphere
                 roadCount++;
             }
         }
+        if (roads[0] == -1)
+            return;
         // Exactly one candidate, so the walk simply steps onto it.
         if (roads[1] == -1)
         {
@@ -2864,7 +2866,7 @@ public class HexGridSphereWithSkirts : HexGridSphere
         save["__context"].AsInt = 0;
         save["Version"].AsInt = m_Version;
         
-        FileStream fs = File.Open(Application.dataPath + "/Resources/PlanetTest2.txt", FileMode.OpenOrCreate);
+        FileStream fs = File.Open(Application.dataPath + "/Resources/PlanetTest2.txt", FileMode.Create);
         BinaryWriter bw = new BinaryWriter(fs);
 
         Vector3[] verts = m_MyMesh.vertices;
