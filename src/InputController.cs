@@ -134,7 +134,7 @@ public class InputController : MonoBehaviour
 		for (int i = 0; i < m_GameTouches.Length; ++i)
 		{
 			GameTouch gameTouch = m_GameTouches[i];
-			if (gameTouch.touchId == m_CustomTouchId)
+			if (gameTouch.touchId == touchId)
 			{
 				gameTouch.phase = TouchPhase.Ended;
 				gameTouch.updated = true;
