@@ -90,6 +90,7 @@ public class IxvotraNotifications : MonoBehaviour
         Debug.LogError($"SendNotification: {id} => {fullClassName}");
 
         var _class = new AndroidJavaClass(fullClassName);
+        var list = PopulateActions(actions);
         _class.CallStatic(
             "SetNotification",
             id,
@@ -104,10 +105,12 @@ public class IxvotraNotifications : MonoBehaviour
             lights ? 1 : 0,
             bgColor.ToInt(),
             channel,
-            PopulateActions(actions)
+            list
 
 
         );
+        list?.Dispose();
+        _class.Dispose();
     }
 
     /// <summary>
@@ -126,6 +129,7 @@ public class IxvotraNotifications : MonoBehaviour
         params Action[] actions)
     {
         var _class = new AndroidJavaClass(fullClassName);
+        var list = PopulateActions(actions);
         _class.CallStatic(
             "SetRepeatingNotification",
             id,
@@ -141,8 +145,10 @@ public class IxvotraNotifications : MonoBehaviour
             lights ? 1 : 0,
             bgColor.ToInt(),
             channel,
-            PopulateActions(actions)
+            list
         );
+        list?.Dispose();
+        _class.Dispose();
     }
 
     public static void CancelPendingNotification(int id)
@@ -215,8 +221,8 @@ public class IxvotraNotifications : MonoBehaviour
     }
 
     /// <summary>
-    /// Clears the notifications already shown, then clears the pending ones for the two daily ids
-    /// and the weekly id.
+    /// Clears the notifications already shown, then clears the pending ones for the two daily ids,
+    /// the weekly id and the energy ids.
     /// </summary>
     public static void CancelAllLocalNotifications()
     {
@@ -225,6 +231,9 @@ public class IxvotraNotifications : MonoBehaviour
         _class.CallStatic("ClearPendingNotifications", ID_NOTIF_TAKE_DAILY);
         _class.CallStatic("ClearPendingNotifications", ID_NOTIF_TAKE_DAILY_2);
         _class.CallStatic("ClearPendingNotifications", ID_NOTIF_WEEK);
+        _class.CallStatic("ClearPendingNotifications", ID_NOTIF_FULL_ENERGY);
+        _class.CallStatic("ClearPendingNotifications", ID_NOTIF_FREE_ENERGY);
+        _class.Dispose();
     }
 
     /// <summary>
