@@ -95,7 +95,8 @@ public class MonstersManager
             for (int i = 0; i < m_CharacteristicsForMobType.Length; i++)
             {
                 Debug.Log("m_CharacteristicsForMobType[" + (MobType)i + "]");
-                m_CharacteristicsForMobType[i].Print();
+                if (m_CharacteristicsForMobType[i] != null)
+                    m_CharacteristicsForMobType[i].Print();
             }
             Debug.Log("=====");
         }
