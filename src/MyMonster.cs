@@ -175,7 +175,7 @@ public class MyMonster : ReusableClass
                 }
             }
 
-            if (sendEvent)
+            if (sendEvent && m_MyPlayer != null && m_MyPlayer.GetEventManager() != null)
                 m_MyPlayer.GetEventManager().MyMonsterExpChanged(this, deltaExp);
         }
     }
