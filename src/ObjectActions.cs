@@ -4,6 +4,7 @@ using System.Collections;
 public class ObjectActions : MonoBehaviour
 {
     public float m_Delay;
+    private Coroutine m_Routine;
     
     protected virtual void Awake()
     {
@@ -15,7 +16,14 @@ public class ObjectActions : MonoBehaviour
 
     void OnEnable()
     {
-        AnimationsManager.m_Instance.StartCoroutine(WaitAndPerformAction(m_Delay));
+        m_Routine = AnimationsManager.m_Instance.StartCoroutine(WaitAndPerformAction(m_Delay));
+    }
+
+    void OnDisable()
+    {
+        if (m_Routine != null && AnimationsManager.m_Instance != null)
+            AnimationsManager.m_Instance.StopCoroutine(m_Routine);
+        m_Routine = null;
     }
 
     IEnumerator WaitAndPerformAction(float delay)
