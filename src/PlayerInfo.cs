@@ -635,6 +635,7 @@ public class PlayerInfo : ISaveDate
             case ResourceType.WaterScroll: 
             case ResourceType.AirScroll: 
             case ResourceType.EarthScroll: 
+            case ResourceType.DarkAndLightScroll: 
             case ResourceType.LightScroll: 
             case ResourceType.DarkScroll: 
                 return IxvotraErrors.NotEnoughScrolls; 
@@ -850,8 +851,8 @@ public class PlayerInfo : ISaveDate
             mon.ReturnClass();
             m_SortedListOfMonsters.Remove(mon);
             m_MyMonsters.Remove(mon.m_InstanceId);
-            GetEventManager().MonstersWereRemoved(materialMonsters);
         }
+        GetEventManager().MonstersWereRemoved(materialMonsters);
         SortAllMonsters();
     }
     #endregion
@@ -1282,8 +1283,7 @@ public class PlayerInfo : ISaveDate
         Rect rect = new Rect(0, Screen.height - h * 2, w, h);
         testSlot = GUI.TextField(rect, testSlot);
         rect.y = Screen.height - h;
-        for (int t = 1; t <= m_MyMonsters.Count; t++) {
-            MyMonster mon = m_MyMonsters[t];
+        foreach (MyMonster mon in m_MyMonsters.Values) {
             if (GUI.Button(rect, mon.m_Monster.m_Params.Params.Name)) {
                 int num;
                 if (Int32.TryParse(testSlot, out num)) {
@@ -1688,6 +1688,7 @@ public class PlayerInfo : ISaveDate
         SaveData sdata = (SaveData) data;
 
         SetContext(sdata.PlayerInfo.General.Context);
+        m_LastVersion = sdata.PlayerInfo.General.PlayerVersion;
 
         m_GlobalStatistics.LoadStatistics(sdata.Statistics);
 
