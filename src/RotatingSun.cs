@@ -19,6 +19,7 @@ public class RotatingSun : MonoBehaviour
         if (CameraTracker.m_CameraTrm != null)
         {
             Transform t = CameraTracker.m_TransformForSun;
+            m_RotationAngle += m_RotationSpeed * Time.deltaTime;
             m_Transfrom.localPosition = t.position.normalized  + t.right * 2 * m_Radius * Mathf.Cos(m_RotationAngle) + t.up * m_Radius *  Mathf.Sin(m_RotationAngle);
             m_Transfrom.localRotation = Quaternion.LookRotation(- m_Transfrom.localPosition.normalized);
         }
