@@ -471,6 +471,8 @@ public class WorldController
         List<int> possibleCells = new List<int>();
         while (true)
         {
+            if (m_CurrentPathLength >= MaxPathLength - 2)
+                break;
             if (lastCell.m_ConnectedCells.Count == 2)
             {
                 if (lastCell.HasDirectMove())
@@ -506,6 +508,8 @@ public class WorldController
                         }
                     }
                 }
+                if (possibleCells.Count == 0)
+                    break;
                 int randomIndex = UnityEngine.Random.Range(0, possibleCells.Count);
                 int nextPath = possibleCells[randomIndex];
                 AddPathStep(nextPath);
