@@ -377,6 +377,15 @@ public class BattleTests : IDisposable
         Assert.False(ready.IsSuperPowerReady());
         Assert.True(game.GetBattleManager().m_UsedGestures > 0);
         AssertNoExceptions();
+
+        // A gesture that the tutorial holds back for no monster is read and casts nothing.
+        var reserved = BattleManager.PrepareGesturesForTutorial(GameGestures.GestureType.TickLeft);
+        BattleManager.ReleaseAllTutorialGestures(reserved.GetRange(1, reserved.Count - 1));
+        int used = game.GetBattleManager().m_UsedGestures;
+        Draw(GestureStroke(reserved[0].ToString()));
+        Assert.True(GameHost.Run(2f, () => game.GetBattleManager().m_UsedGestures > used), "the gesture was not read");
+        BattleManager.ReleaseGesture(reserved[0]);
+        AssertNoExceptions();
     }
 
     #endregion

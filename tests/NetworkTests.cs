@@ -84,6 +84,27 @@ public class NetworkTests : IDisposable
         Assert.True(ServicesManager.IsOnLine());
     }
 
+    // Newer Monsters and Basic lists: the game is told once, after the last list, and applies the new Basic.
+    [Fact]
+    public void NewerListsNotifyAllLoadedOnceAfterTheRefresh()
+    {
+        StartServer(lists =>
+        {
+            Edit(lists, "VersionsList.txt", "\"Monsters\": 3", "\"Monsters\": 4");
+            Edit(lists, "VersionsList.txt", "\"Basic\": 2", "\"Basic\": 3");
+            Edit(lists, "BasicList.txt", "\"minimumResistance\": 15", "\"minimumResistance\": 16");
+        });
+        GameRun.ForgetEarlierGames();
+        GameManager game = GameHost.Boot(GameRun.NewDataDir());
+        int told = 0;
+        Assert.True(GameHost.Run(120f, () => game.GetEventManager() != null));
+        game.GetEventManager().AddListsLoadedListener(() => told++);
+        Assert.True(GameHost.Run(120f, () => GameRun.OnMainScreen(game)));
+        Assert.True(GameHost.Run(5f, () => BasicParams.m_GameConstants.MinimumResistance == 16), "the newer list was not applied");
+        GameHost.Run(2f);
+        Assert.Equal(1, told);
+    }
+
     // The settings' language window: choosing a language closes it and reloads the localisation,
     // which the settings show; then back to English.
     [Fact]

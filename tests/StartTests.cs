@@ -18,6 +18,20 @@ public class StartTests
         Assert.DoesNotContain(Engine.Log, line => line.StartsWith("[Exception]"));
     }
 
+    // The device pauses and resumes the game while it is still loading, before the player exists.
+    [Fact]
+    public void PauseAndResumeWhileLoadingKeepsTheGameGoing()
+    {
+        GameRun.ForgetEarlierGames();
+        GameManager game = GameHost.Boot(GameRun.NewDataDir());
+        GameHost.Run(GameHost.FrameTime);
+        Assert.Null(game.GetPlayerInfo());
+        Engine.Pause(true);
+        Engine.Pause(false);
+        Assert.DoesNotContain(Engine.Log, line => line.StartsWith("[Exception]"));
+        Assert.True(GameHost.Run(120f, () => GameRun.OnMainScreen(game)));
+    }
+
     // A key missing from the localisation shows as "!!!key".
     private static void NoMissingText(GameManager game)
     {

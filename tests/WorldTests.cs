@@ -150,6 +150,7 @@ public class WorldTests
         GameHost.Run(2f);
         Assert.Equal(0, cells[0].m_HexHeight);
         Assert.False(planet.AreThereAnyChanges());
+        Assert.Equal(3, planet.EnergyCount);
     }
 
     // A tap with the mouse at the centre of an OnGUI rect (GUI y counts from the top, the mouse from the bottom).
