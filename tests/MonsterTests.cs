@@ -192,6 +192,23 @@ public class MonsterTests
         NoExceptions();
     }
 
+    // After saves, a power-up with two materials syncs each material's deletion once.
+    [Fact]
+    public void PowerUpAfterSavesDeletesEachMaterialOnce()
+    {
+        GameManager game = GameRun.StartToMainScreen();
+        PlayerInfo player = game.GetPlayerInfo();
+        MyMonster a, b;
+        player.SummonHero("Goblin_Fire", 1, 1, GeneralQuality.Common, out a);
+        player.SummonHero("Goblin_Fire", 1, 1, GeneralQuality.Common, out b);
+        player.GiveResources(new BasicParams.Price(PlayerInfo.ResourceType.Magic, 100000));
+        game.SaveProgress();
+        game.SaveProgress();
+        game.GetDeltaSaver().GetDelta();
+        Assert.Equal(IxvotraErrors.NoError, player.PowerUpHero(player.m_ActivatedMonsters.First(m => m != null), new System.Collections.Generic.List<MyMonster> { a, b }));
+        Assert.Equal(new[] { a.m_InstanceId, b.m_InstanceId }, game.GetDeltaSaver().GetDelta()["data"]["monsters"]["data"]["delete"].Values<int>());
+    }
+
     [Fact]
     public void PowerUpRefusesATeamMonsterAsMaterialAndTakesNothing()
     {

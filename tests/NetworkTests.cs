@@ -169,6 +169,18 @@ public class NetworkTests : IDisposable
         Assert.True(GameHost.Run(5f, () => (int)account.Profile["playerInfoData"]["general"]["resourcesCount"][(int)PlayerInfo.ResourceType.Gems] == gems + 50), "delta not applied");
     }
 
+    // A change of the resource drop chances is synced under its own key, not over the summon chances.
+    [Fact]
+    public void ResourceChancesSyncUnderTheirOwnKey()
+    {
+        GameManager game = GameRun.StartToMainScreen();
+        game.GetDeltaSaver().GetDelta();
+        game.GetPlayerInfo().m_SavedDropChances.AddResourcesChance(PlayerInfo.ResourceType.Magic, 1);
+        Newtonsoft.Json.Linq.JToken chances = game.GetDeltaSaver().GetDelta()["data"]["playerInfoGeneral"]["data"]["upsert"]["savedDropChances"];
+        Assert.NotNull(chances["ResourcesChances"]);
+        Assert.Null(chances["summonChances"]);
+    }
+
     [Fact]
     public void OffLineAccountCallsAnswerConnectionError()
     {
