@@ -1073,40 +1073,40 @@ public class BasicParams
 
 	public static int TryToChangeDamageWithRelations(ref int damage, MonsterOnTheField parent, MonsterOnTheField target)
 	{
-		int num = 0;
+		int flags = 0;
 
 		Relation relation = GetRelation(parent.m_MyMonster, target.m_MyMonster);
 
-		float num2 = 1.0f;
+		float multiplier = 1.0f;
 
 		if (relation == Relation.Disadvantage)
 		{
-			num2 += (float)m_GameConstants.DamageChangeOfDisadvantage * 0.01f;
+			multiplier += m_GameConstants.DamageChangeOfDisadvantage * 0.01f;
 		}
-		if (m_GlancingHit.TryToChangeDamageMultiplier(ref num2, (relation == Relation.Disadvantage), parent, MonsterOnTheField.AdditionalStats.GlancingHit))
+		if (m_GlancingHit.TryToChangeDamageMultiplier(ref multiplier, (relation == Relation.Disadvantage), parent, MonsterOnTheField.AdditionalStats.GlancingHit))
 		{
-			num |= BuffBase.GetFlag(ActionFlags.Glancing);
+			flags |= BuffBase.GetFlag(ActionFlags.Glancing);
 		}
 		else
 		{
-			int num3 = parent.GetCriticalRate() - target.GetCritResist();
+			int criticalRate = parent.GetCriticalRate() - target.GetCritResist();
 			if (relation == Relation.Advantage)
 			{
-				num3 += m_GameConstants.CriticalRateIncreaseOfAdvantage;
+				criticalRate += m_GameConstants.CriticalRateIncreaseOfAdvantage;
 			}
-			if (HelpMethods.CheckProbability(num3))
+			if (HelpMethods.CheckProbability(criticalRate))
 			{
-				num |= BuffBase.GetFlag(ActionFlags.Critical);
-				num2 += (float)parent.GetCriticalDamage() * 0.01f;
+				flags |= BuffBase.GetFlag(ActionFlags.Critical);
+				multiplier += parent.GetCriticalDamage() * 0.01f;
 			}
-			else if (m_CrushingHit.TryToChangeDamageMultiplier(ref num2, (relation == Relation.Advantage), parent, MonsterOnTheField.AdditionalStats.CrushingHit))
+			else if (m_CrushingHit.TryToChangeDamageMultiplier(ref multiplier, (relation == Relation.Advantage), parent, MonsterOnTheField.AdditionalStats.CrushingHit))
 			{
-				num |= BuffBase.GetFlag(ActionFlags.Crushing);
+				flags |= BuffBase.GetFlag(ActionFlags.Crushing);
 			}
 		}
-		float num4 = m_ArmorClass.CalculateDamageReductionFromDefense(target.GetDefense());
-		damage = HelpMethods.Round((float)damage * num2 * num4);
-		return num;
+		float defenseReduction = m_ArmorClass.CalculateDamageReductionFromDefense(target.GetDefense());
+		damage = HelpMethods.Round(damage * multiplier * defenseReduction);
+		return flags;
 	}
 
 	public static bool CanApplyEffects(int flag)

@@ -250,13 +250,13 @@ public class ShopParameters
                     {
                         if (price > 0.01)
                         {
-                            float num = ((m_Resource.m_Type == PlayerInfo.ResourceType.Magic)
+                            float defaultPrice = ((m_Resource.m_Type == PlayerInfo.ResourceType.Magic)
                                 ? DefaultPriceForMagic
                                 : DefaultPriceForGems);
                             price = price.Round();
                             
-                            int num2 = (m_Resource.m_Amount - price / num).Round();
-                            button.SetAmountNumbers(m_Resource.m_Amount - num2, num2);
+                            int bonus = (m_Resource.m_Amount - price / defaultPrice).Round();
+                            button.SetAmountNumbers(m_Resource.m_Amount - bonus, bonus);
                         }
                         else
                         {

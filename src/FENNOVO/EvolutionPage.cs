@@ -260,23 +260,23 @@ namespace FENNOVO
 
 		private void SetAddExperienceFromPowerUp(int exp)
 		{
-			int num = m_MyMonsterSelected.m_Level;
-			int num2 = m_MyMonsterSelected.GetExperience() + exp;
+			int level = m_MyMonsterSelected.m_Level;
+			int experience = m_MyMonsterSelected.GetExperience() + exp;
 			int maxLevel = m_MyMonsterSelected.GetMaxLevel();
-			int expForTheNextLevel = MonstersManager.GetExpForTheNextLevel(m_MyMonsterSelected.m_Grade, num);
-			while (num2 > expForTheNextLevel)
+			int expForTheNextLevel = MonstersManager.GetExpForTheNextLevel(m_MyMonsterSelected.m_Grade, level);
+			while (experience > expForTheNextLevel)
 			{
-				num2 -= expForTheNextLevel;
-				num++;
-				expForTheNextLevel = MonstersManager.GetExpForTheNextLevel(m_MyMonsterSelected.m_Grade, num);
-				if (num == maxLevel)
+				experience -= expForTheNextLevel;
+				level++;
+				expForTheNextLevel = MonstersManager.GetExpForTheNextLevel(m_MyMonsterSelected.m_Grade, level);
+				if (level == maxLevel)
 				{
-					num2 = expForTheNextLevel;
+					experience = expForTheNextLevel;
 					break;
 				}
 			}
-			m_LevelToLevelLabel.text = $"{LocalizeHelper.LocalizeString("Level")} {m_MyMonsterSelected.m_Level} ▶ {num}";
-			m_PowerUpExp.SetProgress((float)num2 / (float)expForTheNextLevel);
+			m_LevelToLevelLabel.text = $"{LocalizeHelper.LocalizeString("Level")} {m_MyMonsterSelected.m_Level} ▶ {level}";
+			m_PowerUpExp.SetProgress((float)experience / expForTheNextLevel);
 		}
 
 		private void SetSelectedMaterial(GUIMonsterButton monster, int index)
