@@ -31,7 +31,7 @@ public class HexGridFlat : HexGridSphereWithSkirts
     {
 	string path = Application.dataPath;
 	string dir = path + "/Resources/FlatScene.txt";
-	FileStream file = File.Open((string)dir, FileMode.Create);
+	FileStream file = File.Open(dir, FileMode.Create);
 	BinaryWriter bw = new BinaryWriter(file);
 
 	Vector3[] vertices = m_MyMesh.vertices;

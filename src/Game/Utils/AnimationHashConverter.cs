@@ -30,7 +30,7 @@ namespace Game.Utils
 
                 public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
                 {
-                    return Animator.StringToHash(((object)reader.Value).ToString());
+                    return Animator.StringToHash(reader.Value.ToString());
                 }
 
                 public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)

@@ -48,7 +48,7 @@ namespace Game.Utils
                     {
                         return JArray.Load(reader).Values<string>().ToArray();
                     }
-                    string text = ((object)reader.Value).ToString();
+                    string text = reader.Value.ToString();
                     if (text == "[]")
                     {
                         return new string[0];
