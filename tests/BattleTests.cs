@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 
 // The battles: story, dungeons, Evee, arena, the battle controls and the gesture super attack, each
-// driven from the main screen the way the player (or the caller jobs.md names) starts them.
+// driven from the main screen the way the player starts them.
 public class BattleTests : IDisposable
 {
     private StandInServer m_Server;
