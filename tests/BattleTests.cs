@@ -65,7 +65,7 @@ public class BattleTests : IDisposable
         Assert.DoesNotContain(Engine.Log, line => line.StartsWith("[Exception]"));
     }
 
-    #region Story battle (job 5)
+    #region Story battle
 
     [Fact]
     public void StoryBattleFromTheBattleButtonWinsTheStageWithExperienceDropAndProgress()
@@ -106,7 +106,7 @@ public class BattleTests : IDisposable
 
     // A team fresh from the tutorial plays the planet's stages in turn (Next, or Replay after a defeat),
     // growing with their experience; winning the last for the first time levels the player up, shows the
-    // level-up popup (job 30) and opens the next planet.
+    // level-up popup and opens the next planet.
     [Fact]
     public void PlayingThePlanetThroughWinsItsLastStageLevelsUpAndOpensTheNextPlanet()
     {
@@ -134,7 +134,7 @@ public class BattleTests : IDisposable
         GameHost.Run(4f);
         Assert.False(popup.gameObject.activeInHierarchy);
 
-        // back from the match over, the new planet is announced and the world travels there (job 28)
+        // back from the match over, the new planet is announced and the world travels there
         MeshRenderer planet = game.m_PlanetLocation.GetComponentInChildren<HexGridEditable>().GetComponent<MeshRenderer>();
         Assert.Contains("PlanetMaterial1", planet.sharedMaterial.name);
         Press(over.m_BtnBack);
@@ -163,7 +163,7 @@ public class BattleTests : IDisposable
 
     #endregion
 
-    #region Dungeons (job 6)
+    #region Dungeons
 
     [Fact]
     public void DungeonWindowLaunchesALevelThenMatchOverReplaysAndGoesBack()
@@ -210,7 +210,7 @@ public class BattleTests : IDisposable
 
     #endregion
 
-    #region Evee (job 7)
+    #region Evee
 
     [Fact]
     public void EveeChallengeNeedsTheExperienceThenFightsTheFirstEvee()
@@ -233,7 +233,7 @@ public class BattleTests : IDisposable
 
     #endregion
 
-    #region Arena (job 8)
+    #region Arena
 
     // The main page's arena button opens the arena window: its search is refused without arena
     // energy and off-line, as the game shows errors; on-line a cancelled search finds nobody, and a
@@ -294,7 +294,7 @@ public class BattleTests : IDisposable
 
     #endregion
 
-    #region Battle controls (job 9)
+    #region Battle controls
 
     [Fact]
     public void SpeedAutoPlayAndGiveUpFromTheBattleScreen()
@@ -332,7 +332,7 @@ public class BattleTests : IDisposable
 
     #endregion
 
-    #region Gesture super attack (job 10)
+    #region Gesture super attack
 
     // The strokes of each gesture in screen pixels (1080 x 1920): a line, or two legs meeting in a corner.
     private static Vector2[] GestureStroke(string gesture)

@@ -18,7 +18,7 @@ public class ChatTests
 {
     private const string Room = "gl_1@conference.chat.example";
 
-    #region Job 20: chat
+    #region Chat
 
     // The client's licence check refuses the login: the refusal closes the client, the chat schedules a
     // reconnect that opens the client again, and pausing the game closes the chat for good.
@@ -99,7 +99,7 @@ public class ChatTests
 
     #endregion
 
-    #region Job 21: chat screens
+    #region Chat screens
 
     // The chat screens show only while the bottom bar's Social page is shown.
     [Fact]

@@ -5,7 +5,7 @@ using FENNOVO;
 using UnityEngine;
 using Xunit;
 
-// Jobs 11-15: summon, power up, evolve, awaken/team/slots/rename, runes.
+// Summon, power up, evolve, awaken/team/slots/rename, runes.
 public class MonsterTests
 {
     // The bottom bar's Monsters toggle, then the page's General/Summon/Evolution toggle.
@@ -51,7 +51,7 @@ public class MonsterTests
         Assert.DoesNotContain(Engine.Log, line => line.StartsWith("[Exception]"));
     }
 
-    #region Job 11: summon
+    #region Summon
 
     [Fact]
     public void SummonWithCommonScrollOnceThenTenTimes()
@@ -143,7 +143,7 @@ public class MonsterTests
 
     #endregion
 
-    #region Job 12: power up
+    #region Power up
 
     private static GUIMonsterButton MonsterCell(GUIPageMonsters page, MyMonster monster)
     {
@@ -233,7 +233,7 @@ public class MonsterTests
 
     #endregion
 
-    #region Job 13: evolve
+    #region Evolve
 
     [Fact]
     public void EvolveAMaxLevelMonsterWithOneOfItsGrade()
@@ -289,7 +289,7 @@ public class MonsterTests
 
     #endregion
 
-    #region Job 14: awaken, team, slots, rename
+    #region Awaken, team, slots, rename
 
     // The hero bar's General/Abilities/Reveal/Runes toggle.
     private static GUIHeroBar Tab(GUIPageMonsters page, GUIHeroBar.HeroBarType type)
@@ -375,7 +375,7 @@ public class MonsterTests
 
     #endregion
 
-    #region Job 30: all heroes and the one-hero window
+    #region All heroes and the one-hero window
 
     // The Monsters page's button opens every monster of the lists; tapping one shows it in the
     // one-hero window, whose close goes back to the list.
@@ -409,7 +409,7 @@ public class MonsterTests
 
     #endregion
 
-    #region Job 15: runes
+    #region Runes
 
     // A rune as a won level drops it.
     private static Game.Main.Rune DropRune(GameManager game, int slot)

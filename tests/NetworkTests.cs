@@ -50,7 +50,7 @@ public class NetworkTests : IDisposable
         File.WriteAllText(path, text.Replace(from, to));
     }
 
-    #region job 2: game data lists
+    #region Game data lists
 
     // A newer English localisation on the server, its "Language" text changed.
     private static void NewerEnglish(string lists)
@@ -132,7 +132,7 @@ public class NetworkTests : IDisposable
 
     #endregion
 
-    #region job 4: account on the game server
+    #region Account on the game server
 
     // Boots on-line and waits for the version check that puts the services on-line.
     private static GameManager StartOnLine(string dir = null)
@@ -195,7 +195,7 @@ public class NetworkTests : IDisposable
 
     #endregion
 
-    #region job 18: shop
+    #region Shop
 
     private static ShopParameters.Bundle Bundle(string id)
     {
@@ -235,7 +235,7 @@ public class NetworkTests : IDisposable
 
     #endregion
 
-    #region job 19: e-mail account
+    #region E-mail account
 
     [Fact]
     public void EmailAccountRegistersLogsInAndGetsTheChatPassword()
@@ -260,7 +260,7 @@ public class NetworkTests : IDisposable
 
     #endregion
 
-    #region job 27: invitation and referral links
+    #region Invitation and referral links
 
     [Fact]
     public void InvitationLinkMakesTheInviterOfTheNewAccount()

@@ -117,7 +117,7 @@ public class ProgressTests
         Application.Quit();
     }
 
-    #region Job 24: tutorial
+    #region Tutorial
 
     [Fact]
     public void TutorialGreetsWinsTheFirstFightAndSavesNothingWhileItRuns()
@@ -177,7 +177,7 @@ public class ProgressTests
 
     #endregion
 
-    #region Jobs 1 and 3: the saved profile, loaded at the next start; reset
+    #region The saved profile, loaded at the next start; reset
 
     [Fact]
     public void TutorialPlayedThroughIsSavedAndTheNextStartsLoadItUntilTheProfileIsReset()
@@ -249,7 +249,7 @@ public class ProgressTests
 
     #endregion
 
-    #region Job 25: pause and resume
+    #region Pause and resume
 
     [Fact]
     public void PauseBooksTheRemindersAndResumeCancelsThem()

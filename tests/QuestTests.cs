@@ -6,7 +6,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 16: quests handed out, tracked, claimed, and the daily reset.
+// Quests handed out, tracked, claimed, and the daily reset.
 public class QuestTests
 {
     private const QuestsManager.QuestListType Quests = QuestsManager.QuestListType.Quests;

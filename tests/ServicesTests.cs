@@ -13,7 +13,7 @@ using StandIn;
 using UnityEngine;
 using Xunit;
 
-// Events (job 17), Google Play (22), settings (23) and analytics (26).
+// Events, Google Play, settings and analytics.
 public class ServicesTests : IDisposable
 {
     private StandInServer m_Server;
@@ -66,7 +66,7 @@ public class ServicesTests : IDisposable
         game.GetEventManager().QuestCompleted(quest, player);
     }
 
-    #region Job 17: events
+    #region Events
 
     [Fact]
     public void LoginBonusesAreGivenOnceAtTheStart()
@@ -176,7 +176,7 @@ public class ServicesTests : IDisposable
 
     #endregion
 
-    #region Job 22: Google Play
+    #region Google Play
 
     // The tutorial's story messages keep other windows from opening; the player reads them through.
     private static void DismissStory(GUIMan gui)
@@ -267,7 +267,7 @@ public class ServicesTests : IDisposable
 
     #endregion
 
-    #region Job 23: settings
+    #region Settings
 
     [Fact]
     public void SettingsChangeVolumesCameraQualityAndOpenTheirWindows()
@@ -347,7 +347,7 @@ public class ServicesTests : IDisposable
 
     #endregion
 
-    #region Job 26: analytics
+    #region Analytics
 
     [Fact]
     public void AnalyticsHearTheNewPlayerAndItsBonuses()

@@ -19,7 +19,7 @@ public class WorldTests
     }
 
     // The test battle scene: the host's first scene with GameManagerForTests in place of GameManager.
-    // Job 28: the team walks the planet's roads to the story battle, then travels to the next planet.
+    // The team walks the planet's roads to the story battle, then travels to the next planet.
     [Fact]
     public void TeamWalksTheRoadsToTheBattleAndTravelsToTheNextPlanet()
     {
@@ -52,7 +52,7 @@ public class WorldTests
         Assert.All(trees, tree => Assert.True(tree.m_HighQuality.activeSelf));
     }
 
-    // Job 29: a story battle plays the dungeon music, shakes the camera on critical hits (replayed until
+    // A story battle plays the dungeon music, shakes the camera on critical hits (replayed until
     // one falls, at most three battles) and settles it again.
     [Fact]
     public void StoryBattlePlaysDungeonMusicAndShakesTheCamera()
@@ -83,7 +83,7 @@ public class WorldTests
         Assert.Equal(Vector3.zero, CameraTracker.m_RealCameraTrm.localPosition);
     }
 
-    // Job 29: a tap asks for the click, a story or small message for the message sound.
+    // A tap asks for the click, a story or small message for the message sound.
     [Fact]
     public void TapsAndMessagesPlayTheirSounds()
     {
@@ -99,7 +99,7 @@ public class WorldTests
         Assert.Same(sounds.m_ShowMessage, source.lastOneShot);
     }
 
-    // Job 30: the HP bars over the monsters follow the damage and the battle labels pop up over them.
+    // The HP bars over the monsters follow the damage and the battle labels pop up over them.
     [Fact]
     public void StoryBattleShowsHPBarsAndBattleLabels()
     {
@@ -124,7 +124,7 @@ public class WorldTests
         Assert.True(labels > 0);
     }
 
-    // Job 31: landscape edits on the running game's planet pay energy, refuse what they can't do, undo and revert.
+    // Landscape edits on the running game's planet pay energy, refuse what they can't do, undo and revert.
     [Fact]
     public void PlanetEditsPayEnergyAndUndoAndRevert()
     {
@@ -162,7 +162,7 @@ public class WorldTests
         GameHost.Run(1f, () => InputQueue.Count == 0);
     }
 
-    // Job 32, 33: the test battle scene (host "test-battle") starts with Morth in every slot on its flat
+    // The test battle scene (host "test-battle") starts with Morth in every slot on its flat
     // ground; its buttons randomize the armies and choose a slot's monster, and the armies fight.
     [Fact]
     public void TestBattleSceneFightsTheArmiesChosenOnItsButtonsOnFlatGround()
@@ -191,7 +191,7 @@ public class WorldTests
         Assert.DoesNotContain(Engine.Log, line => line.StartsWith("[Exception]"));
     }
 
-    // Job 33: the analyser (host "analyser") offers Start once a grade and an element are on; with grades 3 and 4 and the Fire and Earth elements (one pair each) switched on, it
+    // The analyser (host "analyser") offers Start once a grade and an element are on; with grades 3 and 4 and the Fire and Earth elements (one pair each) switched on, it
     // plays every pair of heroes against every pair to the end and writes its sheet, whose tallies add up.
     [Fact]
     public void AnalyserPlaysItsRoundRobinAndWritesTheSheet()
