@@ -466,7 +466,7 @@ namespace Game.Network
                 JsonFileSaver.SaveToFile(PrefabManager.GetPathForFile(GetFilePath((ListType) i)), m_AllDics[i].GetOriginal());
             }
 
-            JsonFileSaver.SaveToFile(PrefabManager.GetPathForFile(GetFilePath(ListType.Versions)), m_AllDics[0].GetOriginal());
+            JsonFileSaver.SaveToFile(PrefabManager.GetPathForFile(GetFilePath(ListType.Versions)), m_AllDics[(int) ListType.Versions].GetOriginal());
         }
 
         private bool HasAllInResources()
