@@ -851,6 +851,7 @@ public class QuestsManager
         {
             base.Update(task);
             m_Grade = ((TaskSummonMonsters) task).m_Grade;
+            m_MonsterName = ((TaskSummonMonsters) task).m_MonsterName;
         }
 
         public override bool Subscribe(EventManager ev)
@@ -1956,6 +1957,7 @@ public class QuestsManager
                 
                 if (!hasTask)
                 {
+                    q.m_Tasks[i].Init(this);
                     q.m_Tasks[i].PrepareTask(m_EventManager);
                     m_Tasks.Add(q.m_Tasks[i]);
                 }

@@ -98,4 +98,24 @@ public class QuestTests
         SummonWithCommonScroll(player);
         Assert.True(player.m_PlayerQuests.HasQuestCompleted(Daily, 103));
     }
+
+    // A newer list that names the monster of a running task and adds a task to its quest: a summon of
+    // another monster counts for the new task alone.
+    [Fact]
+    public void NewerListNamesTheMonsterAndAddsATaskToARunningDailyQuest()
+    {
+        GameManager game = GameRun.StartPastTutorial();
+        PlayerInfo player = game.GetPlayerInfo();
+        JObject list = JObject.Parse(File.ReadAllText(Path.Combine(Application.dataPath, "Resources", "Lists", "QuestsList.txt")));
+        JArray tasks = (JArray)list["DailyQuests"]["103"]["tasks"];
+        tasks[0]["name"] = "Titan_Fire";
+        tasks.Add(new JObject { ["taskType"] = "SummonMonsters", ["count"] = 1, ["id"] = 2 });
+        QuestsManager.PrepareQuests(game.GetEventManager(), list.ToObject<Dictionary<string, Dictionary<int, QuestsManager.QuestBase>>>());
+
+        SummonWithCommonScroll(player);
+        QuestsManager.QuestBase quest = QuestsManager.GetQuest(Daily, 103);
+        Assert.Equal(0, quest.m_Tasks[0].GetProgress());
+        Assert.True(quest.m_Tasks[1].IsTaskCompleted());
+        Assert.False(player.m_PlayerQuests.HasQuestCompleted(Daily, 103));
+    }
 }
