@@ -458,15 +458,15 @@ public class MonsterOnTheField : ActiveMonster
         }
         else
         {
-            AddEnergyInt(HelpMethods.Round(GetSpellCooldown() * (float) AttackChange / 100f));
+            AddEnergyInt(HelpMethods.Round(GetSpellCooldown() * (float) EnergyChange / 100f));
         }
 
-        ShowText(AttackChange > 0 ? ActionFlags.IncreaseAttackBar : ActionFlags.DecreaseAttackBar);
+        ChangeAttackBar(AttackChange);
     }
 
     public void                 ChangeEnergyBar(int EnergyChange)
     {   
-        CalculateEnergyBar();
+        AddEnergyInt(HelpMethods.Round(GetSpellCooldown() * (float) EnergyChange / 100f));
 
         ShowText(EnergyChange > 0 ? ActionFlags.IncreaseAttackBar : ActionFlags.DecreaseAttackBar);
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using FENNOVO;
@@ -385,6 +386,26 @@ public class BattleTests : IDisposable
         Draw(GestureStroke(reserved[0].ToString()));
         Assert.True(GameHost.Run(2f, () => game.GetBattleManager().m_UsedGestures > used), "the gesture was not read");
         BattleManager.ReleaseGesture(reserved[0]);
+        AssertNoExceptions();
+    }
+
+    // Skills that change their targets' bars: the energy fills up to the super attack, and the attack
+    // bar moves by its own value.
+    [Fact]
+    public void SkillsChangeTheEnergyAndAttackBarsOfTheirTargets()
+    {
+        GameManager game = StartPastTutorial();
+        Press(MainPage(game).m_BtnMeetEvee);
+        Assert.True(GameHost.Run(10f, () => game.m_GameMode == GameManager.GameMode.BossFight), "no fight: " + game.m_GameMode);
+        MonsterOnTheField[] team = game.GetMyTeamMonsters().Where(m => m != null && !m.IsSuperPowerReady()).ToArray();
+
+        new AttackLogic.ActionChangeEnergyBar { m_Value = 100 }.Perform(null, new List<MonsterOnTheField> { team[0] });
+        Assert.True(team[0].IsSuperPowerReady());
+
+        float attack = team[1].GetAttackTimer();
+        new AttackLogic.ActionChangeAttackAndEnergyBar { m_Attack = 30, m_Energy = 100 }.Perform(null, new List<MonsterOnTheField> { team[1] });
+        Assert.Equal(Mathf.Min(attack + 30, 100), team[1].GetAttackTimer());
+        Assert.True(team[1].IsSuperPowerReady());
         AssertNoExceptions();
     }
 
