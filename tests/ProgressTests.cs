@@ -207,7 +207,7 @@ public class ProgressTests
     }
 
     // Every monster's key ends in "_Fire" (MonstersManager.GetMonsterByName); one of another element
-    // keeps its element and stats through a save and the next start.
+    // keeps its element and stats through a save and the next start, and a stored rune its prefix.
     [Fact]
     public void MonsterOfAnotherElementKeepsItThroughASave()
     {
@@ -215,12 +215,24 @@ public class ProgressTests
         string dir = Application.persistentDataPath;
         MyMonster summoned;
         game.GetPlayerInfo().SummonHero(MonstersManager.GetMonsterByName("GoblinWater_Fire"), GeneralQuality.Common, out summoned);
+        // a stored rune whose prefix is the first characteristic at the bottom of its range
+        Game.Main.Rune rune;
+        do
+        {
+            rune = Game.Main.Rune.GenerateRune(GeneralQuality.Common, 1, 2, RuneType.Power);
+        }
+        while (rune.PrefixStat == null || rune.PrefixStat.Characteristic != Game.Main.Rune.RuneCharacteristic.HPPlus);
+        rune.PrefixStat.m_HiddenValue = new Game.Utils.Types.ProtectedInt(0);
+        game.GetPlayerInfo().AddRuneFromOutside(rune);
         game.SaveProgress();
 
         game = GameRun.StartToMainScreen(dir);
         MyMonster loaded = game.GetPlayerInfo().GetAllMonsters()[summoned.m_InstanceId];
         Assert.Equal(ElementType.Water, loaded.GetElementType());
         Assert.Equal("GoblinWater_Fire", loaded.GetName());
+        Game.Main.Rune.RuneStat prefix = game.GetPlayerInfo().GetAllRunes().Single().PrefixStat;
+        Assert.Equal(Game.Main.Rune.RuneCharacteristic.HPPlus, prefix.Characteristic);
+        Assert.Equal(0, prefix.HiddenValue);
     }
 
     // A saved player who starts on the next day: the save tells of yesterday. The profile loads (its

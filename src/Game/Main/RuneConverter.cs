@@ -500,7 +500,7 @@ namespace Game.Main
             int storage = 0;
             //prefix
             if (HasPrefixStat()) {
-                storage = (((int)PrefixStat.Characteristic) << 4 | PrefixStat.HiddenValue) << 22; // 4b + 4b
+                storage = (1 << 8 | ((int)PrefixStat.Characteristic) << 4 | PrefixStat.HiddenValue) << 22; // 1b set + 4b + 4b
             }
             packedInt = grade | rarity | level | dropWave | type | mainStat | storage;
             //substat
