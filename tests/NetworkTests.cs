@@ -179,6 +179,10 @@ public class NetworkTests : IDisposable
         Newtonsoft.Json.Linq.JToken chances = game.GetDeltaSaver().GetDelta()["data"]["playerInfoGeneral"]["data"]["upsert"]["savedDropChances"];
         Assert.NotNull(chances["ResourcesChances"]);
         Assert.Null(chances["summonChances"]);
+
+        // the rune grade chances are an array of numbers, as the saved chances read them
+        game.GetEventManager().RuneGradeChancesChanged(new float[6]);
+        Assert.Equal(Newtonsoft.Json.Linq.JTokenType.Array, game.GetDeltaSaver().GetDelta()["data"]["playerInfoGeneral"]["data"]["upsert"]["savedDropChances"]["RunesGChances"].Type);
     }
 
     [Fact]

@@ -268,7 +268,7 @@ namespace Game.Utils.Saves
             {
                 chancesOutput.Add(chances[i]);
             }
-            toSave["RunesGChances"] = JsonConvert.SerializeObject(chancesOutput);
+            toSave["RunesGChances"] = chancesOutput;
         }
 
 
